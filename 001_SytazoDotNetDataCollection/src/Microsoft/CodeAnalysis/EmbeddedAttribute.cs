@@ -1,0 +1,7 @@
+namespace Microsoft.CodeAnalysis
+{
+    /// <summary>
+    /// Sealed and internal, it carries no members and is never inherited.
+    /// </summary>
+    internal sealed class EmbeddedAttribute : System.Attribute { }
+}

@@ -1,0 +1,44 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using dotnetCampus.ApplicationStartupManager;
+using dotnetCampus.Localizations;
+using Sytazo.Windows.Localization;
+using Sytazo.IxvaVex.Api.StartupTaskFramework;
+using System.Globalization;
+
+namespace Sytazo.IxvaVex
+{
+    using System.Collections.Generic;
+    using System.Globalization;
+
+    /// <summary>
+    /// Must finish before CoreUI so the first UI text resolves in the chosen language.
+    /// </summary>
+    [StartupTask(BeforeTasks = "CoreUI")]
+    public class CultureStartup : StartupTask
+    {
+        private static readonly Dictionary<string, string> ZhChsLang = new()
+        {
+            ["Lang.App.Title"] = "IxvaVex",
+            ["Lang.App.Company"] = "示例科技有限公司",
+            ["Lang.App.Copyright"] = "© 2023 示例科技有限公司。保留所有权利。",
+            ["Lang.App.DllException"] = "程序文件缺失或错误，请至官网重新下载安装\r\nhttps://www.product.example/",
+        };
+
+        protected override Task RunAsync(StartupContext context)
+        {
+            // Order of sources may decide which wins when both define the same key.
+            Lang.Sources.Add(new CsharpLanguageSource());
+            Lang.Sources.Add(new DictionaryLanguageSource
+            {
+                [new CultureInfo("zh-CHS")] = ZhChsLang
+            });
+
+            // Both default and current are fixed to zh-CHS regardless of the system culture.
+            Lang.Default = new CultureInfo("zh-CHS");
+            Lang.Current = new CultureInfo("zh-CHS");
+
+            return CompletedTask;
+        }
+    }
+}

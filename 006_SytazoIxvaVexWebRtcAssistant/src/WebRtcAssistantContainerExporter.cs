@@ -1,0 +1,8 @@
+namespace Sytazo.IxvaVex.WebRtcAssistant;
+
+/// <summary>
+/// WebRtcAssistant 插件的资源导出。
+/// </summary>
+public sealed class WebRtcAssistantContainerExporter
+{
+}

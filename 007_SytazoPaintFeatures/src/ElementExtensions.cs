@@ -1,0 +1,81 @@
+using System.Collections.Generic;
+using System.Linq;
+using Sytazo.Diagnostics.Annotations;
+using Sytazo.Linq;
+using Sytazo.Paint.Framework;
+
+namespace Sytazo.Paint.Features
+{
+    public static class ElementExtensions
+    {
+        [Pure, CanBeNull]
+        public static T GetCounterpart<T>(this T element, bool useFinalState) where T : Element
+        {
+            var counterpart = element.GetCounterpart<T>();
+            if (counterpart == null)
+                return null;
+            // useFinalState makes each cloneable extension copy its final state into the
+            // counterpart.
+            if (useFinalState)
+                counterpart.Extensions.OfType<IExtensionCloneable>().ForEach(extension => extension.CloneFinalState());
+            return counterpart;
+        }
+
+        [Pure, CanBeNull]
+        public static T GetCounterpartWithoutOffset<T>(this T element, bool useFinalState) where T : Element
+        {
+            var counterpart = element.GetCounterpartWithoutOffset<T>();
+            if (counterpart == null)
+                return null;
+            if (useFinalState)
+                counterpart.Extensions.OfType<IExtensionCloneable>().ForEach(extension => extension.CloneFinalState());
+
+            return counterpart;
+        }
+    }
+
+    public static class ElementListExtensions
+    {
+        /// <summary>
+        /// Two nulls count as equal, and one null against a list is unequal because the counts
+        /// differ; lists are sorted by hash code and then compared item by item.
+        /// </summary>
+        public static bool SequenceEqualIgnoreOrder(this IList<Element> elements, IList<Element> otherElements)
+        {
+            if (elements == null && otherElements == null)
+            {
+                return true;
+            }
+
+            if (elements?.Count != otherElements?.Count)
+            {
+                return false;
+            }
+
+            return elements.OrderBy(x => x, Comparer).SequenceEqual(otherElements.OrderBy(x => x, Comparer));
+        }
+
+        private static readonly ElementComparer Comparer = new ElementComparer();
+
+        private class ElementComparer : IComparer<Element>
+        {
+            public int Compare(Element x, Element y)
+            {
+                if (x == null && y == null)
+                {
+                    return 0;
+                }
+
+                if (x == null || y == null)
+                {
+                    return -1;
+                }
+
+                // Orders by hash code. Subtracting can overflow, for example int.MaxValue minus -1
+                // wraps to a negative number, and distinct elements with equal hashes compare as
+                // 0.
+                return x.GetHashCode() - y.GetHashCode();
+            }
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Sytazo.IxvaVex.CommonAssistant
+{
+    public sealed class CommonAssistantContainerExporter
+    {
+    }
+}

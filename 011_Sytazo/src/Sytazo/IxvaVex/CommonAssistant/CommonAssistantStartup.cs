@@ -1,0 +1,23 @@
+using Sytazo.Composition;
+using Sytazo.IxvaVex.Api;
+using Sytazo.IxvaVex.Api.Communication;
+using Sytazo.IxvaVex.Api.StartupTaskFramework;
+using dotnetCampus.ApplicationStartupManager;
+using System.Threading.Tasks;
+
+namespace Sytazo.IxvaVex.CommonAssistant
+{
+    [StartupTask(BeforeTasks = "UI", AfterTasks = "Foundation", CriticalLevel = StartupCriticalLevel.Fatal)]
+    public sealed class CommonAssistantStartup : StartupTask
+    {
+        protected override Task RunAsync(StartupContext context)
+        {
+            Container.Current.Set<IQrcodeTokenProvider>(() => new QrcodeTokenProvider());
+            Container.Current.Set<IClientManager>(() => new ClientManager());
+            CommonMessageHandler.Start();
+            var networkPenetrationManager = new NetworkPenetrationManager();
+            Container.Current.Set<INetworkPenetrationManager>(() => networkPenetrationManager);
+            return CompletedTask;
+        }
+    }
+}

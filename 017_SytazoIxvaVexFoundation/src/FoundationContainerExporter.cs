@@ -1,0 +1,8 @@
+namespace Sytazo.IxvaVex.Foundation;
+
+/// <summary>
+/// 导出向其他服务提供的能力。
+/// </summary>
+public sealed class FoundationContainerExporter
+{
+}
