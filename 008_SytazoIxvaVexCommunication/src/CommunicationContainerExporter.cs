@@ -1,4 +1,3 @@
-using Sytazo.IxvaVex.Api.Ipc;
 
 namespace Sytazo.IxvaVex.Communication
 {

@@ -4,8 +4,6 @@ using Sytazo.IO;
 using Sytazo.Net.WebServices;
 using Sytazo.IxvaVex.Api.Communication.Messages;
 using MQTTnet;
-using MQTTnet.Client;
-using MQTTnet.Client.Options;
 using Newtonsoft.Json;
 
 namespace Sytazo.IxvaVex.Communication.Mqtt;
@@ -16,7 +14,7 @@ namespace Sytazo.IxvaVex.Communication.Mqtt;
 public static class MqttClient
 {
     private static readonly IMqttClient MqttBaseClient =
-        new MqttFactory().CreateMqttClient().UseApplicationMessageReceivedHandler(HandleMessageReceived);
+        CreateMqttBaseClient();
     private const string Certificate = "Sytazo.IxvaVex.Communication.Mqtt.Mqtt.windows.pfx";
     
     /// <summary>
@@ -53,27 +51,24 @@ public static class MqttClient
             var resourceStream = assembly.GetManifestResourceStream(Certificate);
             try
             {
-                if (resourceStream == null)
+                if (resourceStream == null && MqttHelper.MqttUseTls)
                 {
                     Log.Error("[MqttClient] Get manifest resource stream failed.");
                     return false;
                 }
 
-                var tlsParameters = new MqttClientOptionsBuilderTlsParameters
-                {
-                    SslProtocol = SslProtocols.Tls12,
-                    AllowUntrustedCertificates = true,
-                    UseTls = true,
-                    IgnoreCertificateRevocationErrors = true,
-                    Certificates = new List<X509Certificate>
-                    {
-                        new X509Certificate2(GetByteArray(resourceStream))
-                    }
-                };
                 var mqttClientOptions = new MqttClientOptionsBuilder()
                     .WithClientId(AppId)
-                    .WithTcpServer("192.168.153.253", 1883)
-                    .WithTls(tlsParameters)
+                    .WithTcpServer(MqttHelper.MqttServerHost, MqttHelper.MqttServerPort)
+                    .WithTlsOptions(o => o
+                        .UseTls(MqttHelper.MqttUseTls)
+                        .WithSslProtocols(SslProtocols.Tls12)
+                        .WithAllowUntrustedCertificates()
+                        .WithIgnoreCertificateRevocationErrors()
+                        .WithClientCertificates(resourceStream == null ? new List<X509Certificate2>() : new List<X509Certificate2>
+                        {
+                            new X509Certificate2(GetByteArray(resourceStream))
+                        }))
                     .WithCredentials(AppId, AppId)
                     .Build();
 
@@ -173,6 +168,17 @@ public static class MqttClient
             Log.Error(e);
             return false;
         }
+    }
+
+    private static IMqttClient CreateMqttBaseClient()
+    {
+        var client = new MqttClientFactory().CreateMqttClient();
+        client.ApplicationMessageReceivedAsync += e =>
+        {
+            HandleMessageReceived(e);
+            return Task.CompletedTask;
+        };
+        return client;
     }
 
     private static void HandleMessageReceived(MqttApplicationMessageReceivedEventArgs arg)

@@ -9,12 +9,17 @@ public class MqttHelper
     /// <summary>
     /// 发布或订阅的端口号。
     /// </summary>
-    public const int MqttServerPort = 1883;
+    public static int MqttServerPort => SIA.AppConfigurator.Of<MqttConfiguration>().ServerPort;
 
     /// <summary>
     /// mqtt服务器的Host
     /// </summary>
-    public const string MqttServerHost = "192.168.153.253";
+    public static string MqttServerHost => SIA.AppConfigurator.Of<MqttConfiguration>().ServerHost;
+
+    /// <summary>
+    /// 是否使用TLS连接mqtt服务器。
+    /// </summary>
+    public static bool MqttUseTls => SIA.AppConfigurator.Of<MqttConfiguration>().UseTls;
     /// <summary>
     /// 快速检测mqtt服务端是否可用。
     /// </summary>

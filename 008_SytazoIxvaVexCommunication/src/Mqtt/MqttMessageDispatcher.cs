@@ -75,7 +75,7 @@ internal class MqttMessageDispatcher : IMqttMessageDispatcher
         var message = e.ApplicationMessage;
         if (_callbackDictionary.TryGetValue(message.Topic, out var callback) == false)
             return;
-        var data = JsonConvert.DeserializeObject<MqttMessage>(Encoding.ASCII.GetString(e.ApplicationMessage.Payload));
+        var data = JsonConvert.DeserializeObject<MqttMessage>(Encoding.UTF8.GetString(e.ApplicationMessage.Payload));
         if (data == null)
         {
             return;

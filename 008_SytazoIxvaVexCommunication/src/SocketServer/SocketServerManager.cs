@@ -2,7 +2,6 @@ using Sytazo.Composition;
 using Sytazo.IO;
 using Sytazo.IxvaVex.Api;
 using Sytazo.IxvaVex.Api.Communication;
-using Sytazo.IxvaVex.Api.Ipc;
 using Sytazo.IxvaVex.Api.StartupTaskFramework;
 
 using dotnetCampus.ApplicationStartupManager;
@@ -33,7 +32,7 @@ namespace Sytazo.IxvaVex.Communication.SocketServer
     public class SocketServerManager : ISocketServerManager
     {
         public int Port { get; }
-        public int StaticPort { get; } = 49638;
+        public int StaticPort { get; private set; } = 49638;
 
         private readonly int[] _staticPortList = new[]
         {
@@ -69,6 +68,7 @@ namespace Sytazo.IxvaVex.Communication.SocketServer
                 {
                     if (StartServer(new TcpCommunicationServer(_staticPortList[i])))
                     {
+                        StaticPort = _staticPortList[i];
                         return;
                     }
                 }

@@ -77,7 +77,6 @@ public class TcpCommunicationClient : ICommunicationClient
         _tcpClient = tcpClient;
         LocalEndPoint = (System.Net.IPEndPoint) tcpClient.Client.LocalEndPoint!;
         RemoteEndPoint = (System.Net.IPEndPoint) tcpClient.Client.RemoteEndPoint!;
-        Start();
     }
 
     /// <summary>

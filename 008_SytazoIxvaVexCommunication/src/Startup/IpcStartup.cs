@@ -1,5 +1,4 @@
 using Sytazo.Composition;
-using Sytazo.IxvaVex.Api.Ipc;
 using Sytazo.IxvaVex.Api.StartupTaskFramework;
 using Sytazo.IxvaVex.Communication.Ipc.Core;
 

@@ -19,7 +19,7 @@ namespace Sytazo.IxvaVex.Communication.Startup
             Container.Current.Set<UdiClient>(() =>
                 {
                     var client = new UdiClient(
-                        "YOUR_UDI_APP_KEY");
+                        "YOUR_UDI_APP_KEY", new UdiLogger());
 
                     client.SSEConnected += UdiClient_SSEConnected;
                     client.SSEDisconnected += UdiClient_SSEDisconnected;

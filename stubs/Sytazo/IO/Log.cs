@@ -14,6 +14,8 @@ namespace Sytazo.IO
 
         public static void Info(string message) => Write(LogLevel.Info, message, null);
 
+        public static void Info(string message, Exception? exception) => Write(LogLevel.Info, message, exception);
+
         public static void Warn(string message, Exception? exception = null) => Write(LogLevel.Warn, message, exception);
 
         public static void Error(string message) => Write(LogLevel.Error, message, null);

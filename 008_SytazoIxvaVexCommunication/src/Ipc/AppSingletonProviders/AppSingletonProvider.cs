@@ -3,7 +3,6 @@ using Sytazo.IxvaVex.Api;
 using Sytazo.Net.WebServices.EventReport;
 using dotnetCampus.Ipc.CompilerServices.Attributes;
 using Sytazo.IO;
-using Sytazo.IxvaVex.Api.DriveBoard;
 
 namespace Sytazo.IxvaVex.Communication.Ipc.AppSingletonProviders;
 
