@@ -1,4 +1,6 @@
 using Sytazo.IxvaVex.Api.StartupTaskFramework;
+using Sytazo.IxvaVex.Foundation.Login.LoginBySso;
+using Sytazo.IxvaVex.TeacherTabletAssistant.Communication;
 using dotnetCampus.ApplicationStartupManager;
 
 namespace Sytazo.IxvaVex.TeacherTabletAssistant;
@@ -14,6 +16,7 @@ public sealed class TeacherTabletAssistantStartup : StartupTask
 {
     protected override Task RunAsync(StartupContext context)
     {
+        new TabletCommunicationModule(new AccountSsoService()).Initialize();
         return base.RunAsync(context);
     }
 }

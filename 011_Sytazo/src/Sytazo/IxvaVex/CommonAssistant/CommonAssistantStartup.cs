@@ -14,6 +14,8 @@ namespace Sytazo.IxvaVex.CommonAssistant
         {
             Container.Current.Set<IQrcodeTokenProvider>(() => new QrcodeTokenProvider());
             Container.Current.Set<IClientManager>(() => new ClientManager());
+            // 握手处理与未握手拦截须在其他消息可达之前就绪
+            Container.Current.Get<IClientManager>();
             CommonMessageHandler.Start();
             var networkPenetrationManager = new NetworkPenetrationManager();
             Container.Current.Set<INetworkPenetrationManager>(() => networkPenetrationManager);
