@@ -17,6 +17,7 @@ using Sytazo.IxvaVex.MirrorAssistant;
 using Sytazo.IxvaVex.PassThroughAssistant;
 using Sytazo.IxvaVex.PhotoShowsAssistant;
 using Sytazo.IxvaVex.PptAssistant;
+using Sytazo.IxvaVex.TeacherTabletAssistant;
 using Sytazo.IxvaVex.UI;
 using Sytazo.IxvaVex.Utils;
 using Sytazo.IxvaVex.WebRtcAssistant;
@@ -132,6 +133,7 @@ public static class Program
             typeof(Program).Assembly,
             typeof(FoundationContainerExporter).Assembly,
             typeof(CommonAssistantContainerExporter).Assembly,
+            typeof(TeacherTabletAssistantContainerExporter).Assembly,
             typeof(PassThroughAssistantContainerExporter).Assembly,
             typeof(CommunicationContainerExporter).Assembly,
             typeof(PptAssistantContainerExporter).Assembly,
