@@ -13,8 +13,8 @@ internal static class SimpleJsonHelper
     {
         // The raw literal uses $$ so single braces stay literal JSON and only {{...}}
         // interpolates. Strings go through JsonStringFilter, while numeric fields are written
-        // bare, so their text comes from the current culture's default formatting.
-        return $$"""
+        // bare, formatted with the invariant culture so the JSON stays valid in every locale.
+        return string.Create(System.Globalization.CultureInfo.InvariantCulture, $$"""
 
           {
             "uid": "{{JsonStringFilter(logData.UserId)}}",
@@ -52,9 +52,9 @@ internal static class SimpleJsonHelper
             "version": "{{JsonStringFilter(logData.ClientVersion)}}",
             "version_value": {{logData.ClientVersionValue}},
             "mid": "{{JsonStringFilter(logData.MacId)}}",
-            "sid": "{{JsonStringFilter(logData.SessionId)}}",
+            "sid": "{{JsonStringFilter(logData.SessionId)}}"
           }
-          """;
+          """);
     }
 
 

@@ -148,16 +148,15 @@ internal class RollBackTask : IUpdateFixTask
     }
 
     /// <summary>
-    /// Picks the highest folder name by ordinal string order, so "_10.0" sorts below "_9.0";
-    /// returns null when no other versioned folder exists.
+    /// Picks the folder with the highest version after the last underscore, so "_10.0" sorts above
+    /// "_9.0"; returns null when no other versioned folder exists.
     /// </summary>
     private string GetLastVersionSIAFolderPath(DirectoryInfo installDir, string currentDirName)
     {
-        // Folders already renamed with the RollBack suffix still contain the marker text and can
-        // be chosen here.
+        // Folders already renamed with the RollBack suffix are skipped: their "version" is a time.
         var lastDir = installDir.GetDirectories()
-            .Where(d => d.Name != currentDirName && d.Name.Contains("IxvaVex_")).Select(d=>d.Name)
-            .OrderByDescending(s => s).Select(s=>s).FirstOrDefault();
+            .Where(d => d.Name != currentDirName && d.Name.Contains("IxvaVex_") && !d.Name.Contains(RollBackSuffix)).Select(d=>d.Name)
+            .OrderByDescending(s => Version.TryParse(s.Remove(0, s.LastIndexOf('_') + 1), out var v) ? v : null).ThenByDescending(s => s).Select(s=>s).FirstOrDefault();
         if (!string.IsNullOrEmpty(lastDir))
         {
             return Path.Combine(installDir.FullName, lastDir);

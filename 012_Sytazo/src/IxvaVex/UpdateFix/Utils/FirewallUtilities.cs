@@ -199,8 +199,8 @@ namespace Sytazo.IxvaVex.UpdateFix.Utils
         }
 
         /// <summary>
-        /// Starts cmd and returns without waiting for it or reading its exit code, so netsh may
-        /// still be running when the call returns.
+        /// Starts cmd and waits for it without reading its exit code, so a rule check right after
+        /// sees what netsh did.
         /// </summary>
         public static void ExecuteCommand(string command)
         {
@@ -210,7 +210,7 @@ namespace Sytazo.IxvaVex.UpdateFix.Utils
                 UseShellExecute = true,
                 WindowStyle = ProcessWindowStyle.Hidden
             };
-            Process.Start(startInfo);
+            Process.Start(startInfo)?.WaitForExit();
         }
 
         public static string ExecuteCommandWithOutput(string command)

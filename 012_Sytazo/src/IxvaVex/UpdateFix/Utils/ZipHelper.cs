@@ -56,9 +56,9 @@ public static class ZipHelper
             events.DirectoryFailure += OnFailure;
             events.FileFailure += OnFailure;
             // No password and an empty directory filter; the two false flags are FastZip's
-            // restore-date-time and restore-attributes options, so extracted files take the
-            // extraction time and default attributes.
-            new FastZip().ExtractZip(zipFileName, targetDirectory, overwrite.ToOverWrite(),null,
+            // restoreDateTime and allowParentTraversal options, so extracted files take the
+            // extraction time and no entry may be written outside targetDirectory.
+            new FastZip(events).ExtractZip(zipFileName, targetDirectory, overwrite.ToOverWrite(),null,
                 fileFilter,"",false,false);
         }
         catch (Exception ex)
