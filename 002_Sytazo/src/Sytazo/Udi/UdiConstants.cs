@@ -8,13 +8,13 @@ public static class UdiConstants
     /// <summary>
     /// The Service names are not used in UdiClient.
     /// </summary>
-    public const string UdiServiceWindowsPipeName = "com.ifpdos.udi.namedpipe";
-    public const string UdiServiceLinuxSocketPath = "/run/com.ifpdos.udi.localsocket";
+    public static string UdiServiceWindowsPipeName { get; set; } = "com.ifpdos.udi.namedpipe";
+    public static string UdiServiceLinuxSocketPath { get; set; } = "/run/com.ifpdos.udi.localsocket";
     /// <summary>
     /// UdiClient connects to these Client pipe and socket names.
     /// </summary>
-    public const string UdiClientWindowsPipeName = "com.ifpdos.udi.server";
-    public const string UdiClientLinuxSocketPath = "/run/com.ifpdos.udi.server";
+    public static string UdiClientWindowsPipeName { get; set; } = "com.ifpdos.udi.server";
+    public static string UdiClientLinuxSocketPath { get; set; } = "/run/com.ifpdos.udi.server";
 
     /// <summary>
     /// These paths are POSTed with a JSON body that carries the stream UUID.

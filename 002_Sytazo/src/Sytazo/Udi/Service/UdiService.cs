@@ -150,7 +150,8 @@ public class UdiService
                          }
                          else if (_stream is NetworkStream networkStream)
                          {
-                             if (!networkStream.Socket.Connected)
+                             // Connected stays true after the hub closes; a readable socket with no bytes is the end of stream.
+                             if (!networkStream.Socket.Connected || networkStream.Socket.Poll(0, SelectMode.SelectRead) && networkStream.Socket.Available == 0)
                              {
                                  _isReadingMessage = false;
                                  continue;
@@ -252,7 +253,7 @@ public class UdiService
             // Local-machine pipe; Asynchronous is needed for the async reads and writes to avoid
             // blocking threads.
             var stream = new NamedPipeClientStream(serverName: ".",
-                    pipeName: "com.ifpdos.udi.namedpipe",
+                    pipeName: UdiConstants.UdiServiceWindowsPipeName,
                     direction: PipeDirection.InOut,
                     options: PipeOptions.WriteThrough | PipeOptions.Asynchronous);
 
@@ -265,7 +266,7 @@ public class UdiService
             // Unix domain stream socket; the NetworkStream takes ownership, so disposing the
             // stream closes the socket.
             var socket = new Socket(AddressFamily.Unix, SocketType.Stream, ProtocolType.IP);
-            var endPoint = new UnixDomainSocketEndPoint("/run/com.ifpdos.udi.localsocket");
+            var endPoint = new UnixDomainSocketEndPoint(UdiConstants.UdiServiceLinuxSocketPath);
 
             await socket.ConnectAsync(endPoint).ConfigureAwait(false);
 
