@@ -128,9 +128,11 @@ public class UdiHubServer : IAsyncDisposable
         {
             subscriber.Stream?.Writer.TryComplete();
         }
-        if (_app is not null)
+        var app = _app;
+        _app = null;
+        if (app is not null)
         {
-            await _app.DisposeAsync();
+            await app.DisposeAsync();
         }
     }
 
