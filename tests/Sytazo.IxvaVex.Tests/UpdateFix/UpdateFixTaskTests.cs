@@ -19,8 +19,8 @@ public class UpdateFixTaskTests : IDisposable
         File.SetAttributes(Path.Combine(rolledBack.FullName, "IxvaVex.exe"), FileAttributes.ReadOnly);
 
         // Shortcuts and the old add-in's uninstaller use the registry and the common desktop: Windows only.
-        var tasks = Program.CreateTasks().Where(t => t is not ShortcutTask and not UninstallOldPptAssistantTask);
-        Program.RunTasks(tasks, new Context(current), uninstall: false);
+        var tasks = Sytazo.IxvaVex.UpdateFix.Program.CreateTasks().Where(t => t is not ShortcutTask and not UninstallOldPptAssistantTask);
+        Sytazo.IxvaVex.UpdateFix.Program.RunTasks(tasks, new Context(current), uninstall: false);
 
         Assert.True(current.Exists);
         Assert.True(File.Exists(Path.Combine(current.FullName, "IxvaVex.exe")));
