@@ -81,6 +81,10 @@ namespace Sytazo.InstantMessaging
         /// </summary>
         private readonly ConcurrentDictionary<long, TaskCompletionSource<SingleCmdRspWrapper>>
             _asyncSingleCommandTaskCache = new();
+        /// <summary>
+        /// Responses of async single commands whose callback came before the send returned.
+        /// </summary>
+        private readonly ConcurrentDictionary<long, SingleCmdRspWrapper> _earlySingleCommandResponses = new();
 
         /// <summary>
         /// Threshold for forwarding wrapper log entries; SetLogSeverity changes it and the
@@ -104,6 +108,8 @@ namespace Sytazo.InstantMessaging
             if (Interlocked.Increment(ref _instantCount) > 1)
             {
                 Interlocked.Decrement(ref _instantCount);
+                // The refused object holds no session: its finalizer must not tear down the live one's.
+                GC.SuppressFinalize(this);
                 throw new InvalidOperationException(
                     "在上一个 IMService 释放资源之前，不能创建新的 IMService 的实例。请确保同一时间只存在一个 IMService 的实例，尤其检查是否因为线程不安全问题意外创建了多个。");
             }
@@ -476,7 +482,7 @@ namespace Sytazo.InstantMessaging
             // resume inside SetResult on the thread that delivers the callback.
             TaskCompletionSource<SingleCmdRspWrapper> tcs = new();
 
-            _asyncSingleCommandTaskCache.TryAdd(result.sequenceNumber, tcs);
+            AddAsyncSingleCommand(result.sequenceNumber, tcs);
 
             return tcs.Task;
         }
@@ -519,7 +525,7 @@ namespace Sytazo.InstantMessaging
 
             TaskCompletionSource<SingleCmdRspWrapper> tcs = new();
 
-            _asyncSingleCommandTaskCache.TryAdd(result.sequenceNumber, tcs);
+            AddAsyncSingleCommand(result.sequenceNumber, tcs);
 
             return tcs.Task;
         }
@@ -529,20 +535,38 @@ namespace Sytazo.InstantMessaging
             try
             {
                 // TryRemove means each source completes at most once and leaves the cache once it
-                // is answered. The status is only logged; rsp becomes the result whatever the
-                // status.
-                if (_asyncSingleCommandTaskCache.TryRemove(sequenceNumber, out var tcs))
+                // is answered. rsp becomes the result whatever the status.
+                // A callback that comes before the send has returned keeps its response until
+                // AddAsyncSingleCommand takes it.
+                TaskCompletionSource<SingleCmdRspWrapper>? tcs;
+                lock (_asyncSingleCommandTaskCache)
+                {
+                    if (!_asyncSingleCommandTaskCache.TryRemove(sequenceNumber, out tcs))
+                    {
+                        _earlySingleCommandResponses.TryAdd(sequenceNumber, rsp);
+                    }
+                }
+
+                tcs?.SetResult(rsp);
+            }
+            catch (Exception ex)
+            {
+                Log.Error("[IM] OnSingleCommandAsyncCallBack Error", ex);
+            }
+        }
+
+        private void AddAsyncSingleCommand(long sequenceNumber, TaskCompletionSource<SingleCmdRspWrapper> tcs)
+        {
+            lock (_asyncSingleCommandTaskCache)
+            {
+                if (_earlySingleCommandResponses.TryRemove(sequenceNumber, out var rsp))
                 {
                     tcs.SetResult(rsp);
                 }
                 else
                 {
-                    Log.Error($"[IM] 当收到发送信令的异步回调时，发现尚未发送过此信令。{nameof(sequenceNumber)} = {sequenceNumber}, {nameof(status)} = {status}");
+                    _asyncSingleCommandTaskCache.TryAdd(sequenceNumber, tcs);
                 }
-            }
-            catch (Exception ex)
-            {
-                Log.Error("[IM] OnSingleCommandAsyncCallBack Error", ex);
             }
         }
 

@@ -1,0 +1,7 @@
+namespace Sytazo.InstantMessaging.DataModel
+{
+    public class Guest
+    {
+        public string? GuestId { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace ByteRTCWinCS
+{
+    public class CommandContentWrapper : BaseContentWrapper
+    {
+        public string command;
+    }
+}

@@ -1,0 +1,4 @@
+namespace ByteRTCWinCS
+{
+    public delegate void ConnectCallBackWrapper(string cid, string token);
+}

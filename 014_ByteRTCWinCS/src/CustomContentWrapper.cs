@@ -1,0 +1,7 @@
+namespace ByteRTCWinCS
+{
+    public class CustomContentWrapper : BaseContentWrapper
+    {
+        public string custom;
+    }
+}

@@ -1,0 +1,4 @@
+namespace ByteRTCWinCS
+{
+    public delegate void DisconnectCallBackWrapper(int code, string message);
+}

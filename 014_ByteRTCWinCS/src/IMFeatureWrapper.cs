@@ -1,0 +1,7 @@
+namespace ByteRTCWinCS
+{
+    public enum IMFeatureWrapper
+    {
+        CLOUDCONTROL,
+    }
+}

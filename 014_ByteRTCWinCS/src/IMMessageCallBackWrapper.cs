@@ -1,0 +1,4 @@
+namespace ByteRTCWinCS
+{
+    public delegate void IMMessageCallBackWrapper(IMMessageWrapper message, ContextWrapper context);
+}

@@ -1,0 +1,4 @@
+namespace ByteRTCWinCS
+{
+    public delegate void IMNotifyCallBackWrapper(IMNotifyWrapper notify, ContextWrapper context);
+}

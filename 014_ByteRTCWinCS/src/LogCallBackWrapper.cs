@@ -1,0 +1,4 @@
+namespace ByteRTCWinCS
+{
+    public delegate void LogCallBackWrapper(string file, int line, string func, int severity, string content);
+}

@@ -1,0 +1,8 @@
+using System.Collections.Generic;
+namespace ByteRTCWinCS
+{
+    public class LoginPlatformResponseWrapper : BaseResponseWrapper
+    {
+        public List<ushort> platforms;
+    }
+}

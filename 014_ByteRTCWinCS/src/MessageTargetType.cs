@@ -1,0 +1,8 @@
+namespace ByteRTCWinCS
+{
+    public enum MessageTargetType
+    {
+        SINGLE,
+        ROOM,
+    }
+}

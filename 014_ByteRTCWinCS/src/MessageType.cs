@@ -1,0 +1,9 @@
+namespace ByteRTCWinCS
+{
+    public enum MessageType
+    {
+        CUSTOM,
+        TEXT,
+        COMMAND,
+    }
+}

@@ -1,0 +1,6 @@
+namespace ByteRTCWinCS
+{
+    public class RTCMessageDataWrapper
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace ByteRTCWinCS
+{
+    public class SendMessageResponseWrapper : BaseResponseWrapper
+    {
+        public ulong msgId;
+    }
+}

@@ -1,0 +1,7 @@
+namespace ByteRTCWinCS
+{
+    public class TextContentWrapper : BaseContentWrapper
+    {
+        public string text;
+    }
+}
