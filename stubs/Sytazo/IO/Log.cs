@@ -3,7 +3,7 @@ using System;
 
 namespace Sytazo.IO
 {
-    public static class Log
+    public static partial class Log
     {
         /// <summary>
         /// Receives every entry; none until the log is configured.

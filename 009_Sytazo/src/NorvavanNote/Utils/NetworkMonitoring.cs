@@ -32,8 +32,8 @@ namespace Sytazo.NorvavanNote.Utils
                 {
                     InternalNetworkInfoChanged += value;
 
-                    // Start is not awaited. _working becomes true only after Netcom communication
-                    // has started, so a second subscriber added before then can call Start again.
+                    // Start is not awaited; it sets _working before its first await, so a second
+                    // subscriber does not start it again.
                     if (InternalNetworkInfoChanged != null && !_working)
                     {
                         NetworkMonitoring.Start();
@@ -74,6 +74,8 @@ namespace Sytazo.NorvavanNote.Utils
         private static Timer _raiseEventTimer;
         private static async Task Start()
         {
+            _working = true;
+
             // Created disarmed. OnNetworkChange arms it, so a burst of changes collapses into a
             // single event.
             _raiseEventTimer = new Timer(RaiseNetworkInfoChangedEvent, null, Timeout.Infinite, Timeout.Infinite);
@@ -88,10 +90,6 @@ namespace Sytazo.NorvavanNote.Utils
                 // 循环读取Netcom信息
                 Task.Run(NetcomPoll);
             }
-
-            // Set last, after the await. The poll checks _working before the first loop, so it can
-            // find it still false and exit at once.
-            _working = true;
         }
 
         private static void Stop()

@@ -1,0 +1,17 @@
+// Stand-in for Sytazo.Linq: small enumerable helpers.
+using System;
+using System.Collections.Generic;
+
+namespace Sytazo.Linq
+{
+    public static class EnumerableExtensions
+    {
+        public static void ForEach<T>(this IEnumerable<T> source, Action<T> action)
+        {
+            foreach (var item in source)
+            {
+                action(item);
+            }
+        }
+    }
+}

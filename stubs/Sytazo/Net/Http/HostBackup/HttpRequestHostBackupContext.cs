@@ -1,0 +1,16 @@
+// Stand-in for Sytazo.Net.Http.HostBackup: the host a request goes to, which a backup handler may change.
+namespace Sytazo.Net.Http.HostBackup
+{
+    public class HttpRequestHostBackupContext
+    {
+        public HttpRequestHostBackupContext(HttpRequest request, string host)
+        {
+            Request = request;
+            Host = host;
+        }
+
+        public HttpRequest Request { get; }
+
+        public string Host { get; set; }
+    }
+}
