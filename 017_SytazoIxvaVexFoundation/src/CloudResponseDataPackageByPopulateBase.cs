@@ -1,5 +1,6 @@
 using Sytazo.IO;
 using Sytazo.IxvaVex.Utils;
+using Sytazo.IxvaVex.Foundation.Web.PcModuleCheck;
 using Sytazo.Windows.Localization;
 using Newtonsoft.Json;
 using System;

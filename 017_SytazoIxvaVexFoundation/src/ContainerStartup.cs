@@ -16,6 +16,7 @@ namespace Sytazo.IxvaVex.Foundation
         protected override Task RunAsync(StartupContext context)
         {
             Container.Current = new MefContainerAdapter();
+            Container.Current.Set<Update.IUpdateViewModel>(() => new Update.UpdateViewModel());
             return base.RunAsync(context);
         }
     }

@@ -24,7 +24,7 @@ public static class LogFileHandler
         return await Task.Run(() =>
         {
             var sourceLogFolder =
-                Path.Combine(((Api.IAppPath)Api.SIA.Path).ApplicationDataFolder, "Log");
+                Path.Combine(((Api.IAppPath)SIA.Path).ApplicationDataFolder, "Log");
 
             // 用时间命名一个日志文件夹
             var zipFileName = $"SIA_LOG_[{DateTime.Now:yyyy-MM-dd.HHmmss.fff}]_[{System.Diagnostics.Process.GetCurrentProcess().Id}]";
@@ -61,7 +61,7 @@ public static class LogFileHandler
             // The returned text is always the input plus lines about the upload result; this
             // method never throws to its caller.
             content += "\r\n";
-            var logPath = await PackageLogFile(Api.SIA.Path.GetTempFolder()).ConfigureAwait(false);
+            var logPath = await PackageLogFile(SIA.Path.GetTempFolder()).ConfigureAwait(false);
             // The meaning of the constructor flag comes from AttachmentFileUploadProvider, which
             // is not part of this code.
             var uploadProvider = new AttachmentFileUploadProvider(true);

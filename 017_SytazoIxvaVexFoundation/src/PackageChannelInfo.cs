@@ -113,10 +113,10 @@ internal class PackageChannelInfo
     {
         // This goes two directory levels up from the startup path. If the startup path is a root,
         // GetDirectoryName returns null and the marker is used.
-        var mainPath = Path.GetDirectoryName(Path.GetDirectoryName(((Api.IAppPath)Api.SIA.Path).ApplicationStartupPath))!;
+        var mainPath = Path.GetDirectoryName(Path.GetDirectoryName(((Api.IAppPath)SIA.Path).ApplicationStartupPath))!;
         if (mainPath is null)
         {
-            _whyChannelIsEmpty.AppendLine($"MainPath is Null; {((Api.IAppPath)Api.SIA.Path).ApplicationStartupPath}");
+            _whyChannelIsEmpty.AppendLine($"MainPath is Null; {((Api.IAppPath)SIA.Path).ApplicationStartupPath}");
             return _noChannelFile;
         }
 
@@ -142,7 +142,7 @@ internal class PackageChannelInfo
     private string GetChannelNameFromBackupFile()
     {
         // The backup copy lives in the config folder under the same file name.
-        var backupConfigFilePath = Path.Combine(Api.SIA.Path.GetConfigFilePath(), ChannelConfigFileName);
+        var backupConfigFilePath = Path.Combine(SIA.Path.GetConfigFilePath(), ChannelConfigFileName);
         string channelName;
         if (File.Exists(backupConfigFilePath))
         {

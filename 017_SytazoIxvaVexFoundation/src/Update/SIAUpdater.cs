@@ -115,7 +115,7 @@ namespace Sytazo.IxvaVex.Foundation.Update
                     _ = Process.Start(new ProcessStartInfo(exePath)
                     {
                         // 只需要负责启动，不需要把自己硬关闭，因为已经释放了 Mutex 互斥锁，启动的进程会找到最新的进程
-                        Arguments = $"-StartMode {StartMode.Startup} -Pid {Environment.ProcessId}",
+                        Arguments = $"-StartMode {StartMode.OTARestart} -Pid {Environment.ProcessId}",
                         CreateNoWindow = true
                     });
                 }

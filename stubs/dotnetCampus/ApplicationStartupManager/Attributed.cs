@@ -2,4 +2,8 @@
 // compile-time export files; nothing of it is called.
 namespace dotnetCampus.ApplicationStartupManager.Attributed
 {
+    // A namespace without a type does not reach the referencing assemblies.
+    internal static class AttributedNamespace
+    {
+    }
 }

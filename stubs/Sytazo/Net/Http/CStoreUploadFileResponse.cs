@@ -10,10 +10,10 @@ namespace Sytazo.Net.Http
         public int Code { get; set; }
 
         [DataMember(Name = "message")]
-        public string? Message { get; set; }
+        public string Message { get; set; } = string.Empty;
 
         [DataMember(Name = "downloadUrl")]
-        public string? DownloadUrl { get; set; }
+        public string DownloadUrl { get; set; } = string.Empty;
 
         public override bool IsSuccessBusiness => Code == 0 && Error == null;
     }

@@ -8,6 +8,6 @@ namespace Sytazo.Net.Http
     public class FileUploadInfo
     {
         [DataMember(Name = "policyList")]
-        public List<PolicyEntry> PolicyList { get; set; } = new();
+        public IList<PolicyEntry> PolicyList { get; set; } = new List<PolicyEntry>();
     }
 }
