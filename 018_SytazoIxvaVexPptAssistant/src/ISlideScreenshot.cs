@@ -1,4 +1,3 @@
-using Sytazo.Paint.Framework;
 using Sytazo.IxvaVex.Api;
 using Sytazo.IxvaVex.Api.Communication;
 

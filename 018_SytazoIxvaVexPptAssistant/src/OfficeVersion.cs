@@ -1,7 +1,5 @@
 using Sytazo.Diagnostics.Trace;
-using Sytazo.FileVersion;
 using Sytazo.IO;
-using Sytazo.IO.VersionInfo;
 using Microsoft.Win32;
 
 namespace Sytazo.IxvaVex.PptAssistant;

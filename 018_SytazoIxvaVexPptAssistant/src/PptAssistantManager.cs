@@ -8,7 +8,6 @@ using Sytazo.Diagnostics.Trace;
 using Sytazo.IxvaVex.Api;
 using Sytazo.IxvaVex.PptAssistant.Communication;
 using Sytazo.IxvaVex.PptAssistant.PptService;
-using Sytazo.IxvaVex.PptAssistant.PptService.Shared;
 using Sytazo.Windows.Input;
 using Sytazo.IxvaVex.PptAssistant.Helper;
 using Sytazo.IxvaVex.Utils;

@@ -21,7 +21,7 @@ namespace Sytazo.IxvaVex.PptAssistant;
 /// <summary>
 /// Runs after CommonAssistantStartup and before CoreUI, and is marked not critical.
 /// </summary>
-[StartupTask(BeforeTasks = nameof(StartupTasks.CoreUI), AfterTasks = nameof(StartupTasks.CommonAssistantStartup),
+[StartupTask(BeforeTasks = StartupTaskNames.CoreUI, AfterTasks = StartupTaskNames.CommonAssistantStartup,
     CriticalLevel = StartupCriticalLevel.NotCritical)]
 public sealed class PptAssistantStartup : StartupTask
 {
@@ -48,6 +48,7 @@ public sealed class PptAssistantStartup : StartupTask
         // Initialize must run on the UI thread because the polling timer it creates binds to the
         // current thread's dispatcher.
         await ThreadSwitcher.ResumeForegroundAsync(Application.Current.Dispatcher);
+        PptAssistantResources.Load();
         PptAssistantManager.Initialize(_logTracer);
 
         var appCommunicationModule = new AppCommunicationModule(_logTracer);

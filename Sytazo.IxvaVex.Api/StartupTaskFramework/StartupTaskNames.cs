@@ -9,5 +9,6 @@ namespace Sytazo.IxvaVex.Api.StartupTaskFramework
         public const string CoreUI = "CoreUI";
         public const string UI = "UI";
         public const string ContainerStartup = "ContainerStartup";
+        public const string CommonAssistantStartup = "CommonAssistantStartup";
     }
 }

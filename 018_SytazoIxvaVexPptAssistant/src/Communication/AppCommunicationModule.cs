@@ -7,7 +7,7 @@ using Sytazo.Linq;
 using Sytazo.IxvaVex.Api;
 using Sytazo.IxvaVex.Api.Communication;
 using Sytazo.IxvaVex.Api.Communication.Messages;
-using Sytazo.WebService.Websocket;
+using Container = Sytazo.Composition.Container;
 using Newtonsoft.Json;
 
 namespace Sytazo.IxvaVex.PptAssistant.Communication;

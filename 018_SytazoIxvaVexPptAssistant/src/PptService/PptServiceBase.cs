@@ -195,7 +195,7 @@ namespace Sytazo.IxvaVex.PptAssistant.PptService
                 SlideService.CancelCurrentOperation();
                 // Not awaited. The slideshow window is re-activated right away so focus returns to
                 // the show while the assistant hides.
-                _ = MainWindow.CleanHideAsync(intervalTime: 500).ConfigureAwait(false);
+                _ = MainWindow.CleanHideAsync(delay: 500).ConfigureAwait(false);
                 CurrentSlideShowWindow?.Activate();
             });
         }
@@ -356,7 +356,7 @@ namespace Sytazo.IxvaVex.PptAssistant.PptService
                             {
                                 // Not awaited; the end event is raised without waiting for the
                                 // hide to finish.
-                                MainWindow.CleanHideAsync(intervalTime: 500).ConfigureAwait(false);
+                                MainWindow.CleanHideAsync(delay: 500).ConfigureAwait(false);
                                 PptAssistantEvents.RaiseSlideShowEndEvent(this, EventArgs.Empty);
                             });
                         }

@@ -60,7 +60,7 @@ namespace Sytazo.IxvaVex.PptAssistant.PptService
                     // 说明当前文件被打开，无法计算MD5，复制一份出来再计算
                     SyntacticSugar.IgnoreException(LogTracer, () =>
                     {
-                        var tempFile = Path.Combine(Api.SIA.Path.GetTempFolder(), $"{Guid.NewGuid()}.pptx");
+                        var tempFile = Path.Combine(SIA.Path.GetTempFolder(), $"{Guid.NewGuid()}.pptx");
                         // The temp copy is not deleted here.
                         File.Copy(pptFile, tempFile);
                         md5 = Md5SecurityUtility.GetMd5HashFromFile(tempFile);

@@ -1,6 +1,7 @@
 using Microsoft.Office.Interop.PowerPoint;
 using System;
 using System.Timers;
+using Timer = System.Timers.Timer;
 using Window = System.Windows.Window;
 using Application = System.Windows.Application;
 using Sytazo.Diagnostics.Trace;

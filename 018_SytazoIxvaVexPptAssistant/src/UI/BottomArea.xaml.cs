@@ -55,6 +55,7 @@ namespace Sytazo.IxvaVex.PptAssistant.UI
         private void SelectButton_OnClick(object sender, RoutedEventArgs e)
         {
             PptReporter.ReportEvent("PPT_BottomRegion_Select");
+            PptAssistantCommands.GotoSelectMode?.Execute(null);
             PptAssistantCommands.SetCurrentSlideShowWindowForeground?.Execute(null);
         }
 
@@ -120,6 +121,7 @@ namespace Sytazo.IxvaVex.PptAssistant.UI
         private void ShareButton_OnClick(object sender, RoutedEventArgs e)
         {
             PptReporter.ReportEvent("PPT_BottomRegion_Share");
+            PptAssistantCommands.Share?.Execute(null);
         }
 
         /// <summary>
@@ -133,6 +135,15 @@ namespace Sytazo.IxvaVex.PptAssistant.UI
             // changes.
             EraserPopup.IsOpen = false;
             PptReporter.ReportEvent("PPT_BottomRegion_Exit");
+            PptAssistantCommands.Exit?.Execute(null);
+        }
+
+        /// <summary>
+        /// 内容感知按钮点击：在按钮上方显示当前页的感知结果
+        /// </summary>
+        private void PerceptionButton_OnClick(object sender, RoutedEventArgs e)
+        {
+            PptAssistantCommands.ShowPerceptionResult?.Execute(PerceptionButton);
         }
 
         private void EraserPopupPopup_OnOpened(object sender, EventArgs e)

@@ -2,9 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using Sytazo.IxvaVex.Api.SIA;
-using Sytazo.IxvaVex.PptAssistant.ApiOld;
-using Sia.Api;
-using GuideConfiguration = Sytazo.IxvaVex.PptAssistant.ApiOld.GuideConfiguration;
+using GuideConfiguration = Sytazo.IxvaVex.PptAssistant.GuideConfiguration;
 
 namespace Sytazo.IxvaVex.PptAssistant.UI
 {

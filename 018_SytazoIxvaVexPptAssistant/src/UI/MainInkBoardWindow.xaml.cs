@@ -4,7 +4,6 @@ using System.Windows.Input;
 
 using Sytazo.Paint.Framework;
 
-using Sytazo.IxvaVex.PptAssistant.PptPresentation;
 using Sytazo.Windows.Controls;
 
 namespace Sytazo.IxvaVex.PptAssistant.UI

@@ -47,6 +47,7 @@ public partial class SlideManagerArea
     private void PreviousSlideButton_OnClick(object sender, RoutedEventArgs e)
     {
         PptReporter.ReportEvent("PPT_PreviousPage");
+        PptAssistantCommands.PreviousPage?.Execute(null);
     }
 
     private void SlideManagerButton_OnClick(object sender, RoutedEventArgs e)
@@ -57,6 +58,7 @@ public partial class SlideManagerArea
     private void NextSlideButton_OnClick(object sender, RoutedEventArgs e)
     {
         PptReporter.ReportEvent("PPT_NextPage");
+        PptAssistantCommands.NextPage?.Execute(null);
     }
 
     /// <summary>

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
-using Sia.PptAssistant.Reporter;
 
 namespace Sytazo.IxvaVex.PptAssistant.UI
 {

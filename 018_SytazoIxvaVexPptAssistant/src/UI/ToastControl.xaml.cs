@@ -29,8 +29,7 @@ namespace Sytazo.IxvaVex.PptAssistant.UI
             // Stopping first restarts the fade from the start when a new message comes in while
             // the last one is still showing.
             _showMessageStoryboard?.Stop();
-            // Sets this control's visibility only; the border's own Hidden state drives the fade
-            // trigger in its style.
+            // The storyboard fades the border in and, a second later, out again.
             Visibility = Visibility.Visible;
             _showMessageStoryboard?.Begin();
         }

@@ -1,0 +1,5 @@
+// Stand-in for the Office PowerPoint interop (Microsoft.Office.Interop.PowerPoint): only what the PPT assistant calls.
+namespace Microsoft.Office.Interop.PowerPoint
+{
+    public delegate void EApplication_SlideShowNextSlideEventHandler(SlideShowWindow Wn);
+}

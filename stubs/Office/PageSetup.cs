@@ -1,0 +1,10 @@
+// Stand-in for the Office PowerPoint interop (Microsoft.Office.Interop.PowerPoint): only what the PPT assistant calls.
+namespace Microsoft.Office.Interop.PowerPoint
+{
+    public interface PageSetup
+    {
+        float SlideWidth { get; }
+
+        float SlideHeight { get; }
+    }
+}

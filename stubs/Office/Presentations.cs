@@ -1,0 +1,8 @@
+// Stand-in for the Office PowerPoint interop (Microsoft.Office.Interop.PowerPoint): only what the PPT assistant calls.
+namespace Microsoft.Office.Interop.PowerPoint
+{
+    public interface Presentations
+    {
+        int Count { get; }
+    }
+}

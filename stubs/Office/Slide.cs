@@ -1,0 +1,10 @@
+// Stand-in for the Office PowerPoint interop (Microsoft.Office.Interop.PowerPoint): only what the PPT assistant calls.
+namespace Microsoft.Office.Interop.PowerPoint
+{
+    public interface Slide
+    {
+        int SlideIndex { get; }
+
+        void Export(string FileName, string FilterName, int ScaleWidth, int ScaleHeight);
+    }
+}

@@ -1,0 +1,11 @@
+// Stand-in for Sytazo.Diagnostics.Trace.TraceLevel (the maker's diagnostics library).
+namespace Sytazo.Diagnostics.Trace
+{
+    public enum TraceLevel
+    {
+        Debug,
+        Info,
+        Warning,
+        Error,
+    }
+}
