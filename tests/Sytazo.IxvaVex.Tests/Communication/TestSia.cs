@@ -1,0 +1,47 @@
+using System.Collections.Concurrent;
+using Sytazo.Configurations;
+using Sytazo.IxvaVex.Api;
+using Sytazo.Net.WebServices.EventReport;
+
+namespace Sytazo.IxvaVex.Tests.Communication;
+
+/// <summary>
+/// What the Foundation tasks publish in SIA, as far as 008, 011 and 015 read it.
+/// </summary>
+public static class TestSia
+{
+    public static void Set(IAppConfigurator configs, string folder, TestCollection collection)
+    {
+        SIA.SetAppConfigurator(configs);
+        SIA.SetSIAPath(new TestPath(folder));
+        SIA.SetCollection(collection);
+    }
+
+    private class TestPath(string folder) : IAppPath
+    {
+        public string ApplicationDataFolder => folder;
+        public string ApplicationStartupPath => folder;
+        public string AppdataDependencyFolder => folder;
+        public string GetTempFolder() => folder;
+        public string GetConfigFilePath() => folder;
+    }
+}
+
+/// <summary>
+/// Records the events reported.
+/// </summary>
+public class TestCollection : IInfoCollection, IEventReporter
+{
+    public ConcurrentQueue<string> Events { get; } = new();
+
+    public void ReportEvent(string eventId) => Events.Enqueue(eventId);
+    public Task CacheDataAsync() => Task.CompletedTask;
+    public void FeedBack(string title, string content, string phone, IList<string> attachments, Action<bool> sentAction) { }
+    public void ReportEvent<T>(string eventId, T eventValue) where T : struct => Events.Enqueue(eventId);
+    public void ReportEvent(string eventId, string eventValue) => Events.Enqueue(eventId);
+    public void ReportEvent(string eventId, IDictionary<string, object> eventParams) => Events.Enqueue(eventId);
+    public void ReportEventImmediately(string eventId) => Events.Enqueue(eventId);
+    public void ReportEventImmediately<T>(string eventId, T eventValue) where T : struct => Events.Enqueue(eventId);
+    public void ReportEventImmediately(string eventId, string eventValue) => Events.Enqueue(eventId);
+    public void ReportEventImmediately(string eventId, IDictionary<string, object> eventParams) => Events.Enqueue(eventId);
+}
