@@ -1,4 +1,3 @@
-
 namespace Sytazo.IxvaVex.Communication
 {
     /// <summary>

@@ -3,9 +3,6 @@ using System;
 
 namespace Sytazo.IxvaVex.CommonAssistant
 {
-    /// <summary>
-    /// The token of the pairing QR code; a new one is drawn on each update.
-    /// </summary>
     class QrcodeTokenProvider : IQrcodeTokenProvider
     {
         private short _token = NewToken();

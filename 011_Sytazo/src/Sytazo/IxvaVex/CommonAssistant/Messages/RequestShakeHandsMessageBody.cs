@@ -1,8 +1,5 @@
 namespace Sytazo.IxvaVex.CommonAssistant.Messages
 {
-    /// <summary>
-    /// 9001: a phone asks to shake hands.
-    /// </summary>
     public class RequestShakeHandsMessageBody
     {
         public string ClientName { get; set; } = "";
@@ -11,9 +8,6 @@ namespace Sytazo.IxvaVex.CommonAssistant.Messages
 
         public string Uid { get; set; } = "";
 
-        /// <summary>
-        /// The token the phone read from the pairing QR code.
-        /// </summary>
         public short? Token { get; set; }
     }
 }
