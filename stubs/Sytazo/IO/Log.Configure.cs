@@ -6,6 +6,7 @@ namespace Sytazo.IO
         public static void Configure(LoggerConfiguration configuration)
         {
             Writer = configuration.Write;
+            configuration.OnConfigured();
         }
     }
 }

@@ -28,7 +28,31 @@ namespace Sytazo.IO
 
         public ILogValuesFormatter? InfoLogValuesFormatter { get; set; }
 
-        public void ConfigureLoggerDisposer(Action<LoggerDisposer> configure) => configure(new LoggerDisposer(this));
+        /// <summary>
+        /// Hands the hook its disposer at once. A hook that cannot be installed (no UI framework in
+        /// this process) leaves the log working; the failure is written once the log is configured.
+        /// </summary>
+        public void ConfigureLoggerDisposer(Action<LoggerDisposer> configure)
+        {
+            try
+            {
+                configure(new LoggerDisposer(this));
+            }
+            catch (Exception ex)
+            {
+                _disposerFailure = ex;
+            }
+        }
+
+        internal void OnConfigured()
+        {
+            if (_disposerFailure is { } failure)
+            {
+                Write(LogLevel.Warn, "The logger disposer could not be installed.", failure);
+            }
+        }
+
+        private Exception? _disposerFailure;
 
         internal void Write(LogLevel level, string message, Exception? exception)
         {
