@@ -1,12 +1,10 @@
 using Sytazo.DotNet.DataCollection.Filter;
 using Sytazo.DotNet.DataCollection.Model;
-using Sytazo.IxvaVex.Utils;
 
 namespace Sytazo.IxvaVex.Foundation.EsDataCollection
 {
     /// <summary>
-    /// Adds what only the program knows: the signed-in user, and the additional info (which is not
-    /// serialized itself) as lines after the message.
+    /// Adds what only the program knows to every entry: the signed-in user.
     /// </summary>
     internal class EsLogDataFilter : ILogDataFilter
     {
@@ -15,11 +13,6 @@ namespace Sytazo.IxvaVex.Foundation.EsDataCollection
             if (string.IsNullOrEmpty(logData.UserId) && SIA.Account is { IsAuth: true } account)
             {
                 logData.UserId = account.UserId;
-            }
-
-            if (logData.AdditionInfo is { Count: > 0 })
-            {
-                logData.Message = $"{logData.Message}\r\n{logData.AdditionInfo.ToMessageString()}";
             }
 
             return logData;
