@@ -6,8 +6,16 @@ using Sytazo.IxvaVex.Foundation.Web.PcModuleCheck;
 namespace Sytazo.IxvaVex.Tests.Foundation;
 
 [Collection(FoundationCollection.Name)]
-public class CloudServiceTests(FoundationFixture fixture)
+public class CloudServiceTests
 {
+    private readonly FoundationFixture fixture;
+
+    public CloudServiceTests(FoundationFixture fixture)
+    {
+        this.fixture = fixture;
+        fixture.PublishTestServices();
+    }
+
     [Fact]
     public async Task ACloudGetCarriesTheCommonHeadersAndAnErrorEnvelopeBecomesItsMessage()
     {

@@ -34,7 +34,8 @@ public sealed class FoundationFixture : IDisposable
     public IAppPath AppPath => new TempAppPath(Root);
 
     /// <summary>
-    /// What EABasicInfoStartup publishes, with this test assembly as the program.
+    /// What EABasicInfoStartup publishes, with this test assembly as the program; every test
+    /// starts from it.
     /// </summary>
     public void PublishTestServices()
     {
@@ -74,7 +75,8 @@ public sealed class FoundationFixture : IDisposable
     }
 }
 
-[CollectionDefinition(Name)]
+// The program's services are process-wide: this collection runs alone, after the others.
+[CollectionDefinition(Name, DisableParallelization = true)]
 public class FoundationCollection : ICollectionFixture<FoundationFixture>
 {
     public const string Name = "Foundation";

@@ -10,8 +10,16 @@ using Sytazo.IxvaVex.Utils.Logging;
 namespace Sytazo.IxvaVex.Tests.Foundation;
 
 [Collection(FoundationCollection.Name)]
-public class FoundationStartupTests(FoundationFixture fixture)
+public class FoundationStartupTests
 {
+    private readonly FoundationFixture fixture;
+
+    public FoundationStartupTests(FoundationFixture fixture)
+    {
+        this.fixture = fixture;
+        fixture.PublishTestServices();
+    }
+
     [Fact]
     public async Task TheFoundationTasksPublishTheProgramsServices()
     {

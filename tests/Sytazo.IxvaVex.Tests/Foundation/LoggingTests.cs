@@ -4,8 +4,16 @@ using Sytazo.IxvaVex.Foundation;
 namespace Sytazo.IxvaVex.Tests.Foundation;
 
 [Collection(FoundationCollection.Name)]
-public class LoggingTests(FoundationFixture fixture)
+public class LoggingTests
 {
+    private readonly FoundationFixture fixture;
+
+    public LoggingTests(FoundationFixture fixture)
+    {
+        this.fixture = fixture;
+        fixture.PublishTestServices();
+    }
+
     [Fact]
     public void ALogLineLandsInTheLogFolderInTheInfoFormat()
     {

@@ -6,8 +6,16 @@ using Sytazo.IxvaVex.Foundation.EsDataCollection;
 namespace Sytazo.IxvaVex.Tests.Foundation;
 
 [Collection(FoundationCollection.Name)]
-public class TelemetryTests(FoundationFixture fixture)
+public class TelemetryTests
 {
+    private readonly FoundationFixture fixture;
+
+    public TelemetryTests(FoundationFixture fixture)
+    {
+        this.fixture = fixture;
+        fixture.PublishTestServices();
+    }
+
     [Fact]
     public async Task AnEventReachesTheSinkWithTheCommonProperties()
     {
