@@ -34,6 +34,12 @@ public sealed class CloudHost : IDisposable
     public ISet<string> EntitledTokens { get; } = new HashSet<string>();
 
     /// <summary>
+    /// The school's AI-teaching licence per token, answered as "data" of the ai-prepare-teaching
+    /// status route; other tokens get { code = 1, hasAuth = false }.
+    /// </summary>
+    public ConcurrentDictionary<string, object> SchoolAuth { get; } = new();
+
+    /// <summary>
     /// The HTTP status the ES sink answers with (200 accepts the data).
     /// </summary>
     public int EsReportStatus { get; set; } = 200;
@@ -137,6 +143,11 @@ public sealed class CloudHost : IDisposable
                         norvavanScreenPerceptionDeviceEntrance = new { name = "norvavanScreenPerceptionDeviceEntrance", enable = enabled },
                     }
                 });
+            case ("GET", "/api/v2/auth/mf/lms/ai-prepare-teaching/status"):
+                var schoolAuth = request.Headers["token"] is { } schoolToken && SchoolAuth.TryGetValue(schoolToken, out var auth)
+                    ? auth
+                    : new { code = 1, hasAuth = false };
+                return Json(new { code = 0, message = "success", data = schoolAuth });
             case ("GET", "/api/v1/feedback/hot-questions"):
                 return HotQuestionsError is { } error
                     ? Json(new { error_code = 1, message = error })
