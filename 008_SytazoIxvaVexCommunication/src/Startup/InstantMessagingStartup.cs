@@ -1,7 +1,6 @@
 using Sytazo.Composition;
 using Sytazo.IxvaVex.Api;
 using Sytazo.IxvaVex.Api.Communication;
-using Sytazo.IxvaVex.Api.Ipc;
 using Sytazo.IxvaVex.Api.StartupTaskFramework;
 using Sytazo.IxvaVex.Communication.IM;
 using Sytazo.IxvaVex.Utils;
