@@ -5,19 +5,26 @@ namespace Sytazo.IxvaVex.PptAssistant.Helper;
 
 internal static class PopupHacks
 {
+    private static readonly FieldInfo? MenuDropAlignmentField =
+        typeof(SystemParameters).GetField("_menuDropAlignment", BindingFlags.NonPublic | BindingFlags.Static);
+
     /// <summary>
     /// With "menus open to the left" set in Windows (tablet PCs), WPF popups open on the wrong side
-    /// of their target. Clearing SystemParameters' cached MenuDropAlignment makes them open as
-    /// placed.
+    /// of their target. Overwriting SystemParameters' cached MenuDropAlignment, now and whenever the
+    /// system parameters are re-read, makes them open as placed.
     /// </summary>
     public static void DisableSystemMenuPopupAlignment()
     {
-        if (!SystemParameters.MenuDropAlignment)
-        {
-            return;
-        }
+        ResetMenuDropAlignment();
+        SystemParameters.StaticPropertyChanged += (_, _) => ResetMenuDropAlignment();
+    }
 
-        typeof(SystemParameters).GetField("_menuDropAlignment", BindingFlags.NonPublic | BindingFlags.Static)
-            ?.SetValue(null, false);
+    private static void ResetMenuDropAlignment()
+    {
+        // Reading the property first fills the cache that the field then overrides.
+        if (SystemParameters.MenuDropAlignment)
+        {
+            MenuDropAlignmentField?.SetValue(null, false);
+        }
     }
 }
