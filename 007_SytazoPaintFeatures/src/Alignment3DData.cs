@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Windows;
+using Sytazo.Paint.Framework;
 
 namespace Sytazo.Paint.Features
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using Sytazo.Diagnostics.Annotations;
-using Sytazo.Paint.Features.MegadrawingExtension;
 using Sytazo.Paint.Framework;
 
 namespace Sytazo.Paint.Features

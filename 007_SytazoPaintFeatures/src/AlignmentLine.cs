@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Linq;
-using Sytazo.ComponentModel;
 using Sytazo.Paint.Features.Mathematics;
 using Sytazo.Paint.Framework;
 using System.Diagnostics;

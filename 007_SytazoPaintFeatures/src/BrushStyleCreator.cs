@@ -63,20 +63,4 @@ namespace Sytazo.Paint.Features
             }
         }
     }
-
-    /// <summary>
-    /// Marked as an error, so any remaining caller fails to compile; it only forwards to
-    /// BrushStyleCreator.
-    /// </summary>
-    [EditorBrowsable(EditorBrowsableState.Never)]
-    [Obsolete("请使用 BrushStyleCreator 代替，此方法将在 2019年10月25日 删除", true)]
-    public static class BrushCreator
-    {
-        [EditorBrowsable(EditorBrowsableState.Never)]
-        [Obsolete("请使用 BrushStyleCreator.GetOrCreate 代替，此方法将在 2019年10月25日 删除", true)]
-        public static Brush Create(BrushStyle style)
-        {
-            return BrushStyleCreator.GetOrCreate(style);
-        }
-    }
 }

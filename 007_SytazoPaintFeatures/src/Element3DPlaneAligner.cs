@@ -5,10 +5,8 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media.Media3D;
 using Sytazo.Paint.Features.Elements.Geometry3D;
-using Sytazo.Paint.Features.Serialization.Converters;
 using Sytazo.Paint.Framework;
 using Sytazo.Windows.Mathematics;
-using Geometry3D = Sytazo.Paint.Features.Elements.Geometry3D.Geometry3D;
 
 namespace Sytazo.Paint.Features
 {

@@ -19,5 +19,7 @@ namespace Sytazo.Paint.Features
         /// 执行画布的缩放或旋转
         /// </summary>
         SlideManipulation = 2,
+
+        Mixed = 3,
     }
 }

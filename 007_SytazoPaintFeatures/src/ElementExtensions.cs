@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Windows;
+using System.Windows.Media;
 using Sytazo.Diagnostics.Annotations;
 using Sytazo.Linq;
 using Sytazo.Paint.Framework;
@@ -31,6 +33,31 @@ namespace Sytazo.Paint.Features
                 counterpart.Extensions.OfType<IExtensionCloneable>().ForEach(extension => extension.CloneFinalState());
 
             return counterpart;
+        }
+
+        /// <summary>
+        /// 将相对元素尺寸的旋转中心（如 0.5, 0.5 为中心）换算为旋转后在页面上的位置。
+        /// </summary>
+        public static Point GetVisualOriginPoint(this Rect bounds, double rotation, Point logicalOriginPoint)
+        {
+            var point = new Point(bounds.X + bounds.Width * logicalOriginPoint.X, bounds.Y + bounds.Height * logicalOriginPoint.Y);
+            var matrix = Matrix.Identity;
+            matrix.RotateAt(rotation, bounds.X + bounds.Width / 2, bounds.Y + bounds.Height / 2);
+            return matrix.Transform(point);
+        }
+
+        /// <summary>
+        /// 将旋转后位置（相对元素尺寸的比例）换算为未旋转时相对元素尺寸的旋转中心。
+        /// </summary>
+        public static Point GetLogicalOriginPoint(this Rect bounds, double rotation, Point visualProportionPoint)
+        {
+            var matrix = Matrix.Identity;
+            matrix.RotateAt(-rotation, bounds.X + bounds.Width / 2, bounds.Y + bounds.Height / 2);
+            var point = matrix.Transform(new Point(
+                bounds.X + bounds.Width * visualProportionPoint.X, bounds.Y + bounds.Height * visualProportionPoint.Y));
+            return new Point(
+                bounds.Width == 0 ? 0.5 : (point.X - bounds.X) / bounds.Width,
+                bounds.Height == 0 ? 0.5 : (point.Y - bounds.Y) / bounds.Height);
         }
     }
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using Sytazo.ComponentModel;
 using Sytazo.Paint.Features.Mathematics;
 using Sytazo.Paint.Framework;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
-using Sytazo.ComponentModel;
 using Sytazo.Diagnostics.Trace;
 using Sytazo.Paint.Features.Mathematics;
 using Sytazo.Paint.Framework;

@@ -50,7 +50,7 @@ namespace Sytazo.Paint.Features
             element.SetValue(IsSlideLockProperty, value);
         }
 
-        public static bool GetIsSlideLock(DependencyObject element)
+        public static bool GetIsSlideLock(this DependencyObject element)
         {
             return (bool)element.GetValue(IsSlideLockProperty);
         }

@@ -1,7 +1,5 @@
 using System.Windows;
 using Sytazo.Diagnostics.Annotations;
-using Sytazo.Paint.Gestures;
-using Sytazo.Paint.Manipulations;
 
 namespace Sytazo.Paint.Features
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Sytazo.Linq;
 using Sytazo.Paint.Features.Actions;
 using Sytazo.Paint.Framework;
-using Sytazo.Paint.Framework.Animations;
 using Sytazo.Paint.Framework.Level;
 using Sytazo.Paint.Framework.Operations;
 

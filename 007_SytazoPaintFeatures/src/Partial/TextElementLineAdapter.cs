@@ -6,7 +6,6 @@ using Sytazo.Paint.Features.Elements.Texts;
 using Sytazo.Paint.Framework;
 using Sytazo.Paint.Framework.Controls.Texts;
 using Sytazo.Paint.Framework.Partial;
-using Sytazo.Paint.Framework.Partial.Mouse;
 using Sytazo.Windows.Mathematics.Geometries;
 using Sytazo.Windows.TextEditorPlus;
 using Sytazo.Windows.TextEditorPlus.Document;

@@ -10,7 +10,6 @@ using Sytazo.Paint.Features.Actions;
 using Sytazo.Paint.Features.Transformation.Manipulation;
 using Sytazo.Paint.Framework;
 using Sytazo.Paint.Framework.Controls;
-using Sytazo.Paint.Framework.Operations.PaintMode;
 using Sytazo.Paint.Framework.SelectionBoxs;
 using Sytazo.Paint.Framework.Settings;
 using Sytazo.Windows.Input;

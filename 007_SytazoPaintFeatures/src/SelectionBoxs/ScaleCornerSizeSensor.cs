@@ -1,4 +1,5 @@
 using System.Windows;
+using static System.Windows.UIElement;
 using Sytazo.Linq;
 
 namespace Sytazo.Paint.Features.SelectionBoxs

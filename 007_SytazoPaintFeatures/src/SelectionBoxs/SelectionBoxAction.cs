@@ -132,7 +132,7 @@ namespace Sytazo.Paint.Features.SelectionBoxs
                     // the problem is only logged.
                     scale = 1;
                     Element firstElement = SelectedElements.First();
-                    Trace.Tracer.Error($"选择框拖动过程，发现元素 {firstElement.GetType().FullName} 已经不在页面上", "选择框");
+                    Sytazo.Diagnostics.Trace.Tracer.Error($"选择框拖动过程，发现元素 {firstElement.GetType().FullName} 已经不在页面上", "选择框");
                 }
                 else
                 {

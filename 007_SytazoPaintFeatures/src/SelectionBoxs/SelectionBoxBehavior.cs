@@ -1,4 +1,9 @@
+using System.Linq;
+using System.Windows;
 using Sytazo.Paint.Features.Transformation;
+using Sytazo.Paint.Framework;
+using Sytazo.Linq;
+using Sytazo.Windows.Input;
 
 namespace Sytazo.Paint.Features.SelectionBoxs;
 

@@ -1,5 +1,10 @@
+using System;
+using System.Linq;
+using System.Windows;
 using System.Windows.Media;
 using Sytazo.Paint.Features.Elements.Shapes;
+using Sytazo.Paint.Framework;
+using Sytazo.Windows.Input;
 
 namespace Sytazo.Paint.Features.SelectionBoxs;
 

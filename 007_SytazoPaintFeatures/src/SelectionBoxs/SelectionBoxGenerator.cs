@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using Sytazo.ComponentModel;
 using Sytazo.Diagnostics.Annotations;
 using Sytazo.Linq;
 using Sytazo.Paint.Framework;

@@ -1,6 +1,11 @@
+using System;
+using System.Linq;
+using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Media;
 using Sytazo.Paint.Features.Elements.Shapes;
+using Sytazo.Paint.Framework;
+using Sytazo.Windows.Input;
 
 namespace Sytazo.Paint.Features.SelectionBoxs;
 

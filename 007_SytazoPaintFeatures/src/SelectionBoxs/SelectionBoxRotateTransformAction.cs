@@ -12,6 +12,7 @@ using Sytazo.Paint.Features.Elements.Shapes;
 using Sytazo.Paint.Features.Transformation.Manipulation;
 using Sytazo.Paint.Framework.Settings;
 using Sytazo.Windows.Input;
+using Sytazo.Windows.Mathematics;
 using Sytazo.Windows.Mathematics.Geometries;
 
 namespace Sytazo.Paint.Features.SelectionBoxs

@@ -1,5 +1,4 @@
 using System.Windows.Media;
-using Sytazo.DependentProperty;
 using Sytazo.Paint.Framework;
 using Sytazo.Paint.Framework.Settings;
 using Sytazo.Windows.Media;

@@ -246,6 +246,14 @@ namespace Sytazo.Paint.Features.Elements.Geometry3D
                    position1 == otherPosition2 && position2 == otherPositon1;
         }
 
+        /// <summary>
+        /// 比较两个面（顶点顺序不计）
+        /// </summary>
+        private static bool SurfaceCompare(int[] positions, int[] otherPositions)
+        {
+            return positions.Length == otherPositions.Length && positions.All(otherPositions.Contains);
+        }
+
         #endregion
     }
 }

@@ -6,7 +6,6 @@ using System.Windows.Media;
 using System.Linq;
 using System.Windows.Media.Media3D;
 using Sytazo.Paint.Features.Storage.SaveInfo;
-using Sytazo.Windows.Controls.Framework.Widget;
 using Sytazo.Windows.Mathematics.Geometries;
 
 namespace Sytazo.Paint.Features.Elements.Geometry3D;

@@ -834,12 +834,12 @@ namespace Sytazo.Paint.Features.Elements.Geometry3D {
             Point s2 = TransformToScreen(p2);
 
             return new Line3DProjection(
-                p1: p1,
-                p2: p2,
-                s1: s1,
-                s2: s2,
+                start3D: p1,
+                end3D: p2,
+                start: s1,
+                end: s2,
                 groupFlag: groupFlag,
-                isVisible: isVisible
+                isVisibile: isVisible
             );
         }
         

@@ -1,6 +1,4 @@
 using Sytazo.Linq;
-using Sytazo.Paint.Framework.GraphicsContainer;
-using Sytazo.Paint.Framework.GraphicsContainer.Extensions;
 using Sytazo.Windows.Mathematics;
 using Sytazo.Windows.Mathematics.Geometries;
 using System;

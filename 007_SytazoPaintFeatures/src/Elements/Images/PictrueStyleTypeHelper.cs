@@ -8,7 +8,7 @@ namespace Sytazo.Paint.Features.Elements.Images
         /// <para/>不可依赖 Enum.Parse 和 Convert 之类的方法进行强制转换，因为 <see cref="PictureStyleType"/> 和 <see cref="PicturePresetStyleType"/>
         /// 并没有严格保持相同的枚举值，转换可能不正确。
         /// </summary>
-        public static PicturePresetStyleType Convert(PictureStyleType styleType)
+        public static PicturePresetStyleType Convert(this PictureStyleType styleType)
         {
             // Matches by enum member name, not number; names with no counterpart become None.
             if (Enum.TryParse(styleType.ToString(), out PicturePresetStyleType presetPictureStyleType))
@@ -26,7 +26,7 @@ namespace Sytazo.Paint.Features.Elements.Images
         /// <para/>不可依赖 Enum.Parse 和 Convert 之类的方法进行强制转换，因为 <see cref="PictureStyleType"/> 和 <see cref="PicturePresetStyleType"/>
         /// 并没有严格保持相同的枚举值，转换可能不正确。
         /// </summary>
-        public static PictureStyleType Convert(PicturePresetStyleType presetStyleType)
+        public static PictureStyleType Convert(this PicturePresetStyleType presetStyleType)
         {
             if (Enum.TryParse(presetStyleType.ToString(), out PictureStyleType pictureStyleType))
             {
@@ -43,7 +43,7 @@ namespace Sytazo.Paint.Features.Elements.Images
         /// <para/>不可依赖 Enum.Parse 和 Convert 之类的方法进行强制转换，因为 <see cref="PictureStyleType"/> 和 <see cref="PicturePresetStyleType"/>
         /// 并没有严格保持相同的枚举值，转换可能不正确。
         /// </summary>
-        public static PicturePresetStyleType Convert(string styleValue)
+        public static PicturePresetStyleType Convert(this string styleValue)
         {
             // Enum.TryParse also accepts numeric text and is case sensitive here; anything
             // unparsed yields None.

@@ -12,7 +12,6 @@ namespace Sytazo.Paint.Features.Elements.Images
     using System.Windows.Media.Effects;
     using System.Windows.Media.Imaging;
     using System.Windows.Shapes;
-    using Sytazo.Core;
     using Sytazo.IO;
     using Sytazo.Paint.Features.Storage.SaveInfo;
     using Sytazo.Paint.Images;

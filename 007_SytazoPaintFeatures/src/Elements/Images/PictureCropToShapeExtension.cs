@@ -119,7 +119,7 @@ namespace Sytazo.Paint.Features.Elements.Images
             }
         }
 
-        public PathGeometry GetStrokeGeometry(Size? pictureSize)
+        public PathGeometry GetStrokeGeometry(Size? pictureSize = null)
         {
             PictureCropToShapeSizeInfo cropToShapeSizeInfo = GetCropToShapeSizeInfo(pictureSize ?? _sourceSize);
 
@@ -147,7 +147,7 @@ namespace Sytazo.Paint.Features.Elements.Images
         /// The darken and lighten shapes always come from the saved paths, even when custom
         /// geometry is in use.
         /// </summary>
-        public PathGeometry GetDarkenGeometry(Size? pictureSize)
+        public PathGeometry GetDarkenGeometry(Size? pictureSize = null)
         {
             PictureCropToShapeSizeInfo cropToShapeSizeInfo = GetCropToShapeSizeInfo(pictureSize ?? _sourceSize);
 
@@ -159,7 +159,7 @@ namespace Sytazo.Paint.Features.Elements.Images
             return pathGeometry;
         }
 
-        public PathGeometry GetDarkenLessGeometry(Size? pictureSize)
+        public PathGeometry GetDarkenLessGeometry(Size? pictureSize = null)
         {
             PictureCropToShapeSizeInfo cropToShapeSizeInfo = GetCropToShapeSizeInfo(pictureSize ?? _sourceSize);
 
@@ -171,7 +171,7 @@ namespace Sytazo.Paint.Features.Elements.Images
             return pathGeometry;
         }
 
-        public PathGeometry GetLightenGeometry(Size? pictureSize)
+        public PathGeometry GetLightenGeometry(Size? pictureSize = null)
         {
             PictureCropToShapeSizeInfo cropToShapeSizeInfo = GetCropToShapeSizeInfo(pictureSize ?? _sourceSize);
 
@@ -183,7 +183,7 @@ namespace Sytazo.Paint.Features.Elements.Images
             return pathGeometry;
         }
 
-        public PathGeometry GetLightenLessGeometry(Size? pictureSize)
+        public PathGeometry GetLightenLessGeometry(Size? pictureSize = null)
         {
             PictureCropToShapeSizeInfo cropToShapeSizeInfo = GetCropToShapeSizeInfo(pictureSize ?? _sourceSize);
 

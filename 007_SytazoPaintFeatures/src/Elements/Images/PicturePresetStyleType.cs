@@ -19,6 +19,9 @@ namespace Sytazo.Paint.Features.Elements.Images
         FrameInnerShadowAround = 7,
         CurveRhombusFrame = 8,
         RoundRectFrame = 9,
-        EllipseFrame = 10
+        EllipseFrame = 10,
+        EmptyPicture = 11,
+        EmptyPressMirror = 12,
+        EmptyPressMirrorRound = 13
     }
 }

@@ -24,6 +24,7 @@ namespace Sytazo.Paint.Features.Elements.Images
         FrameShadowBottom = 11,
         NormalFrame = 100,
         DotDashFrame = 101,
-        LongDashFrame = 102
+        LongDashFrame = 102,
+        CropWithShape = 103
     }
 }

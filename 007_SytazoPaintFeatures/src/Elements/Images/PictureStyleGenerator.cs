@@ -1,6 +1,7 @@
 using Sytazo.Paint.Features.Storage.SaveInfo;
 using Sytazo.Paint.Framework;
 using Sytazo.Paint.Images;
+using GeometryHelper = Sytazo.Paint.Framework.GeometryHelper;
 using Sytazo.Windows.Mathematics;
 using System.Collections.Generic;
 using System.Windows;

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Media;
-using Sytazo.Paint.Features.Elements.Shapes.SaveLoad;
 using Sytazo.Paint.Features.Storage.SaveInfo;
 using Sytazo.Storage.Standard;
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
-using Sytazo.Paint.Features.Elements.Shapes.SaveLoad;
 using Sytazo.Paint.Features.Storage.SaveInfo;
 using Sytazo.Storage.Standard;
 

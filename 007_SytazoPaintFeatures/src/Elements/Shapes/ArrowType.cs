@@ -6,6 +6,7 @@ namespace Sytazo.Paint.Features.Elements.Shapes
     public enum ArrowType
     {
         None = 0,
+        NoArrow = None,
         
         /// <summary>
         /// 箭头线

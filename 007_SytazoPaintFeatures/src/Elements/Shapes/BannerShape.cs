@@ -2,10 +2,9 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Media;
-using Sytazo.Paint.Features.Interaction.Editing;
-using Sytazo.Paint.Features.Interaction.Model;
 using Sytazo.Paint.Features.Storage.SaveInfo;
 using Sytazo.Storage.Standard;
+using Thickness = System.Windows.Thickness;
 using Sytazo.Windows.Media;
 using Geometry = System.Windows.Media.Geometry;
 

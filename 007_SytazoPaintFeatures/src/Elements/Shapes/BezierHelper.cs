@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using Sytazo.ComponentModel;
 using Sytazo.Paint.Framework;
 
 namespace Sytazo.Paint.Features.Elements.Shapes

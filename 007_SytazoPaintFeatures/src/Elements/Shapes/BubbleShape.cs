@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
-using Sytazo.Paint.Features.Interaction.Editing;
-using Sytazo.Paint.Features.Interaction.Model;
-using Sytazo.Paint.Features.Interaction.Tools;
 using Sytazo.Paint.Features.Storage.SaveInfo;
 using Sytazo.Storage.Standard;
 using Geometry = System.Windows.Media.Geometry;

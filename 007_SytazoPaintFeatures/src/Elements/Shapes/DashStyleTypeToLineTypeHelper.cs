@@ -6,7 +6,7 @@ namespace Sytazo.Paint.Features.Elements.Shapes
     public static class DashStyleTypeToLineTypeHelper
     {
         // 判断虚线类型接口
-        public static LineType GetLineType(DashStyleType dashStyle, ArrowType startArrow, ArrowType endArrow)
+        public static LineType GetLineType(this DashStyleType dashStyle, ArrowType startArrow, ArrowType endArrow)
         {
             var lineType = default(LineType);
             if (dashStyle == DashStyleType.Solid)

@@ -5,6 +5,7 @@ using System.Windows.Media;
 using Sytazo.Paint.Features.Storage.SaveInfo;
 using Sytazo.Paint.Framework;
 using Sytazo.Storage.Standard;
+using Thickness = System.Windows.Thickness;
 
 namespace Sytazo.Paint.Features.Elements.Shapes
 {

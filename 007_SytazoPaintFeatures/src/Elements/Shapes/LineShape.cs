@@ -304,7 +304,7 @@ namespace Sytazo.Paint.Features.Elements.Shapes
         }
 
         [CanBeNull]
-        public override DrawingVisual GetShadowDrawingVisual(CustomShadowContext? customShadowContext)
+        public override DrawingVisual GetShadowDrawingVisual(CustomShadowContext customShadowContext)
         {
             IList<Geometry?>? mirrorLocalGeometries = null;
 

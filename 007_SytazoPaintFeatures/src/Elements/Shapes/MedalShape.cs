@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Media;
 using Sytazo.Paint.Features.Utils;
-using Sytazo.Paint.Framework.Enums;
 using Sytazo.Windows.Media;
 
 namespace Sytazo.Paint.Features.Elements.Shapes

@@ -6,7 +6,6 @@ using System.Windows.Documents;
 using System.Windows.Media;
 
 using Sytazo.Paint.Framework;
-using Sytazo.Paint.Framework.GeometryMath;
 using RenderOptions=System.Windows.Media.RenderOptions;
 using Sytazo.Windows.Media;
 

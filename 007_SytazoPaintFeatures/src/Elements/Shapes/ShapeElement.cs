@@ -2,21 +2,18 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using Sytazo.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using Sytazo.ComponentModel;
-using Sytazo.Logger;
 using Sytazo.Paint.Framework;
 using Sytazo.Paint.Framework.Controls.Texts;
-using Sytazo.Paint.Framework.Input;
 using Sytazo.Paint.Features.Elements.Geometry3D;
 using Sytazo.Paint.Features.Elements.Shapes;
-using Sytazo.Paint.Features.Elements.Texts.Models;
-using Sytazo.Paint.Features.Elements.Texts.Uis;
+using Sytazo.Paint.Features.Elements.Shapes.Utils;
 using Sytazo.Paint.Features.Storage.SaveInfo;
 using Sytazo.Paint.Features.Transformation;
 using Sytazo.Storage;
@@ -28,6 +25,7 @@ using Sytazo.Windows.TextEditorPlus.Api;
 using Sytazo.Windows.TextEditorPlus.Document;
 using Sytazo.Windows.TextEditorPlus.Storage;
 using Sytazo.Paint.Features.Xaml;
+using TextFeatures = Sytazo.Windows.TextEditorPlus.Document.Features;
 
 namespace Sytazo.Paint.Features.Elements.Shapes
 {
@@ -355,7 +353,7 @@ namespace Sytazo.Paint.Features.Elements.Shapes
                 return;
             }
 
-            if (!this.TextEditor.CurrentFeature.HasFeature(Features.EditText))
+            if (!this.TextEditor.CurrentFeature.HasFeature(TextFeatures.EditText))
             {
                 return;
             }
@@ -1099,7 +1097,7 @@ namespace Sytazo.Paint.Features.Elements.Shapes
             TextEditor.IsEditable = false;
             TextEditor.IsHitTestVisible = false;
             SetTextReferenceInfo();
-            TextEditor.CurrentFeature.Exclusive(Features.HyperlinkMouseHot, Features.DragText);
+            TextEditor.CurrentFeature.Exclusive(TextFeatures.HyperlinkMouseHot, TextFeatures.DragText);
             // Shapes that cannot hold text keep the editor collapsed.
             if (!_shape.IsContainText)
             {

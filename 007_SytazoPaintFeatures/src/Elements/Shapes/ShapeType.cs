@@ -13,6 +13,7 @@ namespace Sytazo.Paint.Features.Elements.Shapes
         /// 未知类型
         /// </summary>
         UnKnown = 0,
+        Unknown = UnKnown,
 
         /// <summary>
         /// 直线

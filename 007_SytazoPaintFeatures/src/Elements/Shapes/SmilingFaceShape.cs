@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
 using Sytazo.Storage.Standard;
+using Brush = System.Windows.Media.Brush;
+using DashStyle = System.Windows.Media.DashStyle;
 using PresetGeometry = Sytazo.Storage.Standard.PresetGeometry;
 using Geometry = System.Windows.Media.Geometry;
 

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 using Sytazo.Storage.Standard;
+using Thickness = System.Windows.Thickness;
 using Geometry = Sytazo.Storage.Standard.Geometry;
 
 namespace Sytazo.Paint.Features.Elements.Shapes

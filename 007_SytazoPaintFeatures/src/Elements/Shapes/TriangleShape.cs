@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Media;
 using Sytazo.Paint.Features.Storage.SaveInfo;
 using Sytazo.Storage.Standard;
+using Thickness = System.Windows.Thickness;
 
 namespace Sytazo.Paint.Features.Elements.Shapes
 {

@@ -1,5 +1,4 @@
 using Sytazo.Paint.Framework;
-using Sytazo.Windows.TextEditorPlus.Utils;
 using System;
 using System.Linq;
 

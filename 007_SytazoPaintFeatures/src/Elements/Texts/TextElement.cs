@@ -13,16 +13,12 @@ using Sytazo.Paint.Framework;
 using Sytazo.Paint.Framework.Controls;
 using Sytazo.Paint.Framework.Controls.Texts;
 using Sytazo.Paint.Framework.Elements;
-using Sytazo.Paint.Framework.GeometryMath;
-using Sytazo.Paint.Framework.Input;
 using Sytazo.Storage;
 using Sytazo.Windows.Controls;
 using Sytazo.Windows.Input;
 using Sytazo.Windows.Mathematics;
 using Sytazo.Windows.Mathematics.Geometries;
 using Sytazo.Windows.TextEditorPlus.Document;
-using Sytazo.Windows.TextEditorPlus.Layout;
-using Sytazo.Windows.TextEditorPlus.Model.Elements;
 using Sytazo.Diagnostics.Trace;
 using TextFeatures = Sytazo.Windows.TextEditorPlus.Document.Features;
 
@@ -857,8 +853,8 @@ namespace Sytazo.Paint.Features.Elements.Texts
             {
                 Width = bounds.Width,
                 Height = bounds.Height,
-                Fill = (Storage.Standard.Brush) Fill,
-                BorderBrush = (Storage.Standard.Brush) BorderBrush,
+                Fill = (Sytazo.Storage.Standard.Brush) Fill,
+                BorderBrush = (Sytazo.Storage.Standard.Brush) BorderBrush,
                 BorderThickness = BorderThickness,
                 BorderType = BorderType,
                 RichText = TextEditor.GetRichText(),

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Sytazo.Windows.TextEditorPlus.Document;
-using Sytazo.Windows.TextEditorPlus.Extends;
 
 namespace Sytazo.Paint.Features.Elements.Texts
 {

@@ -1,11 +1,12 @@
+using System;
+using System.Windows;
+using System.Windows.Media.Media3D;
 using System.Collections.Generic;
 using Sytazo.Paint.Features.Elements;
-using Sytazo.Paint.Features.Elements.ElementArguments;
 using Sytazo.Paint.Features.Elements.Geometry3D;
 using Sytazo.Paint.Framework;
 using Sytazo.Storage;
 using Sytazo.Storage.Standard;
-using Sytazo.Windows.TextEditorPlus.Controls;
 using Sytazo.Windows.TextEditorPlus.Storage;
 using CornerRadius = System.Windows.CornerRadius;
 using Standard = Sytazo.Storage.Standard;
@@ -26,19 +27,19 @@ namespace Sytazo.Paint.Features.Storage.SaveInfo
         ///     展开动画时间
         /// </summary>
         [SaveInfoMember("ExpandDuration", Description = "展开动画时间")]
-        public TimeSpan ExpandDuration { get; set; }
+        public TimeSpan? ExpandDuration { get; set; }
 
         /// <summary>
         ///     展开状态下的视口
         /// </summary>
         [SaveInfoMember("ExpandedViewport", Description = "展开状态下的视口")]
-        public Rect ExpandedViewport { get; set; }
+        public Rect? ExpandedViewport { get; set; }
 
         /// <summary>
         ///     折叠状态下的视口
         /// </summary>
         [SaveInfoMember("FoldedViewport", Description = "折叠状态下的视口")]
-        public Rect FoldedViewport { get; set; }
+        public Rect? FoldedViewport { get; set; }
 
         /// <summary>
         ///     三维模型的尺寸

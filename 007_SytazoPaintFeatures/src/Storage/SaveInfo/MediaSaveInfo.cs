@@ -1,4 +1,4 @@
-using Sytazo.Paint.Features.Elements.Media;
+using System;
 using Sytazo.Paint.Framework;
 using Sytazo.Storage;
 using Sytazo.Storage.Standard;

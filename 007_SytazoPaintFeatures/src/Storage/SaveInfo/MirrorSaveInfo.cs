@@ -1,6 +1,5 @@
 using System.Windows;
 using Sytazo.Paint.Framework;
-using Sytazo.Paint.Framework.ElementComplexInfo;
 using Sytazo.Storage;
 
 namespace Sytazo.Paint.Features.Storage.SaveInfo

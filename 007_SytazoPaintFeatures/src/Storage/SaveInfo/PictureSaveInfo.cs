@@ -1,6 +1,7 @@
+using System;
+using System.Windows;
 using System.Collections.Generic;
 using Sytazo.Paint.Features.Elements.Images;
-using Sytazo.Paint.Features.Effects;
 using Sytazo.Paint.Framework;
 using Sytazo.Storage;
 using Sytazo.Storage.Standard;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Sytazo.Diagnostics.Annotations;
 using Sytazo.Paint.Features.Elements.Images;
-using Sytazo.Paint.Features.Elements.ElementArguments;
 using Sytazo.Paint.Framework;
 using Sytazo.Storage;
 using Sytazo.Storage.Standard;

@@ -1,5 +1,4 @@
 using System.Windows;
-using Sytazo.Paint.Framework.SnapManager;
 using Sytazo.Storage;
 using Sytazo.Storage.Standard;
 

@@ -3,8 +3,6 @@ using System.Windows;
 using System.Windows.Media;
 using Sytazo.Paint.Features.Elements.Shapes;
 using Sytazo.Paint.Framework;
-using Sytazo.Paint.Framework.ElementComplexInfo;
-using Sytazo.Paint.Framework.SnapManager;
 using Sytazo.Storage;
 using Sytazo.Storage.Standard;
 

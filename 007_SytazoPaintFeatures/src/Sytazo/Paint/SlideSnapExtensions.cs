@@ -9,7 +9,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using Sytazo.Paint.Framework;
-using Sytazo.Reflection;
 using Sytazo.Windows.Media.Imaging;
 using Border = System.Windows.Controls.Border;
 using Point = System.Windows.Point;

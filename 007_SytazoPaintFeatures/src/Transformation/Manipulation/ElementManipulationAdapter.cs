@@ -12,6 +12,7 @@ using Sytazo.Paint.Framework;
 using Sytazo.Paint.Features.Actions;
 using Sytazo.Paint.Features.Settings;
 using Sytazo.Paint.Framework.Settings;
+using Sytazo.Windows.Mathematics;
 
 namespace Sytazo.Paint.Features.Transformation.Manipulation
 {

@@ -1,11 +1,9 @@
-using Sytazo.ComponentModel;
 using Sytazo.Diagnostics.Annotations;
 using Sytazo.Documents;
 using Sytazo.Linq;
 using Sytazo.Paint.Features.Actions;
 using Sytazo.Paint.Features.Elements;
 using Sytazo.Paint.Framework;
-using Sytazo.Paint.Framework.Animations;
 using Sytazo.Paint.Framework.Level;
 using Sytazo.Paint.Framework.Operations;
 using Sytazo.Paint.Framework.Settings;

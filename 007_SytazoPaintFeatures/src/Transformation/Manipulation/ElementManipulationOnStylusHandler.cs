@@ -11,16 +11,12 @@ using Sytazo.Paint.Features.Settings;
 using Sytazo.Paint.Framework;
 using Sytazo.Paint.Framework.Level;
 using Sytazo.Paint.Framework.Operations;
-using Sytazo.Paint.Framework.Animations;
 using Sytazo.Paint.Framework.Settings;
 using Sytazo.Diagnostics.Annotations;
-using Sytazo.Diagnostics.Contracts;
 using Sytazo.Linq;
 using Sytazo.Windows.Input;
 using Sytazo.Windows.Mathematics;
-using Sytazo.Windows.Wpf.Mathematics;
 using Timer = System.Timers.Timer;
-using Sytazo.ComponentModel;
 using System.Diagnostics;
 
 namespace Sytazo.Paint.Features.Transformation.Manipulation

@@ -7,7 +7,6 @@ using Sytazo.Diagnostics.Annotations;
 using Sytazo.Paint.Features.Actions;
 using Sytazo.Paint.Framework;
 using Sytazo.Paint.Framework.SelectionBoxs;
-using Sytazo.Windows.Input.Manipulations;
 using Sytazo.Windows.Mathematics;
 using Sytazo.Windows.Mathematics.Geometries;
 

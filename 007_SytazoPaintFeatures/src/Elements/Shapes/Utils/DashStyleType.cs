@@ -19,6 +19,10 @@ namespace Sytazo.Paint.Features.Elements.Shapes.Utils
         SystemDash = 8,
         SystemDot = 9,
         SystemDashDot = 10,
-        SystemDashDotDot = 11
+        SystemDashDotDot = 11,
+        LongDash = LargeDash,
+        LongDashDot = LargeDashDot,
+        DashDotDot = LargeDashDotDot,
+        DashSmallGap = SystemDash
     }
 }

@@ -1,0 +1,27 @@
+// Stand-in for Sytazo.Paint.Framework.GeneralSelectionBox (the maker's whiteboard framework).
+using System.Windows;
+using Sytazo.Paint.Framework.SelectionBoxs;
+
+namespace Sytazo.Paint.Framework
+{
+    /// <summary>
+    /// The default selection box of one element.
+    /// </summary>
+    public class GeneralSelectionBox : SingleSelectionBoxBase
+    {
+        public static readonly DependencyProperty BoardContentScaleProperty = DependencyProperty.Register(
+            "BoardContentScale", typeof(double), typeof(GeneralSelectionBox), new PropertyMetadata(1.0));
+
+            public bool IsFrameLineDotted { get; private set; }
+
+            public event DependencyPropertyChangedEventHandler? ContentScaleChanged;
+
+            public bool IsOriginCornerVisible { get; private set; }
+
+            protected void SetOriginCornerVisible(Visibility visibility) => IsOriginCornerVisible = visibility == Visibility.Visible;
+
+            protected void OnContentScaleChanged(DependencyPropertyChangedEventArgs e) => ContentScaleChanged?.Invoke(this, e);
+
+            protected void SetFrameLineDotted(bool isDotted) => IsFrameLineDotted = isDotted;
+    }
+}

@@ -1,0 +1,9 @@
+// Stand-in for Sytazo.Paint.Framework.IElementSaveInfoFilter (the maker's whiteboard framework).
+using System;
+
+namespace Sytazo.Paint.Framework
+{
+    public interface IElementSaveInfoFilter
+    {
+    }
+}

@@ -1,0 +1,12 @@
+// Stand-in for Sytazo.Paint.Framework.IUndoRedoProvider (the maker's whiteboard framework).
+using Sytazo.Documents;
+
+namespace Sytazo.Paint.Framework
+{
+    public interface IUndoRedoProvider
+    {
+        void Insert(IOperation operation);
+
+        IUndoRedoTransaction BeginTransaction();
+    }
+}

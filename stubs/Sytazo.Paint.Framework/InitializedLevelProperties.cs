@@ -1,0 +1,16 @@
+// Stand-in for Sytazo.Paint.Framework.InitializedLevelProperties (the maker's whiteboard framework).
+
+namespace Sytazo.Paint.Framework
+{
+    /// <summary>
+    /// Where a new element goes in the z order.
+    /// </summary>
+    public class InitializedLevelProperties
+    {
+        private InitializedLevelProperties(Element? before) => Before = before;
+
+        public Element? Before { get; }
+
+        public static InitializedLevelProperties AddBefore(Element element) => new InitializedLevelProperties(element);
+    }
+}

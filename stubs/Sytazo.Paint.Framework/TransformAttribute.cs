@@ -1,0 +1,16 @@
+// Stand-in for Sytazo.Paint.Framework.TransformAttribute (the maker's whiteboard framework).
+using System;
+
+namespace Sytazo.Paint.Framework
+{
+    /// <summary>
+    /// The transforms an element type permits.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class TransformAttribute : Attribute
+    {
+        public TransformAttribute(PermittedTransforms permittedTransforms) => PermittedTransforms = permittedTransforms;
+
+        public PermittedTransforms PermittedTransforms { get; }
+    }
+}

@@ -1,0 +1,56 @@
+// Stand-in for Sytazo.Paint.Framework.TransformBehavior (the maker's whiteboard framework).
+using System;
+
+namespace Sytazo.Paint.Framework
+{
+    [Flags]
+    public enum TransformBehavior : long
+    {
+        None = 0,
+        Bottom = 1L << 0,
+        BottomLeft = 1L << 1,
+        BottomRight = 1L << 2,
+        ChangeOrigin = 1L << 3,
+        Drag = 1L << 4,
+        Flip = 1L << 5,
+        Left = 1L << 6,
+        Move = 1L << 7,
+        MoveRotation = 1L << 8,
+        MoveScale = 1L << 9,
+        Offsetable = 1L << 10,
+        Right = 1L << 11,
+        Rotate = 1L << 12,
+        RotateAnticlockwise = 1L << 13,
+        RotateClockwise = 1L << 14,
+        RotateOrigin = 1L << 15,
+        Scale = 1L << 16,
+        ScaleBottom = 1L << 17,
+        ScaleBottomCenter = 1L << 18,
+        ScaleBottomLeft = 1L << 19,
+        ScaleBottomRight = 1L << 20,
+        ScaleHeight = 1L << 21,
+        ScaleLeft = 1L << 22,
+        ScaleLeftBottom = 1L << 23,
+        ScaleLeftCenter = 1L << 24,
+        ScaleLeftTop = 1L << 25,
+        ScaleRight = 1L << 26,
+        ScaleRightBottom = 1L << 27,
+        ScaleRightCenter = 1L << 28,
+        ScaleRightTop = 1L << 29,
+        ScaleTop = 1L << 30,
+        ScaleTopCenter = 1L << 31,
+        ScaleTopLeft = 1L << 32,
+        ScaleTopRight = 1L << 33,
+        ScaleWidth = 1L << 34,
+        Sizable = 1L << 35,
+        Smallest = 1L << 36,
+        StretchBottom = 1L << 37,
+        StretchLeft = 1L << 38,
+        StretchRight = 1L << 39,
+        StretchTop = 1L << 40,
+        Top = 1L << 41,
+        TopLeft = 1L << 42,
+        TopRight = 1L << 43,
+        Translate = 1L << 44,
+    }
+}

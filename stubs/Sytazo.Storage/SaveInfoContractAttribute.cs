@@ -1,0 +1,15 @@
+// Stand-in for Sytazo.Storage.SaveInfoContractAttribute (the maker's storage library): names a stored type.
+using System;
+
+namespace Sytazo.Storage
+{
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class SaveInfoContractAttribute : Attribute
+    {
+        public SaveInfoContractAttribute(string name) => Name = name;
+
+        public string Name { get; }
+
+        public string? Description { get; set; }
+    }
+}

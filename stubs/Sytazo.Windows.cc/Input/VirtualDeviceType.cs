@@ -1,0 +1,13 @@
+// Stand-in for Sytazo.Windows.Input.VirtualDeviceType (the maker's WPF library).
+
+namespace Sytazo.Windows.Input
+{
+    public enum VirtualDeviceType
+    {
+        None,
+        Mouse,
+        Cancelled,
+        Pen,
+        Touch,
+    }
+}

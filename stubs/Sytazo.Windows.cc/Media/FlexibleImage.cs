@@ -1,0 +1,66 @@
+// Stand-in for Sytazo.Windows.Media.FlexibleImage (the maker's WPF library).
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+
+namespace Sytazo.Windows.Media
+{
+    /// <summary>
+    /// Shows an image file, or the part of it in <see cref="Viewbox"/> (relative units).
+    /// </summary>
+    public class FlexibleImage : Image
+    {
+        private string? _fileName;
+        private Rect _viewbox = new Rect(0, 0, 1, 1);
+
+        public FlexibleImage()
+        {
+            Stretch = Stretch.Fill;
+        }
+
+        public string? FileName
+        {
+            get => _fileName;
+            set
+            {
+                _fileName = value;
+                Update();
+            }
+        }
+
+        public Rect Viewbox
+        {
+            get => _viewbox;
+            set
+            {
+                _viewbox = value;
+                Update();
+            }
+        }
+
+        public Size NaturalSize { get; private set; }
+
+        public ImageSource? CurrentImage => Source;
+
+        private void Update()
+        {
+            if (string.IsNullOrEmpty(_fileName))
+            {
+                Source = null;
+                return;
+            }
+
+            var bitmap = new BitmapImage();
+            bitmap.BeginInit();
+            bitmap.CacheOption = BitmapCacheOption.OnLoad;
+            bitmap.UriSource = new Uri(_fileName, UriKind.RelativeOrAbsolute);
+            bitmap.EndInit();
+            NaturalSize = new Size(bitmap.PixelWidth, bitmap.PixelHeight);
+            var rect = new Int32Rect((int) (_viewbox.X * bitmap.PixelWidth), (int) (_viewbox.Y * bitmap.PixelHeight),
+                Math.Max(1, (int) (_viewbox.Width * bitmap.PixelWidth)), Math.Max(1, (int) (_viewbox.Height * bitmap.PixelHeight)));
+            Source = _viewbox == new Rect(0, 0, 1, 1) ? bitmap : new CroppedBitmap(bitmap, rect);
+        }
+    }
+}
