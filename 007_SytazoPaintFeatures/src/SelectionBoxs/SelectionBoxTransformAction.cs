@@ -36,6 +36,23 @@ namespace Sytazo.Paint.Features.SelectionBoxs
             return (IElementManipulationAdapter)element.GetValue(AdapterProperty);
         }
 
+        /// <summary>
+        /// 画板缩放比例的倒数，角控件用它保持屏幕上的大小不变。
+        /// </summary>
+        public static readonly DependencyProperty InverseZoomRatioProperty = DependencyProperty.RegisterAttached(
+            "InverseZoomRatio", typeof(double), typeof(SelectionBoxTransformAction),
+            new FrameworkPropertyMetadata(1.0, FrameworkPropertyMetadataOptions.Inherits));
+
+        public static void SetInverseZoomRatio(DependencyObject element, double value)
+        {
+            element.SetValue(InverseZoomRatioProperty, value);
+        }
+
+        public static double GetInverseZoomRatio(DependencyObject element)
+        {
+            return (double)element.GetValue(InverseZoomRatioProperty);
+        }
+
         public SelectionBoxTransformAction()
         {
             DragStarted += OnDragStarted;

@@ -11,8 +11,8 @@ namespace Sytazo.Paint.Features.Utils
         None,
 
         /// <summary>
-        /// 仅在当前线程上创建。
+        /// 仅在当前（创建本对象的分派器）线程上创建，与 <see cref="None"/> 相同。
         /// </summary>
-        CurrentThreadOnly,
+        CurrentThreadOnly = None,
     }
 }
