@@ -1,9 +1,8 @@
-// Stand-in for Sytazo.Diagnostics.Annotations: marks a value that may be null.
+// Stand-in for Sytazo.Diagnostics.Annotations.CanBeNullAttribute (the maker's diagnostics library).
 using System;
 
 namespace Sytazo.Diagnostics.Annotations
 {
-    [AttributeUsage(AttributeTargets.All)]
     public sealed class CanBeNullAttribute : Attribute
     {
     }

@@ -1,9 +1,8 @@
-// Stand-in for Sytazo.Diagnostics.Annotations: marks a value that is never null.
+// Stand-in for Sytazo.Diagnostics.Annotations.NotNullAttribute (the maker's diagnostics library).
 using System;
 
 namespace Sytazo.Diagnostics.Annotations
 {
-    [AttributeUsage(AttributeTargets.All)]
     public sealed class NotNullAttribute : Attribute
     {
     }

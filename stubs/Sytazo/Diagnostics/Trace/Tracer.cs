@@ -4,18 +4,27 @@ using System.Linq;
 
 namespace Sytazo.Diagnostics.Trace
 {
+    /// <summary>
+    /// Tagged tracing: to <see cref="TraceListener.Instance"/> when one is set, otherwise into the
+    /// process log.
+    /// </summary>
     public static class Tracer
     {
         /// <summary>
-        /// A tracer whose messages carry <paramref name="name"/> as their first tag.
+        /// A tracer whose messages carry <paramref name="tags"/> first.
         /// </summary>
-        public static ILogTracer BuildLogTracer(string name) => new LogTracer(name);
+        public static ILogTracer BuildLogTracer(params string[] tags) => new LogTracer(tags);
+
+        public static void Error(string message, params string[] tags) => Sytazo.IO.Log.Error(Format(message, tags));
+
+        private static string Format(string message, string[] tags) =>
+            tags.Length == 0 ? message : $"[{string.Join("][", tags)}] {message}";
 
         private sealed class LogTracer : ILogTracer
         {
-            private readonly string _name;
+            private readonly string[] _tags;
 
-            public LogTracer(string name) => _name = name;
+            public LogTracer(string[] tags) => _tags = tags;
 
             public TraceLevel TraceLevel { get; set; } = TraceLevel.Info;
 
@@ -40,10 +49,32 @@ namespace Sytazo.Diagnostics.Trace
                     return;
                 }
 
-                TraceListener.Instance?.Trace(eventId, message, Tags(tags));
+                var listener = TraceListener.Instance;
+                if (listener != null)
+                {
+                    listener.Trace(eventId, message, Tags(tags));
+                    return;
+                }
+
+                var text = Format(message, Tags(tags));
+                switch (level)
+                {
+                    case TraceLevel.Debug:
+                        Sytazo.IO.Log.Debug(text);
+                        break;
+                    case TraceLevel.Info:
+                        Sytazo.IO.Log.Info(text);
+                        break;
+                    case TraceLevel.Warning:
+                        Sytazo.IO.Log.Warn(text);
+                        break;
+                    default:
+                        Sytazo.IO.Log.Error(text);
+                        break;
+                }
             }
 
-            private string[] Tags(string[] tags) => new[] { _name }.Concat(tags ?? Array.Empty<string>()).ToArray();
+            private string[] Tags(string[] tags) => _tags.Concat(tags ?? Array.Empty<string>()).ToArray();
         }
     }
 }
