@@ -26,7 +26,7 @@ namespace Sytazo.Windows.Media
             try
             {
                 BitBlt(memoryDc, 0, 0, width, height, screenDc, (int)screenRect.X, (int)screenRect.Y, SrcCopy);
-                var source = Imaging.CreateBitmapSourceFromHBitmap(bitmap, IntPtr.Zero, Int32Rect.Empty,
+                var source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(bitmap, IntPtr.Zero, Int32Rect.Empty,
                     BitmapSizeOptions.FromEmptyOptions());
                 source.Freeze();
                 return source;
