@@ -207,7 +207,7 @@ internal static class MirrorManager
         Container.Current.Get<IClientManager>().GetClients().Where(x => x.Type == ClientType.Mini)
             .ForEach((IClient client) =>
             {
-                client.CommunicationClient.Send(7, 716, false);
+                client.CommunicationClient.Send<object?>(7, 716, null, false);
             });
         StopMirrorBySelf?.Invoke(null, EventArgs.Empty);
     }

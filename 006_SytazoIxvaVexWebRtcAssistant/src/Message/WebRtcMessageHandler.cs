@@ -5,7 +5,6 @@ using Sytazo.Net.WebServices.EventReport;
 using Sytazo.IxvaVex.Api;
 using Sytazo.IxvaVex.Api.Communication;
 using Sytazo.IxvaVex.Api.Communication.Messages;
-using Sytazo.IxvaVex.Api.Utils;
 using Sytazo.IxvaVex.WebRtcAssistant.Models;
 using Sytazo.IxvaVex.WebRtcAssistant.UI;
 using Sytazo.IO;

@@ -1,15 +1,12 @@
 using CefSharp;
 using CefSharp.Wpf.HwndHost;
 using Sytazo.IO;
-using Sytazo.Net.Utils;
 using Sytazo.IxvaVex.WebRtcAssistant.Browser;
 using Sytazo.IxvaVex.WebRtcAssistant.Message;
 using Sytazo.IxvaVex.WebRtcAssistant.Resize;
 using Sytazo.Windows;
 using Sytazo.Windows.Core.Interop;
 using Sytazo.Windows.Native.Win32;
-using Sytazo.Windows.Native.Win32.Shell32;
-using Sytazo.Windows.Wpf.Control;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using System.Net.Sockets;
