@@ -35,6 +35,7 @@ public class WebRtcSignallingTests : IAsyncLifetime
     private readonly TestClientManager _clients = new();
     private readonly TestEvents _events = new();
     private readonly ConcurrentQueue<string> _errors = new();
+    private readonly Action<LogLevel, string, Exception?>? _writer = Log.Writer;
     private MessageDispatcher _dispatcher = null!;
 
     public async Task InitializeAsync()
@@ -69,7 +70,7 @@ public class WebRtcSignallingTests : IAsyncLifetime
 
     public Task DisposeAsync()
     {
-        Log.Writer = null;
+        Log.Writer = _writer;
         return Task.CompletedTask;
     }
 
