@@ -47,6 +47,8 @@ public class MirrorWindow : Window
             _toolBarWindow.Show();
             UpdateWindowsPosition();
         });
+        LocationChanged += (_, _) => UpdateWindowsPosition();
+        SizeChanged += (_, _) => UpdateWindowsPosition();
     }
 
     /// <summary>

@@ -14,6 +14,7 @@ using Sytazo.IxvaVex.Api.Communication.Messages;
 using Sytazo.IxvaVex.Api.StartupTaskFramework;
 using Sytazo.IxvaVex.Communication;
 using Sytazo.IxvaVex.Communication.Startup;
+using Sytazo.IxvaVex.Tests.Communication;
 using Sytazo.IxvaVex.WebRtcAssistant;
 
 namespace Sytazo.IxvaVex.Tests.WebRtc;
@@ -33,7 +34,7 @@ public class WebRtcCollection
 public class WebRtcSignallingTests : IAsyncLifetime
 {
     private readonly TestClientManager _clients = new();
-    private readonly TestEvents _events = new();
+    private readonly TestCollection _events = new();
     private readonly ConcurrentQueue<string> _errors = new();
     private readonly Action<LogLevel, string, Exception?>? _writer = Log.Writer;
     private MessageDispatcher _dispatcher = null!;
@@ -82,7 +83,7 @@ public class WebRtcSignallingTests : IAsyncLifetime
         Send(phone, 701, new { }, "t-1");
 
         var reply = phone.Single(702);
-        Assert.Equal(MessageCategory.WebRtc, (int)reply["messageId"]!);
+        Assert.Equal(7, (int)reply["messageId"]!);
         Assert.Equal("t-1", (string?)reply["traceId"]);
         Assert.Equal(1, (int)reply["content"]!["body"]!["version"]!);
     }
@@ -97,7 +98,7 @@ public class WebRtcSignallingTests : IAsyncLifetime
         Send(other, 711, new { offer = "v=0" }, "t-2");
         Send(owner, 711, new { offer = "" }, "t-3");
 
-        Assert.Equal(new[] { "Rtc_Receive_Start_Mirror:u1", "Rtc_Receive_Start_Mirror:u1" }, _events.Reported);
+        Assert.Equal(new[] { "Rtc_Receive_Start_Mirror", "Rtc_Receive_Start_Mirror" }, _events.Events);
         Assert.Equal(new[] { -1, -1 }, owner.Replies(712).Select(r => (int)r["content"]!["body"]!["code"]!));
         var refused = other.Single(712)["content"]!["body"]!;
         Assert.Equal(-3, (int)refused["code"]!);
@@ -157,8 +158,11 @@ public class WebRtcSignallingTests : IAsyncLifetime
     private string[] MirrorCalls()
         => _errors.Select(e => System.Text.RegularExpressions.Regex.Match(e, @"MirrorManager\.(\w+)\(")).Where(m => m.Success).Select(m => m.Groups[1].Value).ToArray();
 
+    /// <summary>
+    /// A message of the mini-app's group 7, the literal MirrorManager also sends with.
+    /// </summary>
     private void Send(TestPhone phone, int contentId, object body, string? traceId = null)
-        => _dispatcher.DispatchMessage(phone, JsonConvert.SerializeObject(new { messageId = MessageCategory.WebRtc, fromAppCode = "SIAVelsatecApp", traceId, content = new { id = contentId, body } }));
+        => _dispatcher.DispatchMessage(phone, JsonConvert.SerializeObject(new { messageId = 7, fromAppCode = "SIAVelsatecApp", traceId, content = new { id = contentId, body } }));
 
     private static StartupTaskMetadata Attributed<T>() where T : StartupTask, new()
         => StartupTaskMetadata.FromAttribute(typeof(T), typeof(T).GetCustomAttribute<StartupTaskAttribute>()!, () => new T());
@@ -255,23 +259,4 @@ public class TestPhone : ICommunicationClient
         public string ID => Uid;
         public void Disconnect(DisconnectReason disconnectReason) => CommunicationClient.Stop();
     }
-}
-
-/// <summary>
-/// Keeps the events reported as "id:value".
-/// </summary>
-public class TestEvents : IInfoCollection
-{
-    public ConcurrentQueue<string> Reported { get; } = new();
-
-    public void ReportEvent(string eventId, string eventValue) => Reported.Enqueue($"{eventId}:{eventValue}");
-    public void ReportEvent(string eventId) => Reported.Enqueue(eventId);
-    public void ReportEvent<T>(string eventId, T eventValue) where T : struct => Reported.Enqueue($"{eventId}:{eventValue}");
-    public void ReportEvent(string eventId, IDictionary<string, object> eventParams) => Reported.Enqueue(eventId);
-    public void ReportEventImmediately(string eventId) => Reported.Enqueue(eventId);
-    public void ReportEventImmediately<T>(string eventId, T eventValue) where T : struct => Reported.Enqueue($"{eventId}:{eventValue}");
-    public void ReportEventImmediately(string eventId, string eventValue) => Reported.Enqueue($"{eventId}:{eventValue}");
-    public void ReportEventImmediately(string eventId, IDictionary<string, object> eventParams) => Reported.Enqueue(eventId);
-    public Task CacheDataAsync() => Task.CompletedTask;
-    public void FeedBack(string title, string content, string phone, IList<string> attachments, Action<bool> sentAction) { }
 }
