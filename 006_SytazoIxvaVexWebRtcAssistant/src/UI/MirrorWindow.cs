@@ -14,8 +14,9 @@ using Newtonsoft.Json;
 namespace Sytazo.IxvaVex.WebRtcAssistant.UI;
 
 /// <summary>
-/// 投屏窗口：浏览器加载的页面应答手机的 offer 并播放收到的视频，经 WebRtcBrowserCallback 回报结果。
-/// The floating toolbar comes and goes with it.
+/// 投屏窗口
+/// Its page answers the phone's offer, plays the video and reports through WebRtcBrowserCallback;
+/// the floating toolbar comes and goes with the window.
 /// </summary>
 public class MirrorWindow : Window
 {

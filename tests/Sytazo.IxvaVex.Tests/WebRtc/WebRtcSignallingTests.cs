@@ -27,7 +27,8 @@ public class WebRtcCollection
 
 /// <summary>
 /// 006's signalling as the program starts it: 008's dispatcher, then the phone sessions (a list
-/// standing in for 011's client manager), then WebRtcAssistantStartup. The container is
+/// standing in for 011's client manager), then WebRtcAssistantStartup. A start with an offer goes
+/// on to the WPF mirror window, which doesn't load here, so none is sent. The container is
 /// process-wide, so these tests run alone.
 /// </summary>
 [Collection(WebRtcCollection.Name)]
