@@ -147,7 +147,14 @@ namespace Sytazo.Paint.Framework
         /// </summary>
         public ICollection<Key> ValidKeys { get; } = new HashSet<Key>();
 
-        public Matrix Transform { get; set; } = Matrix.Identity;
+        /// <summary>
+        /// Render transform of the element as a matrix.
+        /// </summary>
+        public Matrix Transform
+        {
+            get => RenderTransform?.Value ?? Matrix.Identity;
+            set => RenderTransform = new MatrixTransform(value);
+        }
 
         public IList<object> Extensions { get; } = new List<object>();
 

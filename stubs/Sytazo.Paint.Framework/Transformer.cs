@@ -31,6 +31,7 @@ namespace Sytazo.Paint.Framework
         private readonly Slide _slide;
         private object? _target;
         private TransformBehavior _behavior;
+        private Dictionary<Element, (Rect Bounds, double Rotation)> _start = new Dictionary<Element, (Rect, double)>();
 
         private Transformer(Slide slide) => _slide = slide;
 
@@ -53,9 +54,13 @@ namespace Sytazo.Paint.Framework
             _target = target;
             _behavior = behavior;
             IsTransforming = true;
+            _start = Targets(target).Distinct().ToDictionary(x => x, x => (x.Bounds, x.Rotation));
             _slide.RaiseEvent(new TransformRoutedEventArgs(TransformStartedEvent, _slide, Targets(target)) { PrimaryBehavior = behavior, CurrentBehavior = behavior });
         }
 
+        /// <summary>
+        /// Moves (or, for scale behaviours, resizes by the dragged edges) the targets by the offset from the start.
+        /// </summary>
         public void PerformTransform(Vector offsetToOrigin)
         {
             if (_target == null)
@@ -63,10 +68,31 @@ namespace Sytazo.Paint.Framework
                 return;
             }
 
+            foreach (var pair in _start)
+            {
+                pair.Key.Bounds = Apply(pair.Value.Bounds, offsetToOrigin, _behavior);
+            }
+
             _slide.RaiseEvent(new TransformRoutedEventArgs(TransformDeltaEvent, _slide, Targets(_target)) { PrimaryBehavior = _behavior, CurrentBehavior = _behavior });
         }
 
-        public void PerformTransform(double angle, double length) => PerformTransform(new Vector(angle, length));
+        /// <summary>
+        /// Rotates the targets by <paramref name="angle"/> degrees from their start rotation.
+        /// </summary>
+        public void PerformTransform(double angle, double length)
+        {
+            if (_target == null)
+            {
+                return;
+            }
+
+            foreach (var pair in _start)
+            {
+                pair.Key.Rotation = pair.Value.Rotation + angle;
+            }
+
+            _slide.RaiseEvent(new TransformRoutedEventArgs(TransformDeltaEvent, _slide, Targets(_target)) { PrimaryBehavior = _behavior, CurrentBehavior = _behavior });
+        }
 
         public void CompleteTransform(bool isCanceled = false)
         {
@@ -78,6 +104,14 @@ namespace Sytazo.Paint.Framework
             var target = _target;
             _target = null;
             IsTransforming = false;
+            if (isCanceled)
+            {
+                foreach (var pair in _start)
+                {
+                    pair.Key.Bounds = pair.Value.Bounds;
+                    pair.Key.Rotation = pair.Value.Rotation;
+                }
+            }
             _slide.RaiseEvent(new TransformRoutedEventArgs(TransformCompletedEvent, _slide, Targets(target)) { PrimaryBehavior = _behavior, CurrentBehavior = _behavior });
         }
 
@@ -102,6 +136,30 @@ namespace Sytazo.Paint.Framework
             matrix.RotateAt(delta.Rotation, origin.X, origin.Y);
             matrix.Translate(delta.Translation.X, delta.Translation.Y);
             return matrix;
+        }
+
+        private static Rect Apply(Rect bounds, Vector offset, TransformBehavior behavior)
+        {
+            double left = bounds.Left, top = bounds.Top, right = bounds.Right, bottom = bounds.Bottom;
+            const TransformBehavior leftEdge = TransformBehavior.ScaleLeft | TransformBehavior.ScaleLeftTop | TransformBehavior.ScaleLeftBottom
+                                               | TransformBehavior.ScaleLeftCenter | TransformBehavior.ScaleTopLeft | TransformBehavior.ScaleBottomLeft | TransformBehavior.StretchLeft;
+            const TransformBehavior rightEdge = TransformBehavior.ScaleRight | TransformBehavior.ScaleRightTop | TransformBehavior.ScaleRightBottom
+                                                | TransformBehavior.ScaleRightCenter | TransformBehavior.ScaleTopRight | TransformBehavior.ScaleBottomRight | TransformBehavior.StretchRight;
+            const TransformBehavior topEdge = TransformBehavior.ScaleTop | TransformBehavior.ScaleLeftTop | TransformBehavior.ScaleRightTop
+                                              | TransformBehavior.ScaleTopCenter | TransformBehavior.ScaleTopLeft | TransformBehavior.ScaleTopRight | TransformBehavior.StretchTop;
+            const TransformBehavior bottomEdge = TransformBehavior.ScaleBottom | TransformBehavior.ScaleLeftBottom | TransformBehavior.ScaleRightBottom
+                                                 | TransformBehavior.ScaleBottomCenter | TransformBehavior.ScaleBottomLeft | TransformBehavior.ScaleBottomRight | TransformBehavior.StretchBottom;
+            if ((behavior & (leftEdge | rightEdge | topEdge | bottomEdge)) == 0)
+            {
+                bounds.Offset(offset);
+                return bounds;
+            }
+
+            if ((behavior & leftEdge) != 0) left = Math.Min(left + offset.X, right);
+            if ((behavior & rightEdge) != 0) right = Math.Max(right + offset.X, left);
+            if ((behavior & topEdge) != 0) top = Math.Min(top + offset.Y, bottom);
+            if ((behavior & bottomEdge) != 0) bottom = Math.Max(bottom + offset.Y, top);
+            return new Rect(new Point(left, top), new Point(right, bottom));
         }
 
         private static IList<Element> Targets(object target) => target switch
