@@ -11,14 +11,14 @@ namespace Sytazo.Paint.Images
         public static Geometry GetResizeGeometry(Geometry geometry, Size size)
         {
             var bounds = geometry.Bounds;
+            var result = PathGeometry.CreateFromGeometry(geometry);
             if (bounds.IsEmpty || bounds.Width <= 0 || bounds.Height <= 0)
             {
-                return geometry;
+                return result;
             }
 
             var matrix = Matrix.Identity;
             matrix.ScaleAt(size.Width / bounds.Width, size.Height / bounds.Height, bounds.X, bounds.Y);
-            var result = PathGeometry.CreateFromGeometry(geometry);
             result.Transform = new MatrixTransform(matrix);
             return result;
         }
