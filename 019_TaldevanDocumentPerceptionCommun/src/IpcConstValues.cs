@@ -10,7 +10,7 @@ public static class IpcConstValues
     /// The service listens on this pipe; each client listens on its own pipe given to the
     /// constructor.
     /// </summary>
-    public const string PerceptionServerCommunicationPipeName = "NorvavanScreenPerception_Perception_Manager_IPC_Pipe";
+    public static string PerceptionServerCommunicationPipeName { get; set; } = "NorvavanScreenPerception_Perception_Manager_IPC_Pipe";
     public const string FetchDocumentInfosRoutedPath = "FetchDocumentInfos";
     public const string SyncDocumentPagesRoutedPath = "SyncDocumentPages";
     public const string StartDocumentPerceptionRoutedPath = "StartDocumentPerception";

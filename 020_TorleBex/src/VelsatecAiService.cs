@@ -91,7 +91,7 @@ namespace TorleBex
         /// </summary>
         /// <param name="requestParams"></param>
         /// <param name="token"></param>
-        public Task<TorleBex.Models.VelsatecAiServiceExecutionResult<IList<TorleBex.Models.ActivationCCSInfo>>> GetAllEffectiveCCSNodes(TorleBex.Models.GetServiceActivationStatusRequestParams requestParams, CancellationToken token)
+        public Task<TorleBex.Models.VelsatecAiServiceExecutionResult<IList<TorleBex.Models.ActivationCCSInfo>>> GetAllEffectiveCCSNodes(TorleBex.Models.GetServiceActivationStatusRequestParams requestParams, CancellationToken token = default)
         {
             return this.WebSocketClient.SendCallRequestAsync<IList<TorleBex.Models.ActivationCCSInfo>>("Activation", "GetAllEffectiveCCSNodes", requestParams, token);
         }

@@ -1,0 +1,12 @@
+namespace TorleBex.Models
+{
+    public class ActivateServiceResult
+    {
+        public bool IsActivated { get; init; }
+
+        /// <summary>
+        /// 激活服务的CCS节点
+        /// </summary>
+        public string? CCSId { get; init; }
+    }
+}
