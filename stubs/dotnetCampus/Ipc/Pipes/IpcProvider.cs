@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Pipes;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -13,8 +14,7 @@ namespace dotnetCampus.Ipc.Pipes
     public class IpcProvider : IDisposable
     {
         private readonly CancellationTokenSource _disposed = new();
-        private readonly Dictionary<string, PeerProxy> _peers = new();
-        private readonly SemaphoreSlim _peersLock = new(1, 1);
+        private readonly Dictionary<string, Task<PeerProxy>> _peers = new();
         private readonly List<Stream> _connections = new();
 
         public IpcProvider(string pipeName, IpcConfiguration? ipcConfiguration = null)
@@ -48,24 +48,24 @@ namespace dotnetCampus.Ipc.Pipes
         /// <summary>
         /// Returns the connection to <paramref name="peerName"/>, connecting to its pipe first if needed.
         /// </summary>
-        public async Task<PeerProxy> GetAndConnectToPeerAsync(string peerName)
+        public Task<PeerProxy> GetAndConnectToPeerAsync(string peerName)
         {
-            await _peersLock.WaitAsync(_disposed.Token).ConfigureAwait(false);
-            try
+            lock (_peers)
             {
-                if (_peers.TryGetValue(peerName, out var peer) && (peer.IsConnected || !IpcConfiguration.AutoReconnectPeers))
+                if (!_peers.TryGetValue(peerName, out var peer) || peer.IsFaulted || peer.IsCanceled
+                    || peer.IsCompletedSuccessfully && !peer.Result.IsConnected && IpcConfiguration.AutoReconnectPeers)
                 {
-                    return peer;
+                    if (peer?.IsCompletedSuccessfully == true)
+                    {
+                        peer.Result.Dispose();
+                    }
+
+                    // Waits until the peer serves its pipe; other peers are not held up meanwhile.
+                    peer = PeerProxy.ConnectAsync(IpcServerName, peerName, _disposed.Token);
+                    _peers[peerName] = peer;
                 }
 
-                peer?.Dispose();
-                peer = await PeerProxy.ConnectAsync(IpcServerName, peerName, _disposed.Token).ConfigureAwait(false);
-                _peers[peerName] = peer;
                 return peer;
-            }
-            finally
-            {
-                _peersLock.Release();
             }
         }
 
@@ -143,9 +143,12 @@ namespace dotnetCampus.Ipc.Pipes
                 }
             }
 
-            foreach (var peer in _peers.Values)
+            lock (_peers)
             {
-                peer.Dispose();
+                foreach (var peer in _peers.Values.Where(p => p.IsCompletedSuccessfully))
+                {
+                    peer.Result.Dispose();
+                }
             }
         }
     }
