@@ -1,11 +1,8 @@
+using Sytazo.IO;
 using Sytazo.Net.WebServices;
 using Sytazo.IxvaVex.Api;
-using Sytazo.IxvaVex.Api.AI;
-using Sytazo.IxvaVex.Common;
-using Sytazo.IxvaVex.Component.SceneClouds.Ppt.Context;
 using Sytazo.IxvaVex.Foundation.Web.PcModuleCheck;
 using Sytazo.IxvaVex.PptAssistant.Helper;
-using Sytazo.IxvaVex.PptAssistant.Perception;
 using Sytazo.IxvaVex.PptAssistant.PptService;
 using Taldevan.DocumentPerception.Communication;
 using Microsoft.Office.Interop.PowerPoint;

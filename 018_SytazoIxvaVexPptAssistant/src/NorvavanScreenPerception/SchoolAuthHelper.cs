@@ -1,11 +1,9 @@
+using Sytazo.IO;
 using Sytazo.Net.Http;
-using Sytazo.IxvaVex.Api.Common.BlackLists;
-using Sytazo.IxvaVex.Common;
 using Sytazo.IxvaVex.Foundation;
 using Sytazo.IxvaVex.Foundation.Versioning;
 using Sytazo.IxvaVex.Foundation.Web;
 using Sytazo.IxvaVex.Foundation.Web.PcModuleCheck;
-using Sytazo.IxvaVex.PptAssistant.Perception;
 using Taldevan.DocumentPerception.Communication;
 using Newtonsoft.Json;
 

@@ -10,7 +10,6 @@ using Sytazo.Net;
 using Sytazo.IxvaVex.PptAssistant.UI;
 using Sytazo.IxvaVex.PptAssistant.Helper;
 using Sytazo.IxvaVex.Utils;
-using Sytazo.Windows.Notification;
 using Taldevan.DocumentPerception.Communication;
 using Microsoft.Office.Interop.PowerPoint;
 using TorleBex.Models;
