@@ -21,11 +21,26 @@ namespace Sytazo.IxvaVex.Api.StartupTaskFramework
 
         public IEnumerable<StartupTaskMetadata> ExportStartupTasks()
             => from assembly in _assemblies
-               from type in assembly.GetTypes()
+               from type in GetTypes(assembly)
                where !type.IsAbstract && typeof(StartupTask).IsAssignableFrom(type)
                let attribute = type.GetCustomAttribute<StartupTaskAttribute>()
                where attribute != null
                select StartupTaskMetadata.FromAttribute(type, attribute,
                    () => (StartupTask)Activator.CreateInstance(type, nonPublic: true)!);
+
+        /// <summary>
+        /// The types that load; where a UI framework is missing (as off Windows), its windows don't.
+        /// </summary>
+        private static IEnumerable<Type> GetTypes(Assembly assembly)
+        {
+            try
+            {
+                return assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException ex)
+            {
+                return ex.Types.OfType<Type>();
+            }
+        }
     }
 }
