@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using Sytazo.IxvaVex.UI.Utils;
 
 namespace Sytazo.IxvaVex.UI.Controls
 {

@@ -190,7 +190,7 @@ public partial class FeedbackContentView : UserControl
         if (this.AppendLogCheckBox.IsChecked == true)
         {
             // The log is attached after any copy-error text, so it wraps the final content.
-            content = await LogFileHandler.AttachLogFile(contentsOrNull: content);
+            content = await LogFileHandler.AttachLogFile(content);
         }
 
         SIA.Collection.FeedBack(

@@ -1,0 +1,24 @@
+// Stand-in for Sytazo.Hotspot.IWin10HotspotHelper: what the Windows 10 hotspot plug-in (003) implements.
+using System.Threading.Tasks;
+
+namespace Sytazo.Hotspot
+{
+    public interface IWin10HotspotHelper
+    {
+        Task<bool> CheckIsSupported();
+
+        Task<HotspotStatus> GetHotSpotStatusAsync();
+
+        Task<(string ssid, string password)> GetHotSpotSSIDAndPasswordAsync();
+
+        Task<string?> GetHotSpotIPAsync();
+
+        Task<bool> StartHotSpotAsync();
+
+        Task<bool> StopHotSpotAsync();
+
+        void StartWifiDirectHotSpot(string ssid, string password);
+
+        void StopWifiDirectHotSpot();
+    }
+}
