@@ -10,7 +10,7 @@ namespace Sytazo.IxvaVex.UI.Controls
     public partial class NotificationContent : UserControl
     {
         public static readonly DependencyProperty ToolTipTextProperty
-            = DependencyProperty.Register("ToolTipTextProperty", typeof(String), typeof(NotificationContent),
+            = DependencyProperty.Register("ToolTipText", typeof(String), typeof(NotificationContent),
                 new PropertyMetadata(OnToolTipTextChanged));
 
         public String ToolTipText

@@ -97,7 +97,7 @@ namespace Sytazo.IxvaVex.UI.Controls
         {
             // Clicks bubble from the three buttons to this handler on the UniformGrid, and
             // e.Source is the clicked button.
-            var cmd = (Sytazo.Windows.Notifications.MessageCommand)((Button)e.Source).DataContext;
+            var cmd = (Sytazo.Windows.Notifications.IMessageCommand)((Button)e.Source).DataContext;
             this.Result = cmd;
             this.Hide();
         }

@@ -23,6 +23,13 @@ namespace Sytazo.IxvaVex
             ["Lang.App.Company"] = "示例科技有限公司",
             ["Lang.App.Copyright"] = "© 2023 示例科技有限公司。保留所有权利。",
             ["Lang.App.DllException"] = "程序文件缺失或错误，请至官网重新下载安装\r\nhttps://www.product.example/",
+            ["Lang.ConnectionWindow.Devices"] = "台设备",
+            ["Lang.FeedbackWindow.ImageRestrict"] = "最多只能上传4张图片",
+            ["Lang.FeedbackWindow.InvalidPhoneNumber"] = "请输入正确的联系电话",
+            ["Lang.FeedbackWindow.NoCharacter"] = "请填写反馈内容",
+            ["Lang.FeedbackWindow.NoPhoneNumber"] = "请填写联系电话",
+            ["Lang.FeedbackWindow.SubmitFailed"] = "提交失败，请稍后重试",
+            ["Lang.FeedbackWindow.SubmitSucceed"] = "提交成功，感谢您的反馈",
         };
 
         protected override Task RunAsync(StartupContext context)
