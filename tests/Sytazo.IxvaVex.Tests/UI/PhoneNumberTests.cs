@@ -1,0 +1,25 @@
+using Sytazo.IxvaVex.Utils;
+
+namespace Sytazo.IxvaVex.Tests.UI;
+
+/// <summary>
+/// The check the feedback form makes on the contact number before it submits.
+/// </summary>
+public class PhoneNumberTests
+{
+    [Theory]
+    [InlineData("13812345678", true)]
+    [InlineData("19912345678", true)]
+    [InlineData("010-12345678", true)]
+    [InlineData("07551234567", true)]
+    [InlineData("12812345678", false)]
+    [InlineData("1381234567", false)]
+    [InlineData("138123456789", false)]
+    [InlineData("1381234567a", false)]
+    [InlineData(" 13812345678", false)]
+    [InlineData("", false)]
+    public void FeedbackPhoneNumberCheck(string phone, bool valid)
+    {
+        Assert.Equal(valid, RegexUtilities.IsValidPhoneNumber(phone));
+    }
+}
