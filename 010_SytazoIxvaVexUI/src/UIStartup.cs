@@ -11,8 +11,8 @@ namespace Sytazo.IxvaVex.UI
 	/// <summary>
 	/// Registers the UI's services once the Foundation container is in place and before the
 	/// communication tasks (CoreUI), so a second launch, a phone or the PPT assistant can reach
-	/// the connection window from the start. IUpdateViewModel is registered by the Foundation's
-	/// ContainerStartup.
+	/// the connection window from the start; SIA.Notification shows its messages in the UI's
+	/// message dialog. IUpdateViewModel is registered by the Foundation's ContainerStartup.
 	/// </summary>
 	[StartupTask(BeforeTasks = StartupTaskNames.CoreUI, AfterTasks = StartupTaskNames.Foundation)]
 	public class UIStartup : StartupTask
@@ -23,6 +23,7 @@ namespace Sytazo.IxvaVex.UI
 			Container.Current.Set<IConnectionInfoProvider>(() => new ConnectionInfoProvider());
 			Container.Current.Set<IConnectionWindowManager>(() => new ConnectionWindowManager());
 			Container.Current.Set<IMessageDialogGenerator>(() => new MessageDialogGenerator());
+			SIA.SetNotification(new MessageDialogNotification());
 			return CompletedTask;
 		}
 	}
