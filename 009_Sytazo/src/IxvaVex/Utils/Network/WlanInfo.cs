@@ -1,11 +1,11 @@
 namespace Sytazo.IxvaVex.Utils.Network;
 
 /// <summary>
-/// The Wi-Fi an adapter is connected to. Password is null when Windows does not hand it out.
+/// The Wi-Fi network an adapter is connected to.
 /// </summary>
 public class WlanInfo
 {
-    public string SSID { get; set; }
+    public string SSID { get; set; } = string.Empty;
 
-    public string Password { get; set; }
+    public string? Password { get; set; }
 }

@@ -7,111 +7,94 @@ using Sytazo.IO;
 namespace Sytazo.IxvaVex.Utils.Network;
 
 /// <summary>
-/// Reads the current Wi-Fi of an adapter through the Windows WLAN API.
+/// Reads the current Wi-Fi connection of an adapter through the Windows WLAN API (wlanapi.dll).
 /// </summary>
 public static class WlanUtility
 {
+    private const int CurrentConnectionOpcode = 7;
+    private const int ProfileNameOffset = 8;
+    private const int SsidLengthOffset = ProfileNameOffset + 256 * 2;
+    private const uint GetPlaintextKeyFlag = 4;
+
     /// <summary>
     /// Returns null when the adapter is not connected or the WLAN service is not available. The
-    /// password comes from the connection's profile; it is in plain text only for an elevated
-    /// process, otherwise it stays null.
+    /// password is read from the profile as plain text, which Windows grants to administrators.
     /// </summary>
-    public static WlanInfo GetCurrentWlanInfo(Guid adapterGuid)
+    public static WlanInfo? GetCurrentWlanInfo(Guid adapterId)
     {
-        var handle = IntPtr.Zero;
-        var data = IntPtr.Zero;
+        var client = IntPtr.Zero;
+        var connection = IntPtr.Zero;
         try
         {
-            if (WlanOpenHandle(2, IntPtr.Zero, out _, out handle) != 0)
+            if (WlanOpenHandle(2, IntPtr.Zero, out _, out client) != 0)
             {
                 return null;
             }
 
-            if (WlanQueryInterface(handle, ref adapterGuid, WlanIntfOpcodeCurrentConnection, IntPtr.Zero, out _, out data, IntPtr.Zero) != 0)
+            if (WlanQueryInterface(client, ref adapterId, CurrentConnectionOpcode, IntPtr.Zero, out _, out connection, IntPtr.Zero) != 0)
             {
                 return null;
             }
 
-            var attributes = Marshal.PtrToStructure<WLAN_CONNECTION_ATTRIBUTES>(data);
-            var ssid = Encoding.UTF8.GetString(attributes.dot11Ssid.ucSSID, 0, (int)Math.Min(attributes.dot11Ssid.uSSIDLength, 32));
-            string password = null;
+            var profileName = Marshal.PtrToStringUni(connection + ProfileNameOffset) ?? string.Empty;
+            var ssidLength = Math.Min(Marshal.ReadInt32(connection + SsidLengthOffset), 32);
+            var ssid = new byte[ssidLength];
+            Marshal.Copy(connection + SsidLengthOffset + 4, ssid, 0, ssidLength);
 
-            var flags = WlanProfileGetPlaintextKey;
-            if (WlanGetProfile(handle, ref adapterGuid, attributes.strProfileName, IntPtr.Zero, out var profileXmlPtr, ref flags, out _) == 0)
-            {
-                var profileXml = Marshal.PtrToStringUni(profileXmlPtr) ?? string.Empty;
-                WlanFreeMemory(profileXmlPtr);
-                var match = Regex.Match(profileXml, "<protected>false</protected>\\s*<keyMaterial>(.*?)</keyMaterial>", RegexOptions.Singleline);
-                if (match.Success)
-                {
-                    password = match.Groups[1].Value;
-                }
-            }
-
-            return new WlanInfo
-            {
-                SSID = ssid,
-                Password = password
-            };
+            return new WlanInfo { SSID = Encoding.UTF8.GetString(ssid), Password = GetPassword(client, adapterId, profileName) };
         }
         catch (Exception ex)
         {
-            Log.Warn("[WlanUtility] GetCurrentWlanInfo Failed", ex);
+            Log.Warn("[WlanUtility] GetCurrentWlanInfo failed", ex);
             return null;
         }
         finally
         {
-            if (data != IntPtr.Zero)
+            if (connection != IntPtr.Zero)
             {
-                WlanFreeMemory(data);
+                WlanFreeMemory(connection);
             }
 
-            if (handle != IntPtr.Zero)
+            if (client != IntPtr.Zero)
             {
-                WlanCloseHandle(handle, IntPtr.Zero);
+                WlanCloseHandle(client, IntPtr.Zero);
             }
         }
     }
 
-    private const int WlanIntfOpcodeCurrentConnection = 7;
-    private const int WlanProfileGetPlaintextKey = 4;
-
-    [StructLayout(LayoutKind.Sequential)]
-    private struct DOT11_SSID
+    private static string? GetPassword(IntPtr client, Guid adapterId, string profileName)
     {
-        public uint uSSIDLength;
+        var flags = GetPlaintextKeyFlag;
+        if (WlanGetProfile(client, ref adapterId, profileName, IntPtr.Zero, out var xml, ref flags, out _) != 0)
+        {
+            return null;
+        }
 
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 32)]
-        public byte[] ucSSID;
-    }
-
-    /// <summary>
-    /// Only the leading members of the native structure, up to the SSID, are read.
-    /// </summary>
-    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
-    private struct WLAN_CONNECTION_ATTRIBUTES
-    {
-        public int isState;
-        public int wlanConnectionMode;
-
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 256)]
-        public string strProfileName;
-
-        public DOT11_SSID dot11Ssid;
+        try
+        {
+            var match = Regex.Match(Marshal.PtrToStringUni(xml) ?? string.Empty, "<keyMaterial>(.*?)</keyMaterial>");
+            return match.Success ? match.Groups[1].Value : null;
+        }
+        finally
+        {
+            WlanFreeMemory(xml);
+        }
     }
 
     [DllImport("wlanapi.dll")]
-    private static extern int WlanOpenHandle(uint dwClientVersion, IntPtr pReserved, out uint pdwNegotiatedVersion, out IntPtr phClientHandle);
+    private static extern int WlanOpenHandle(uint clientVersion, IntPtr reserved, out uint negotiatedVersion, out IntPtr clientHandle);
 
     [DllImport("wlanapi.dll")]
-    private static extern int WlanCloseHandle(IntPtr hClientHandle, IntPtr pReserved);
+    private static extern int WlanCloseHandle(IntPtr clientHandle, IntPtr reserved);
 
     [DllImport("wlanapi.dll")]
-    private static extern int WlanQueryInterface(IntPtr hClientHandle, ref Guid pInterfaceGuid, int opCode, IntPtr pReserved, out int pdwDataSize, out IntPtr ppData, IntPtr pWlanOpcodeValueType);
+    private static extern int WlanQueryInterface(IntPtr clientHandle, ref Guid interfaceGuid, int opCode, IntPtr reserved,
+        out int dataSize, out IntPtr data, IntPtr opcodeValueType);
 
     [DllImport("wlanapi.dll", CharSet = CharSet.Unicode)]
-    private static extern int WlanGetProfile(IntPtr hClientHandle, ref Guid pInterfaceGuid, string strProfileName, IntPtr pReserved, out IntPtr pstrProfileXml, ref int pdwFlags, out int pdwGrantedAccess);
+    private static extern int WlanGetProfile(IntPtr clientHandle, ref Guid interfaceGuid, string profileName, IntPtr reserved,
+        out IntPtr profileXml, ref uint flags, out uint grantedAccess);
 
     [DllImport("wlanapi.dll")]
-    private static extern void WlanFreeMemory(IntPtr pMemory);
+    private static extern void WlanFreeMemory(IntPtr memory);
 }
