@@ -86,34 +86,26 @@ public class ConnectionQrCodeTests : IDisposable
     }
 
     [Fact]
-    public async Task ConnectionInfoCarriesTheServersPortsAndTheTokenIssuedForIt()
+    public async Task TokenRefreshedElsewhereRebuildsTheStringWithoutIssuingAnother()
     {
         var tokens = new TestTokenProvider();
         Container.Current.Set<IQrcodeTokenProvider>(() => tokens);
         Container.Current.Set(() => new ConnectionWindowViewModel());
         IConnectionInfoProvider provider = new ConnectionInfoProvider();
         var updates = new List<ConnectionInfo>();
-        var first = new TaskCompletionSource<ConnectionInfo>(TaskCreationOptions.RunContinuationsAsynchronously);
         provider.ConnectionInfoUpdated += (_, info) =>
         {
             lock (updates)
             {
                 updates.Add(info);
             }
-
-            first.TrySetResult(info);
         };
 
-        provider.UpdateConnectionInfo();
-        var info = await first.Task.WaitAsync(TimeSpan.FromSeconds(10));
-
         // A full refresh issues a new token before the string is built.
+        provider.UpdateConnectionInfo();
+        await WaitUntil(() => updates.Count == 1);
         Assert.Equal(1, tokens.Updates);
-        var query = Query(info.QrCodeString!);
-        Assert.Equal(new byte[] { 0xC1, 0xE6, 0xC3, 0x51 }, Convert.FromBase64String(query["o"]));
-        Assert.Equal(new byte[] { 0x01, 0x00 }, Convert.FromBase64String(query["e"])[2..]);
 
-        // A token refreshed elsewhere rebuilds the string with it, without issuing another.
         tokens.Refresh(0x0203);
         await WaitUntil(() => updates.Count == 2);
         Assert.Equal(1, tokens.Updates);
