@@ -1,9 +1,13 @@
 // Stand-in for Sytazo.Hotspot.Win10Hotspot.Win10HotspotHelper: the facade over the Windows 10 hotspot
-// plug-in (003, assembly Sytazo.Hotspot.Win10Hotspot, deployed beside the program), which it loads by
-// name. Off Windows 10, or without the plug-in, it reports not supported.
+// plug-in (003, assembly Sytazo.Hotspot.Win10Hotspot, deployed beside the program with the WinRT
+// projection it needs), which it loads by name. Off Windows 10, or without the plug-in, it reports
+// not supported.
 using System;
+using System.IO;
 using System.Linq;
 using System.Net.NetworkInformation;
+using System.Reflection;
+using System.Runtime.Loader;
 using System.Threading.Tasks;
 
 namespace Sytazo.Hotspot.Win10Hotspot
@@ -11,6 +15,12 @@ namespace Sytazo.Hotspot.Win10Hotspot
     public class Win10HotspotHelper
     {
         private const string ImplTypeName = "Sytazo.Hotspot.Win10Hotspot.Win10HotspotHelperImpl, Sytazo.Hotspot.Win10Hotspot";
+
+        /// <summary>
+        /// The program's dependency list does not name the plug-in and its WinRT assemblies, so
+        /// they are found beside the program.
+        /// </summary>
+        private static readonly string[] PluginAssemblies = { "Sytazo.Hotspot.Win10Hotspot", "Microsoft.Windows.SDK.NET", "WinRT.Runtime" };
 
         private static readonly Lazy<Type?> ImplType = new(() =>
         {
@@ -21,6 +31,7 @@ namespace Sytazo.Hotspot.Win10Hotspot
 
             try
             {
+                AssemblyLoadContext.Default.Resolving += LoadPluginAssembly;
                 return Type.GetType(ImplTypeName, false);
             }
             catch (Exception ex)
@@ -32,11 +43,24 @@ namespace Sytazo.Hotspot.Win10Hotspot
 
         private readonly IWin10HotspotHelper? _impl;
 
+        private static Assembly? LoadPluginAssembly(AssemblyLoadContext context, AssemblyName name)
+        {
+            var path = Path.Combine(AppContext.BaseDirectory, name.Name + ".dll");
+            return PluginAssemblies.Contains(name.Name) && File.Exists(path) ? context.LoadFromAssemblyPath(path) : null;
+        }
+
         public Win10HotspotHelper()
         {
             if (ImplType.Value is { } type)
             {
-                _impl = Activator.CreateInstance(type, true) as IWin10HotspotHelper;
+                try
+                {
+                    _impl = Activator.CreateInstance(type, true) as IWin10HotspotHelper;
+                }
+                catch (Exception ex)
+                {
+                    HotspotLog.Warn("Create Win10Hotspot Failed:", ex);
+                }
             }
         }
 
