@@ -13,5 +13,14 @@ namespace Sytazo.Windows
     {
         public static Brush CreateAttachedBrush(Rectangle target, BitmapSource image, Thickness imageThickness) =>
             new ImageBrush(image) { Stretch = Stretch.Fill };
+
+        /// <summary>
+        /// A brush painting <paramref name="source"/> stretched over the element, or
+        /// <paramref name="background"/> without an image; the edge insets are not kept.
+        /// </summary>
+        public static Brush CreateAttachedBrush(FrameworkElement target, ImageSource source, Thickness edge, Brush background)
+        {
+            return source == null ? background : new ImageBrush(source) { Stretch = Stretch.Fill };
+        }
     }
 }
