@@ -7,7 +7,7 @@ using System.Windows.Shapes;
 namespace Sytazo.Windows
 {
     /// <summary>
-    /// Nine-grid image brushes for frames; the edge insets are not kept.
+    /// Nine-grid image brushes for frames.
     /// </summary>
     public static class FillImageExtension
     {
@@ -16,9 +16,11 @@ namespace Sytazo.Windows
 
         /// <summary>
         /// A brush painting <paramref name="source"/> stretched over the element, or
-        /// <paramref name="background"/> without an image.
+        /// <paramref name="background"/> without an image; the edge insets are not kept.
         /// </summary>
-        public static Brush CreateAttachedBrush(FrameworkElement target, ImageSource source, Thickness edge, Brush background) =>
-            source == null ? background : new ImageBrush(source) { Stretch = Stretch.Fill };
+        public static Brush CreateAttachedBrush(FrameworkElement target, ImageSource source, Thickness edge, Brush background)
+        {
+            return source == null ? background : new ImageBrush(source) { Stretch = Stretch.Fill };
+        }
     }
 }
