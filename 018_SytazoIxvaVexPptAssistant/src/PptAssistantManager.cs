@@ -324,9 +324,11 @@ public static class PptAssistantManager
 
     private static void OnShowPerceptionResult(System.Windows.Controls.Control control)
     {
-        // The anchor is the control's horizontal centre, 8 units above its top edge, in screen
-        // coordinates. A control 120 wide gives the local point (60, -8).
-        var screenPoint = control.PointToScreen(new Point(control.ActualWidth / 2, -8));
-        _pptService?.ShowPerceptionResult(screenPoint);
+        // The anchor is the control's horizontal centre, 8 units above its top edge. A control 120
+        // wide gives the local point (60, -8). The perception service takes it relative (0..1) to
+        // the slide image, which the overlay window covers during the show.
+        var window = Window.GetWindow(control);
+        var anchor = control.TranslatePoint(new Point(control.ActualWidth / 2, -8), window);
+        _pptService?.ShowPerceptionResult(new Point(anchor.X / window.ActualWidth, anchor.Y / window.ActualHeight));
     }
 }
