@@ -7,7 +7,7 @@ namespace Sytazo.IxvaVex.Api
     /// <summary>
     /// Event reporting and feedback.
     /// </summary>
-    public interface IInfoCollection
+    public interface IInfoCollection : Sytazo.Net.WebServices.EventReport.IEventReporter
     {
         Task CacheDataAsync();
 

@@ -31,6 +31,9 @@ namespace Sytazo.Configurations
         protected double? GetDouble(string key)
             => double.TryParse(GetString(key), NumberStyles.Float, CultureInfo.InvariantCulture, out var value) ? value : null;
 
+        protected T? GetValue<T>(string key) where T : struct, System.Enum
+            => System.Enum.TryParse<T>(GetString(key), true, out var value) ? value : null;
+
         protected void SetValue(object? value, string key)
             => _repo?.SetValue($"{SectionName}.{key}", value is null ? null : System.Convert.ToString(value, CultureInfo.InvariantCulture));
     }

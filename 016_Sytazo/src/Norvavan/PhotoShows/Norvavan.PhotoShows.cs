@@ -41,14 +41,6 @@ namespace Sytazo.Norvavan.PhotoShows
 
         public int Width { get; set; }
     }
-    public class TransformPhotoInfo : NotifyInfo
-    {
-        public string Id { get; set; }
-
-        public int Rotation { get; set; }
-
-        public double[] Transform { get; set; } = new double[9];
-    }
     public class StartupPhotoShowsInfo : NotifyInfo
     {
         public int DownloadType { get; set; }

@@ -48,7 +48,7 @@ namespace Sytazo.Norvavan.PhotoShows
         public void 执行(T 参数, bool 是否是关键消息 = false)
         {
             var 当前的时间戳 = Stopwatch.GetTimestamp();
-            var 距离上次发送的实际时间间隔 = TimeSpan.FromTicks(当前的时间戳 - _最近一次执行时的时间戳);
+            var 距离上次发送的实际时间间隔 = Stopwatch.GetElapsedTime(_最近一次执行时的时间戳, 当前的时间戳);
 
             // The new argument is merged into any pending one before the gap check, so a run
             // always carries everything held back.
