@@ -19,6 +19,12 @@ namespace Sytazo.Paint.Framework
             _elements = elements.ToArray();
         }
 
+        public AddElementsOperation(Slide slide, params Element[] elements) : this(slide, (IEnumerable<Element>) elements)
+        {
+        }
+
+        public IReadOnlyList<Element> Elements => _elements;
+
         protected override void OnUndo() => _slide.Remove(_elements);
 
         protected override void OnRedo() => _slide.Add(_elements);

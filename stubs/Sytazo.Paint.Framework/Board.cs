@@ -11,7 +11,7 @@ namespace Sytazo.Paint.Framework
     /// <summary>
     /// The board control: slides, content scale/offset, current mode and undo history.
     /// </summary>
-    public class Board : Control
+    public partial class Board : Control
     {
         public static readonly DependencyProperty SlideSizeProperty = DependencyProperty.Register(
             nameof(SlideSize), typeof(Size), typeof(Board), new PropertyMetadata(new Size(1920, 1080)));
@@ -24,9 +24,17 @@ namespace Sytazo.Paint.Framework
             set => SetValue(SlideSizeProperty, value);
         }
 
-        public double ContentScaleX { get; set; } = 1;
+        public double ContentScaleX
+        {
+            get => (double) GetValue(ContentScaleXProperty);
+            set => SetValue(ContentScaleXProperty, value);
+        }
 
-        public double ContentScaleY { get; set; } = 1;
+        public double ContentScaleY
+        {
+            get => (double) GetValue(ContentScaleYProperty);
+            set => SetValue(ContentScaleYProperty, value);
+        }
 
         public double ContentScale
         {
@@ -35,16 +43,30 @@ namespace Sytazo.Paint.Framework
             {
                 ContentScaleX = value;
                 ContentScaleY = value;
+                SetValue(ContentScaleProperty, value);
             }
         }
 
-        public Vector ContentOffset { get; set; }
+        public Vector ContentOffset
+        {
+            get => (Vector) GetValue(ContentOffsetProperty);
+            set => SetValue(ContentOffsetProperty, value);
+        }
 
         public FittingMode ContentFitting { get; set; }
 
         public BoardViewbox Viewbox { get; } = new BoardViewbox();
 
-        public Mode? Mode { get; set; }
+        public Mode? Mode
+        {
+            get => _mode;
+            set
+            {
+                var old = _mode;
+                _mode = value;
+                ModeChanged?.Invoke(this, new RoutedPropertyChangedEventArgs<Mode?>(old, value));
+            }
+        }
 
         public IList<Slide> Slides { get; } = new List<Slide>();
 

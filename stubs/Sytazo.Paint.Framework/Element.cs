@@ -12,7 +12,7 @@ namespace Sytazo.Paint.Framework
     /// <summary>
     /// Base of every board element: bounds, rotation, effects, extensions and selection state.
     /// </summary>
-    public class Element : FrameworkElement, System.ComponentModel.INotifyPropertyChanged
+    public partial class Element : FrameworkElement, System.ComponentModel.INotifyPropertyChanged
     {
         public static readonly RoutedEvent BoundsChanged2Event = EventManager.RegisterRoutedEvent(
             "BoundsChanged2", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(Element));

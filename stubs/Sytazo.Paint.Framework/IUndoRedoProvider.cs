@@ -8,5 +8,9 @@ namespace Sytazo.Paint.Framework
         void Insert(IOperation operation);
 
         IUndoRedoTransaction BeginTransaction();
+
+        void Undo(int levels = 1);
+
+        void ClearAll();
     }
 }

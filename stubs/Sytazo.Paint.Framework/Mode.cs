@@ -7,7 +7,7 @@ namespace Sytazo.Paint.Framework
     /// <summary>
     /// A board input mode: receives the input of the current slide while switched on.
     /// </summary>
-    public abstract class Mode : DependencyObject
+    public abstract partial class Mode : DependencyObject
     {
         protected Mode()
             : this(new ModeSettings())
@@ -61,6 +61,27 @@ namespace Sytazo.Paint.Framework
         protected virtual void OnDeviceMove(ModeInputEventArgs e)
         {
         }
+
+        protected virtual void OnDeviceDown(ModeInputEventArgs e)
+        {
+        }
+
+        protected virtual void OnDeviceUp(ModeInputEventArgs e)
+        {
+        }
+
+        protected virtual void OnDeviceHover(ModeInputEventArgs e)
+        {
+        }
+
+        /// <summary>
+        /// Hands one input of the board to the mode.
+        /// </summary>
+        public void RaiseDeviceDown(ModeInputEventArgs e) => OnDeviceDown(e);
+
+        public void RaiseDeviceMove(ModeInputEventArgs e) => OnDeviceMove(e);
+
+        public void RaiseDeviceUp(ModeInputEventArgs e) => OnDeviceUp(e);
 
         protected virtual void OnElementClicked(ModeInputEventArgs e)
         {

@@ -19,6 +19,19 @@ namespace Sytazo.Paint.Framework
 
         public Slide? Slide { get; set; }
 
+        /// <summary>
+        /// The device id: -1 for the mouse, else the touch or stylus id.
+        /// </summary>
+        public int Id { get; set; } = -1;
+
+        /// <summary>
+        /// The points of this input, in slide coordinates.
+        /// </summary>
+        public System.Windows.Input.StylusPointCollection? StylusPoints { get; set; }
+
+        public System.Windows.Input.StylusPointCollection GetStylusPoints() =>
+            StylusPoints ?? new System.Windows.Input.StylusPointCollection { new System.Windows.Input.StylusPoint(Position.X, Position.Y) };
+
         public Point Position { get; }
 
         public DeviceType Type { get; }

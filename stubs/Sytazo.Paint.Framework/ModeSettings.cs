@@ -5,7 +5,7 @@ namespace Sytazo.Paint.Framework
     /// <summary>
     /// Behaviour of the board while a mode is on.
     /// </summary>
-    public class ModeSettings
+    public partial class ModeSettings
     {
         public bool IsTouchCursorVisible { get; set; } = true;
     }

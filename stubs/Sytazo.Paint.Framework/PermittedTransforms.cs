@@ -46,5 +46,7 @@ namespace Sytazo.Paint.Framework
         Transformable = 1L << 36,
         Translating2D = 1L << 37,
         Translating2DInPlane = 1L << 38,
+        FlipHorizontal = 1L << 39,
+        All = -1L,
     }
 }

@@ -14,7 +14,7 @@ namespace Sytazo.Paint.Framework
     /// <summary>
     /// One page of the board: its elements, selection and layers.
     /// </summary>
-    public class Slide : Canvas
+    public partial class Slide : Canvas
     {
         public static readonly RoutedEvent ElementsChangedEvent = EventManager.RegisterRoutedEvent(
             "ElementsChanged", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(Slide));

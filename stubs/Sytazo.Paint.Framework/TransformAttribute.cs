@@ -9,6 +9,11 @@ namespace Sytazo.Paint.Framework
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class TransformAttribute : Attribute
     {
+        /// <summary>
+        /// Every transform.
+        /// </summary>
+        public const long All = -1L;
+
         public TransformAttribute(PermittedTransforms permittedTransforms) => PermittedTransforms = permittedTransforms;
 
         public PermittedTransforms PermittedTransforms { get; }

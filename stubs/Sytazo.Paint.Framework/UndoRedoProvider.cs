@@ -33,6 +33,19 @@ namespace Sytazo.Paint.Framework
             return true;
         }
 
+        void IUndoRedoProvider.Undo(int levels)
+        {
+            for (int i = 0; i < levels && Undo(); i++)
+            {
+            }
+        }
+
+        public void ClearAll()
+        {
+            _undo.Clear();
+            _redo.Clear();
+        }
+
         public bool Redo()
         {
             if (_redo.Count == 0)

@@ -9,3 +9,4 @@ namespace Sytazo.Compatible.Text { internal static class NamespaceHolder { } }
 namespace Sytazo.Extensions { internal static class NamespaceHolder { } }
 namespace Sytazo.Core { internal static class NamespaceHolder { } }
 namespace Sytazo.Net.Core.Extensions { internal static class NamespaceHolder { } }
+namespace Sytazo.Reflection { internal static class NamespaceHolder { } }

@@ -9,6 +9,11 @@ namespace Sytazo.Paint.Framework.Operations
     {
         protected ElementOperation(Element element) : base(Slide.GetSlide(element)?.Id ?? string.Empty) => Element = element;
 
+        /// <summary>
+        /// An undoable change to elements of the slide, which the subclass keeps itself.
+        /// </summary>
+        protected ElementOperation(Slide slide) : base(slide.Id) => Element = null!;
+
         public Element Element { get; }
     }
 }

@@ -15,7 +15,7 @@ namespace Sytazo.Paint.Framework.Operations
         /// <summary>
         /// The slide the change was made on, while it is alive.
         /// </summary>
-        protected Slide? GetSlide() => Slide.FindById(SlideId);
+        public Slide? GetSlide() => Slide.FindById(SlideId);
 
         public void Undo() => OnUndo();
 

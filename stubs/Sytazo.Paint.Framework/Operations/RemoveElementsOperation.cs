@@ -16,6 +16,10 @@ namespace Sytazo.Paint.Framework.Operations
             _elements = elements;
         }
 
+        public RemoveElementsOperation(Slide slide, System.Collections.Generic.IEnumerable<Element> elements) : this(slide, System.Linq.Enumerable.ToArray(elements))
+        {
+        }
+
         protected override void OnUndo() => _slide.Add(_elements);
 
         protected override void OnRedo() => _slide.Remove(_elements);

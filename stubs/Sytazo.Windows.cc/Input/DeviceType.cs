@@ -7,5 +7,6 @@ namespace Sytazo.Windows.Input
         Mouse,
         Stylus,
         Touch,
+        Dual,
     }
 }

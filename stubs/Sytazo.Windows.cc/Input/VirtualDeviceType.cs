@@ -9,5 +9,7 @@ namespace Sytazo.Windows.Input
         Cancelled,
         Pen,
         Touch,
+        Stylus,
+        Magic,
     }
 }

@@ -15,6 +15,18 @@ namespace Sytazo.Windows.Media
         private string? _fileName;
         private Rect _viewbox = new Rect(0, 0, 1, 1);
 
+        public static readonly DependencyProperty RenderingModeProperty = DependencyProperty.RegisterAttached(
+            "RenderingMode", typeof(BitmapRenderingMode), typeof(FlexibleImage),
+            new FrameworkPropertyMetadata(BitmapRenderingMode.HighQuality, FrameworkPropertyMetadataOptions.Inherits,
+                (d, e) => RenderOptions.SetBitmapScalingMode(d, (BitmapRenderingMode)e.NewValue == BitmapRenderingMode.LowQuality ? BitmapScalingMode.LowQuality : BitmapScalingMode.HighQuality)));
+
+        /// <summary>
+        /// The scaling quality of the images inside the element.
+        /// </summary>
+        public static void SetRenderingMode(DependencyObject element, BitmapRenderingMode value) => element.SetValue(RenderingModeProperty, value);
+
+        public static BitmapRenderingMode GetRenderingMode(DependencyObject element) => (BitmapRenderingMode)element.GetValue(RenderingModeProperty);
+
         public FlexibleImage()
         {
             Stretch = Stretch.Fill;

@@ -11,6 +11,16 @@ namespace Sytazo.Windows.Threading
     {
         private readonly DispatcherTimer _timer;
 
+        /// <summary>
+        /// Runs the action once after the delay, on the current dispatcher.
+        /// </summary>
+        public static DispatcherTask Start(double milliseconds, Action action)
+        {
+            var task = new DispatcherTask(Math.Max(0, milliseconds), action);
+            task.Run();
+            return task;
+        }
+
         public DispatcherTask(double milliseconds, Action action)
         {
             _timer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(milliseconds) };

@@ -4,7 +4,6 @@ using Sytazo.Paint.Framework;
 using Sytazo.Paint.Inks;
 using Sytazo.Paint.Settings;
 using Sytazo.Windows.Threading;
-using InteractiveData.InjectAgency;
 using System;
 using System.Linq;
 using System.Windows;
@@ -127,7 +126,7 @@ namespace Sytazo.Norvavan.PhotoShows
                     case 1:
                         // The setting is read on each stroke start, so a change applies from the
                         // next stroke.
-                        _pointGenerator.IsEnabled = AppConfigurator.Of<PhotoShowsConfiguration>().UseBezierInterpolation;
+                        _pointGenerator.IsEnabled = InteractiveData.InjectAgency.AppConfigurator.Of<PhotoShowsConfiguration>().UseBezierInterpolation;
                         var startPoint = _pointGenerator.Start(new Point(x, y));
                         this.Down(positionInfo.Ink, startPoint.X, startPoint.Y, positionInfo.InkAttributes);
                         break;
@@ -208,7 +207,7 @@ namespace Sytazo.Norvavan.PhotoShows
         private void AddInkToLayer(Ink ink)
         {
             // With RealTime, strokes are smoothed while they are being drawn.
-            if (AppConfigurator.Of<PhotoShowsConfiguration>().InkFitToCurve is ActionMoment.RealTime)
+            if (InteractiveData.InjectAgency.AppConfigurator.Of<PhotoShowsConfiguration>().InkFitToCurve is ActionMoment.RealTime)
             {
                 ink.InnerStroke.DrawingAttributes.FitToCurve = true;
             }
@@ -228,7 +227,7 @@ namespace Sytazo.Norvavan.PhotoShows
         private void AddToSlide(Ink ink)
         {
             // Any setting other than the default smooths the stroke when it is committed.
-            if (AppConfigurator.Of<PhotoShowsConfiguration>().InkFitToCurve != default(ActionMoment))
+            if (InteractiveData.InjectAgency.AppConfigurator.Of<PhotoShowsConfiguration>().InkFitToCurve != default(ActionMoment))
             {
                 ink.InnerStroke.DrawingAttributes.FitToCurve = true;
             }

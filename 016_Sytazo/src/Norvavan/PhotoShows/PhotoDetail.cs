@@ -154,14 +154,14 @@ namespace Sytazo.Norvavan.PhotoShows
 
                     // A null error (for example, a plain HTTP failure that has only Html) always
                     // maps to Other.
-                    DownloadFailed?.Invoke(this, ret.Error != null ? (Win32Error.IsOutofMemoryOrNameOverLength(ret.Error.HResult) ? ErrorState.OutOfMemory : ErrorState.Other) : ErrorState.Other);
+                    DownloadFailed?.Invoke(this, ret.Error != null ? (Win32Error.IsOutofMemoryOrNameOverLength(ret.Error.HResult) ? ErrorState.OutOfMemoryOrNameOverLength : ErrorState.Other) : ErrorState.Other);
                 }
             }
             catch (Exception ex)
             {
                 Log.Error("照片上传模块：下载照片出错", ex);
 
-                DownloadFailed?.Invoke(this, Win32Error.IsOutofMemoryOrNameOverLength(ex.HResult) ? ErrorState.OutOfMemory : ErrorState.Other);
+                DownloadFailed?.Invoke(this, Win32Error.IsOutofMemoryOrNameOverLength(ex.HResult) ? ErrorState.OutOfMemoryOrNameOverLength : ErrorState.Other);
             }
             finally
             {

@@ -107,7 +107,7 @@ namespace Sytazo.Norvavan.PhotoShows
 
         private void PhotoDetail_DownloadFailed(object sender, ErrorState e)
         {
-            FailedText = Lang.Get(e == ErrorState.OutOfMemory ? "Lang.PhotoShows.Downloading.OutOfMemory" : "Lang.PhotoShows.Downloading.Failed");
+            FailedText = Lang.Get(e == ErrorState.OutOfMemoryOrNameOverLength ? "Lang.PhotoShows.Downloading.OutOfMemory" : "Lang.PhotoShows.Downloading.Failed");
             State = DownloadState.DownloadFailed;
             Progress = 0;
         }

@@ -290,7 +290,7 @@ namespace Sytazo.Norvavan.PhotoShows
             return (targetRect.BottomRight - targetRect.TopLeft).Length / sourceDiagonal.Length;
         }
 
-        public static Matrix FixMatrixOriginFromElementToSlide(Element element, Matrix matrix)
+        public static Matrix FixMatrixOriginFromElementToSlide(this Element element, Matrix matrix)
         {
             var scale = matrix.M11;
             var rotatedBounds = GetElementRotatedBounds(element);
@@ -300,7 +300,7 @@ namespace Sytazo.Norvavan.PhotoShows
             return matrix;
         }
 
-        public static Matrix FixMatrixOriginFromSlideToElement(Element element, Matrix matrix)
+        public static Matrix FixMatrixOriginFromSlideToElement(this Element element, Matrix matrix)
         {
             var scale = matrix.M11;
             var rotatedBounds = GetElementRotatedBounds(element);
@@ -308,7 +308,7 @@ namespace Sytazo.Norvavan.PhotoShows
             return matrix;
         }
 
-        public static Rect GetElementRotatedBounds(Element element)
+        public static Rect GetElementRotatedBounds(this Element element)
         {
             // A rotation is treated as sideways when it is nearest to an odd multiple of 90°.
             // Example: 85° counts as sideways, 40° does not.
@@ -428,7 +428,7 @@ namespace Sytazo.Norvavan.PhotoShows
             }
         }
 
-        public static Matrix CalcDeltaTransform(Matrix oldTransform, Matrix newTransform)
+        public static Matrix CalcDeltaTransform(this Matrix oldTransform, Matrix newTransform)
         {
             // A matrix that cannot be inverted makes Invert throw. This happens with a zero scale.
             var minvold = oldTransform; minvold.Invert();
@@ -442,7 +442,7 @@ namespace Sytazo.Norvavan.PhotoShows
         /// <param name="board">当前展示白板。</param>
         /// <param name="inkAttributes">需要进行配置的笔迹信息。</param>
         /// <returns>转换完毕后的画笔设置。</returns>
-        public static InkBoardSettings InkAttributesToBoardSettings(Board board, InkAttributesInfo inkAttributes)
+        public static InkBoardSettings InkAttributesToBoardSettings(this Board board, InkAttributesInfo inkAttributes)
         {
             InkBoardSettings inkSettings = new InkBoardSettings
             {
@@ -461,7 +461,7 @@ namespace Sytazo.Norvavan.PhotoShows
         /// <param name="board">当前展示白板。</param>
         /// <param name="inkSettings">需要进行转换的画笔设置。</param>
         /// <returns>转换完毕后的笔迹信息。</returns>
-        public static InkAttributesInfo BoardSettingsToInkAttributes(Board board, InkBoardSettings inkSettings)
+        public static InkAttributesInfo BoardSettingsToInkAttributes(this Board board, InkBoardSettings inkSettings)
         {
             InkAttributesInfo inkAttributes = new InkAttributesInfo
             {
@@ -510,7 +510,7 @@ namespace Sytazo.Norvavan.PhotoShows
         /// the page, the translation may only move it until an edge touches the page edge. On an
         /// axis where it fits, the requested translation is ignored and the photo is centred.
         /// </summary>
-        public static Matrix CalculateMatrixInLimits(Slide slide, Element element, double scale, double originX, double originY, double translationX, double translationY)
+        public static Matrix CalculateMatrixInLimits(this Slide slide, Element element, double scale, double originX, double originY, double translationX, double translationY)
         {
             var scaler = Matrix.Identity;
             // Scaling happens about the page centre that the caller passes in, not about the

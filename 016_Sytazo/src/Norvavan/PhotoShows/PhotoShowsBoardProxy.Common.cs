@@ -181,7 +181,7 @@ namespace Sytazo.Norvavan.PhotoShows
             // runs there after this await.
             await ThreadSwitcher.ResumeForegroundAsync(Board.Dispatcher);
             return new PhotoShowsBoardState(
-                Board.Mode is PhotoShowsWritingMode ? BoardState.Annotating : BoardState.NotAnnotate,
+                Board.Mode is PhotoShowsWritingMode ? BoardState.Annotation : BoardState.Select,
                 Board.BoardSettingsToInkAttributes(Board.GetSettings<InkBoardSettings>()),
                 IsShowingSinglePhoto ? Board.CurrentSlide.Id : null,
                 Board.Slides.ToDictionary(x => x.Id, x => GetPhotoState(x), StringComparer.Ordinal));
@@ -216,7 +216,7 @@ namespace Sytazo.Norvavan.PhotoShows
                 var mainElement = Board.GetSlideById(CurrentPhotoId).GetMainElement();
                 return new()
                 {
-                    PhotoPaths = new()
+                    PhotoPaths = new List<(string path, double rotation)>()
                     {
                         (mainElement?.PhotoFile?.FullName, mainElement?.Rotation ?? 0D)
                     }

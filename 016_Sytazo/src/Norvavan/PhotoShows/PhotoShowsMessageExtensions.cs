@@ -25,7 +25,7 @@ namespace Sytazo.Norvavan.PhotoShows
         /// Expects a row-major 3x3 array (M11 M21 OffsetX / M12 M22 OffsetY / 0 0 1). A singular
         /// matrix is rejected because it cannot be inverted when applied.
         /// </summary>
-        public static bool IsMessageArrayForMatrixValid(double[] transform)
+        public static bool IsMessageArrayForMatrixValid(this double[] transform)
         {
             if (transform == null || transform.Length != 9)
             {
@@ -56,7 +56,7 @@ namespace Sytazo.Norvavan.PhotoShows
         /// Only the translation is scaled. On a 1000-wide element, OffsetX 500 becomes 32767.5;
         /// scale and rotation terms are sent unchanged.
         /// </summary>
-        public static double[] SlideMatrixToMessageArray(Slide slide, Matrix matrix)
+        public static double[] SlideMatrixToMessageArray(this Slide slide, Matrix matrix)
         {
             var mainElement = slide.GetMainElement();
             if (mainElement != null)
@@ -78,7 +78,7 @@ namespace Sytazo.Norvavan.PhotoShows
             return new double[] { 1.0, 0, 0, 0, 1, 0, 0, 0, 1 };
         }
 
-        public static Matrix MessageArrayToSlideMatrix(Slide slide, double[] array)
+        public static Matrix MessageArrayToSlideMatrix(this Slide slide, double[] array)
         {
             var mainElement = slide.GetMainElement();
             if (mainElement != null)
@@ -98,7 +98,7 @@ namespace Sytazo.Norvavan.PhotoShows
             return Matrix.Identity;
         }
 
-        public static int SlideXToMessageX(Slide slide, double x)
+        public static int SlideXToMessageX(this Slide slide, double x)
         {
             var mainElement = slide.GetMainElement();
             if (mainElement != null)
@@ -118,7 +118,7 @@ namespace Sytazo.Norvavan.PhotoShows
             return (int)x;
         }
 
-        public static int SlideYToMessageY(Slide slide, double y)
+        public static int SlideYToMessageY(this Slide slide, double y)
         {
             var mainElement = slide.GetMainElement();
             if (mainElement != null)
@@ -132,7 +132,7 @@ namespace Sytazo.Norvavan.PhotoShows
             return (int)y;
         }
 
-        public static double MessageXToSlideX(Slide slide, int x)
+        public static double MessageXToSlideX(this Slide slide, int x)
         {
             var mainElement = slide.GetMainElement();
             if (mainElement != null)
@@ -146,7 +146,7 @@ namespace Sytazo.Norvavan.PhotoShows
             return x;
         }
 
-        public static double MessageYToSlideY(Slide slide, int y)
+        public static double MessageYToSlideY(this Slide slide, int y)
         {
             var mainElement = slide.GetMainElement();
             if (mainElement != null)

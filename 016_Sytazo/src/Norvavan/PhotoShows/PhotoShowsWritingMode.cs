@@ -5,7 +5,7 @@ using System.Windows.Input;
 using Sytazo.Paint.Framework;
 using Sytazo.Paint.Framework.Settings;
 using Sytazo.Paint.Inks;
-using Sytazo.Paint.Inks.InkSynchronizer;
+using static Sytazo.Paint.Inks.InkSynchronizer;
 using Sytazo.Paint.Settings;
 using Sytazo.Windows.Input;
 

@@ -1038,14 +1038,14 @@ public class DynamicRenderer : StylusPlugIn, DynamicRenderer.IInkStrokeTipBuilde
                     var stylusPointCollection = inkRenderInfo.StrokeTipBuilder!.AddPoint(stylusPoint, stylusPointCollectionInfo.Timestamp);
                     if (stylusPointCollection is not null)
                     {
-                        StrokeVisual strokeVisual;
+                        Visual_.StrokeVisual strokeVisual;
                         if (this._shouldUseCustomStrokeVisualCreator)
                         {
                             strokeVisual = this.CreateStrokeVisual(strokeInfo, stylusPointCollection);
                         }
                         else
                         {
-                            strokeVisual = new StrokeVisual(strokeInfo.FillSolidColorBrush, strokeInfo.DrawingAttributes, stylusPointCollection);
+                            strokeVisual = new Visual_.StrokeVisual(strokeInfo.FillSolidColorBrush, strokeInfo.DrawingAttributes, stylusPointCollection);
                         }
 
                         inkRenderInfo.ContainerVisual.Children.Add(strokeVisual);
@@ -1068,9 +1068,9 @@ public class DynamicRenderer : StylusPlugIn, DynamicRenderer.IInkStrokeTipBuilde
             this.RenderPackets(stylusPointCollectionInfo);
         }
 
-        protected virtual StrokeVisual CreateStrokeVisual(StrokeInfo strokeInfo, StylusPointCollection stylusPointCollection)
+        protected virtual Visual_.StrokeVisual CreateStrokeVisual(StrokeInfo strokeInfo, StylusPointCollection stylusPointCollection)
         {
-            return new StrokeVisual(strokeInfo.FillSolidColorBrush, strokeInfo.DrawingAttributes, stylusPointCollection);
+            return new Visual_.StrokeVisual(strokeInfo.FillSolidColorBrush, strokeInfo.DrawingAttributes, stylusPointCollection);
         }
     }
 

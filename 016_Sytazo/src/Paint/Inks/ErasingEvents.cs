@@ -15,22 +15,22 @@ namespace Sytazo.Paint.Inks
         /// during type initialisation.
         /// </summary>
         public static readonly RoutedEvent ErasingStartingEvent = EventManager.RegisterRoutedEvent(
-            nameof(ErasingStarting), RoutingStrategy.Bubble, typeof(EventHandler<ErasingStartingRoutedEventArgs>),
+            "ErasingStarting", RoutingStrategy.Bubble, typeof(EventHandler<ErasingStartingRoutedEventArgs>),
             typeof(Board));
 
         public static readonly RoutedEvent ErasingStartedEvent = EventManager.RegisterRoutedEvent(
-            nameof(ErasingStarted), RoutingStrategy.Bubble, typeof(EventHandler<ErasingStartedRoutedEventArgs>),
+            "ErasingStarted", RoutingStrategy.Bubble, typeof(EventHandler<ErasingStartedRoutedEventArgs>),
             typeof(Board));
 
         public static readonly RoutedEvent ErasingCompletedEvent = EventManager.RegisterRoutedEvent(
-            nameof(ErasingCompleted), RoutingStrategy.Bubble, typeof(EventHandler<ErasingCompletedRoutedEventArgs>),
+            "ErasingCompleted", RoutingStrategy.Bubble, typeof(EventHandler<ErasingCompletedRoutedEventArgs>),
             typeof(Board));
 
         /// <summary>
         /// Canceled bubbles like the others, so ancestors see cancellation as well as completion.
         /// </summary>
         public static readonly RoutedEvent ErasingCanceledEvent = EventManager.RegisterRoutedEvent(
-            nameof(ErasingCanceled), RoutingStrategy.Bubble, typeof(EventHandler<ErasingCanceledRoutedEventArgs>),
+            "ErasingCanceled", RoutingStrategy.Bubble, typeof(EventHandler<ErasingCanceledRoutedEventArgs>),
             typeof(Board));
 
         /// <summary>

@@ -6,6 +6,7 @@ using System.Windows.Input;
 using System.Windows.Ink;
 using System.Windows.Media;
 using Sytazo.ComponentModel;
+using DebuggingProperties = Sytazo.Paint.Framework.DebuggingProperties;
 using Sytazo.Diagnostics.Trace;
 using Sytazo.Paint.Framework;
 using Sytazo.Paint.Framework.Settings;

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Windows.Input;
 using System.Windows.Media;
 using Sytazo.ComponentModel;
+using DebuggingProperties = Sytazo.Paint.Framework.DebuggingProperties;
 using Sytazo.Paint.Framework;
 using Sytazo.Paint.Framework.Settings;
 using Sytazo.Paint.Inks;

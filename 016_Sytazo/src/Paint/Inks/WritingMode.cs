@@ -294,7 +294,7 @@ namespace Sytazo.Paint.Inks
         /// <summary>
         ///     响应墨迹取消。
         /// </summary>
-        protected internal virtual void OnWritingCanceled(int deviceId, Element? ink)
+        protected internal virtual void OnWritingCanceled(int deviceId, Element? ink = null)
         {
 
         }

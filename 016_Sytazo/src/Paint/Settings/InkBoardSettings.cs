@@ -55,6 +55,16 @@ namespace Sytazo.Paint.Settings
             set => SetValue(ref _normalizeInkThickness, value, nameof(NormalizeInkThickness));
         }
 
+        /// <summary>
+        /// 图案笔的图案
+        /// </summary>
+        public System.Windows.Media.Imaging.BitmapImage InkImage { get; set; }
+
+        /// <summary>
+        /// 设置所属的白板
+        /// </summary>
+        public Sytazo.Paint.Framework.Board Board { get; set; }
+
         public void UpdateBoardSettings(BoardSettings boardSettings) => SetBoardSettingsFrom((InkBoardSettings)boardSettings);
 
         public void SetBoardSettingsFrom(InkBoardSettings other)
@@ -65,6 +75,7 @@ namespace Sytazo.Paint.Settings
             InkType = other.InkType;
             IgnorePressure = other.IgnorePressure;
             NormalizeInkThickness = other.NormalizeInkThickness;
+            InkImage = other.InkImage;
         }
 
         public new object MemberwiseClone() => base.MemberwiseClone();

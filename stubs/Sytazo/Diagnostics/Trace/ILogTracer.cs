@@ -10,5 +10,7 @@ namespace Sytazo.Diagnostics.Trace
         void Debug(string message);
 
         void Error(string message);
+
+        void Error(System.Exception exception);
     }
 }

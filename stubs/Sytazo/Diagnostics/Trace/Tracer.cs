@@ -24,6 +24,8 @@ namespace Sytazo.Diagnostics.Trace
             public void Debug(string message) => Sytazo.IO.Log.Debug(Format(message, _tags));
 
             public void Error(string message) => Sytazo.IO.Log.Error(Format(message, _tags));
+
+            public void Error(System.Exception exception) => Sytazo.IO.Log.Error(Format(exception.ToString(), _tags));
         }
     }
 }

@@ -75,6 +75,41 @@ namespace Sytazo.Net.WebServices
             return response.Content.Headers.ContentLength ?? -1;
         }
 
+        /// <summary>
+        /// Saves the body of a GET to the request's file, reporting the bytes received.
+        /// </summary>
+        public async Task<HttpResponse> DownloadFileAsync(DownloadFileRequest request, IProgress<DownloadProgress>? progress, CancellationToken cancellationToken)
+        {
+            request.ResolvedUrl = ResolveUrl(request, Host);
+            try
+            {
+                using var response = await Client.GetAsync(request.GetRequestUrl(), HttpCompletionOption.ResponseHeadersRead, cancellationToken).ConfigureAwait(false);
+                if (!response.IsSuccessStatusCode)
+                {
+                    return new HttpResponse(response.StatusCode, null) { Url = request.Url };
+                }
+
+                var total = response.Content.Headers.ContentLength ?? -1;
+                await using var source = await response.Content.ReadAsStreamAsync(cancellationToken).ConfigureAwait(false);
+                await using var target = File.Create(request.FilePath);
+                var buffer = new byte[81920];
+                long current = 0;
+                int read;
+                while ((read = await source.ReadAsync(buffer, cancellationToken).ConfigureAwait(false)) > 0)
+                {
+                    await target.WriteAsync(buffer.AsMemory(0, read), cancellationToken).ConfigureAwait(false);
+                    current += read;
+                    progress?.Report(new DownloadProgress(current, total));
+                }
+
+                return new HttpResponse(response.StatusCode, null) { Url = request.Url };
+            }
+            catch (Exception ex)
+            {
+                return new HttpResponse(0, ex) { Url = request.Url };
+            }
+        }
+
         private async Task<TResponse> SendAsync<TResponse>(HttpRequest request, RequestMethods defaultMethod, Func<HttpContent>? content,
             CancellationToken cancellationToken) where TResponse : HttpResponse, new()
         {

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Windows.Input;
 using Sytazo.Diagnostics.Annotations;
 using Sytazo.Paint.Framework;

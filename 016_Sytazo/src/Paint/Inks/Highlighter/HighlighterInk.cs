@@ -1,3 +1,7 @@
+using System;
+using System.Windows;
+using System.Windows.Media;
+using System.Windows.Ink;
 using System.Windows.Input;
 using Sytazo.Diagnostics.Annotations;
 using Sytazo.Paint.Framework;

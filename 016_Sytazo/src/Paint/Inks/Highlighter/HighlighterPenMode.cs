@@ -1,3 +1,5 @@
+using System;
+using System.Windows;
 using Sytazo.Paint.Framework;
 using Sytazo.Paint.Framework.Settings;
 using Sytazo.Paint.Inks.Storage;

@@ -16,7 +16,7 @@ namespace Sytazo.Paint.Inks.InkEffectModule
         /// <param name="inks">被添加笔锋效果的墨水集合</param>
         /// <param name="originMainPathBounds">生成前的 Path 的 Bounds 值</param>
         /// <returns></returns>
-        (List<Path>, Rect) Create(IEnumerable<Ink> inks, out Rect? originMainPathBounds);
+        (List<Path> Paths, Rect ActualBounds) Create(IEnumerable<Ink> inks, out Rect? originMainPathBounds);
 
         /// <summary>
         /// 获取之间偏移向量

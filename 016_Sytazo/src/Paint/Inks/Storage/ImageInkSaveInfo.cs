@@ -1,3 +1,4 @@
+using System;
 using Sytazo.Paint.Framework;
 using Sytazo.Storage;
 using Sytazo.Storage.Standard;

@@ -1,5 +1,5 @@
 using Sytazo.Diagnostics.Annotations;
-using Sytazo.Paint.Inks.DynamicInk;
+using Sytazo.Paint.Inks;
 using System.Collections.Generic;
 using System.Windows.Media;
 
@@ -12,7 +12,7 @@ namespace Sytazo.Paint.Inks.Visual_
         /// </summary>
         /// <param name="inkRender"></param>
         /// <returns></returns>
-        public static List<DrawingVisual> GetInkRenderDryingDrawVisual([NotNull] Sytazo.Paint.Inks.DynamicInk.DynamicRenderer.InkRenderInfo inkRender)
+        public static List<DrawingVisual> GetInkRenderDryingDrawVisual([NotNull] Sytazo.Paint.Inks.DynamicRenderer.InkRenderInfo inkRender)
         {
             // Returns visuals of strokes that are still drying, not ones that are fully rendered.
             return inkRender.StrokeVisualList.GetDryingDrawVisual();

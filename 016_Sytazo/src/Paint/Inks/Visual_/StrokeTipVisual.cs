@@ -3,7 +3,7 @@ using System.Windows.Ink;
 using Sytazo.Internal.Ink;
 using System.Windows.Input;
 using System.Windows.Media;
-using Sytazo.Paint.Inks.DynamicInk;
+using Sytazo.Paint.Inks;
 
 namespace Sytazo.Paint.Inks.Visual_
 {

@@ -339,7 +339,7 @@ namespace Sytazo.Paint.Inks.HighPrecision.Inking
             /// <para>创建墨迹的可视化对象。</para>
             /// <para>该方法会影响运行行为：更改会体现在 CreateInternalInk 和 Draw 等方法的内部逻辑上。</para>
             /// </summary>
-            protected override StrokeVisual CreateStrokeVisual(
+            protected override Visual_.StrokeVisual CreateStrokeVisual(
                 DynamicRenderer.StrokeInfo        strokeInfo, StylusPointCollection stylusPointCollection) =>
                 new HighPrecisionStrokeVisual(
                     strokeInfo.FillSolidColorBrush, strokeInfo.DrawingAttributes, stylusPointCollection, InkStrokeRender);
@@ -347,7 +347,7 @@ namespace Sytazo.Paint.Inks.HighPrecision.Inking
             private InkStrokeRender InkStrokeRender { get; }
         }
 
-        private class HighPrecisionStrokeVisual : StrokeVisual
+        private class HighPrecisionStrokeVisual : Visual_.StrokeVisual
         {
             private readonly DrawingAttributes _drawingAttributes;
             private readonly Brush             _brush;

@@ -1,0 +1,11 @@
+// Stand-in for Sytazo.Net.Http.DownloadFileRequest (the maker's HTTP library).
+namespace Sytazo.Net.Http
+{
+    /// <summary>
+    /// A GET whose body is saved to <see cref="FilePath"/>.
+    /// </summary>
+    public class DownloadFileRequest : HttpRequest
+    {
+        public string FilePath { get; set; } = string.Empty;
+    }
+}
