@@ -6,6 +6,20 @@ namespace Sytazo.Paint.Framework
     /// </summary>
     public abstract class CompositeMode : Mode
     {
+        /// <summary>
+        /// The operations that handle the mode's input, in order.
+        /// </summary>
+        protected System.Collections.Generic.IList<SelectionForBoardModeOperationBase> ModeOperations { get; } =
+            new System.Collections.Generic.List<SelectionForBoardModeOperationBase>();
+
+        protected override void OnSwitchOn()
+        {
+            foreach (var operation in ModeOperations)
+            {
+                operation.CurrentSlide = CurrentSlide!;
+            }
+        }
+
         protected CompositeMode()
         {
         }

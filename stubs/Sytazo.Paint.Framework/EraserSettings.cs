@@ -13,12 +13,15 @@ namespace Sytazo.Paint.Framework
         /// <summary>
         /// A rounded rectangle of the eraser's size.
         /// </summary>
-        public DrawingVisual CreateEraserVisual(Size size)
+        public FrameworkElement CreateEraserVisual(Size size) => new System.Windows.Controls.Border
         {
-            var visual = new DrawingVisual();
-            using var context = visual.RenderOpen();
-            context.DrawRoundedRectangle(Brushes.White, new Pen(Brushes.Gray, 1), new Rect(size), 4, 4);
-            return visual;
-        }
+            Width = size.Width,
+            Height = size.Height,
+            Background = Brushes.White,
+            BorderBrush = Brushes.Gray,
+            BorderThickness = new Thickness(1),
+            CornerRadius = new CornerRadius(4),
+            IsHitTestVisible = false,
+        };
     }
 }

@@ -15,15 +15,18 @@ namespace Sytazo.Paint.Framework
 
         public InstancePool(Func<T, bool> isFree) => _isFree = isFree;
 
-        public T GetOrCreate(Func<T> creator)
+        /// <summary>
+        /// A free instance of the pool, or a new one.
+        /// </summary>
+        public TItem Get<TItem>() where TItem : T, new()
         {
-            var item = _items.FirstOrDefault(_isFree);
-            if (item == null)
+            if (_items.OfType<TItem>().FirstOrDefault(x => _isFree(x)) is { } free)
             {
-                item = creator();
-                _items.Add(item);
+                return free;
             }
 
+            var item = new TItem();
+            _items.Add(item);
             return item;
         }
     }

@@ -2,7 +2,6 @@
 namespace Sytazo.Paint.Framework.Shapes { internal static class NamespaceHolder { } }
 namespace Sytazo.Paint.Framework.Rendering { internal static class NamespaceHolder { } }
 namespace Sytazo.Paint.Framework.Input.Behavior { internal static class NamespaceHolder { } }
-namespace Sytazo.Paint.Framework.Modes { internal static class NamespaceHolder { } }
 namespace Sytazo.Paint.Media { internal static class NamespaceHolder { } }
 namespace Sytazo.Paint.Utilities { internal static class NamespaceHolder { } }
 namespace Sytazo.Paint.Common { internal static class NamespaceHolder { } }

@@ -2,7 +2,6 @@
 namespace Sytazo.Fundamental.Extensions { internal static class NamespaceHolder { } }
 namespace Sytazo.Fundamental.Json { internal static class NamespaceHolder { } }
 namespace Sytazo.Configurations.Converters { internal static class NamespaceHolder { } }
-namespace Sytazo.Contracts { internal static class NamespaceHolder { } }
 namespace Sytazo.Compatible.Graphics.Media { internal static class NamespaceHolder { } }
 namespace Sytazo.Compatible.Input { internal static class NamespaceHolder { } }
 namespace Sytazo.Compatible.Text { internal static class NamespaceHolder { } }

@@ -8,6 +8,14 @@ namespace Sytazo.Paint.Framework
     {
         public Slide CurrentSlide { get; set; } = null!;
 
+        public event System.EventHandler<SelectEventArgs>? DragStartedEvent;
+
+        public event System.EventHandler<SelectEventArgs>? DragDeltaEvent;
+
+        public event System.EventHandler<SelectEventArgs>? DragCompletedEvent;
+
+        public event System.EventHandler<SelectEventArgs>? DragCancelEvent;
+
         protected abstract void ClearSelection();
 
         protected abstract void TapSelect(Element element);
@@ -52,8 +60,17 @@ namespace Sytazo.Paint.Framework
 
         public void Drag(ICollection<Element> elements)
         {
+            var args = new SelectEventArgs(new List<Element>(elements));
+            DragStartedEvent?.Invoke(this, args);
             ClearSelection();
             DragSelect(elements);
+            DragDeltaEvent?.Invoke(this, args);
+            DragCompletedEvent?.Invoke(this, args);
         }
+
+        /// <summary>
+        /// The drag was given up before it selected anything.
+        /// </summary>
+        public void CancelDrag() => DragCancelEvent?.Invoke(this, new SelectEventArgs(new List<Element>()));
     }
 }

@@ -74,6 +74,16 @@ namespace Sytazo.Paint.Framework.Operations
                 }
             }
 
+            /// <summary>
+            /// Starts recording the given elements only.
+            /// </summary>
+            public void RecordSource(IEnumerable<Element> elements)
+            {
+                _elements.Clear();
+                _before.Clear();
+                AppendRecordingSource(elements);
+            }
+
             public void AppendRecordingSource(IEnumerable<Element> elements)
             {
                 foreach (var element in elements)

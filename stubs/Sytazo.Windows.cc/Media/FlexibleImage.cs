@@ -25,6 +25,14 @@ namespace Sytazo.Windows.Media
         /// </summary>
         public static void SetRenderingMode(DependencyObject element, BitmapRenderingMode value) => element.SetValue(RenderingModeProperty, value);
 
+        public static readonly DependencyProperty OutOfTreeSizeProperty = DependencyProperty.RegisterAttached(
+            "OutOfTreeSize", typeof(Size), typeof(FlexibleImage), new FrameworkPropertyMetadata(Size.Empty, FrameworkPropertyMetadataOptions.Inherits));
+
+        /// <summary>
+        /// The size images inside the element are decoded at while they are not shown.
+        /// </summary>
+        public static void SetOutOfTreeSize(DependencyObject element, Size value) => element.SetValue(OutOfTreeSizeProperty, value);
+
         public static BitmapRenderingMode GetRenderingMode(DependencyObject element) => (BitmapRenderingMode)element.GetValue(RenderingModeProperty);
 
         public FlexibleImage()

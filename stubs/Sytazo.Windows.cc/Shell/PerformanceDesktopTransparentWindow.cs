@@ -1,5 +1,8 @@
 // Stand-in for Sytazo.Windows.Shell.PerformanceDesktopTransparentWindow (the maker's WPF library).
+using System;
+using System.Runtime.InteropServices;
 using System.Windows;
+using System.Windows.Interop;
 using System.Windows.Media;
 using Sytazo.Windows.Controls;
 
@@ -16,5 +19,37 @@ namespace Sytazo.Windows.Shell
             AllowsTransparency = true;
             Background = Brushes.Transparent;
         }
+
+        /// <summary>
+        /// Lets mouse and touch input pass through the whole window.
+        /// </summary>
+        protected void SetTransparentHitThrough() => SetExStyle(true);
+
+        /// <summary>
+        /// The window takes input again.
+        /// </summary>
+        protected void SetTransparentNotHitThrough() => SetExStyle(false);
+
+        private void SetExStyle(bool transparent)
+        {
+            var handle = new WindowInteropHelper(this).Handle;
+            if (handle == IntPtr.Zero)
+            {
+                return;
+            }
+
+            var style = GetWindowLong(handle, GwlExStyle);
+            style = transparent ? style | WsExTransparent : style & ~WsExTransparent;
+            SetWindowLong(handle, GwlExStyle, style);
+        }
+
+        private const int GwlExStyle = -20;
+        private const int WsExTransparent = 0x20;
+
+        [DllImport("user32.dll")]
+        private static extern int GetWindowLong(IntPtr hWnd, int nIndex);
+
+        [DllImport("user32.dll")]
+        private static extern int SetWindowLong(IntPtr hWnd, int nIndex, int dwNewLong);
     }
 }

@@ -17,6 +17,18 @@ namespace Sytazo.Configurations
                 : name;
         }
 
+        /// <summary>
+        /// A view over the given section; null for the class-name section.
+        /// </summary>
+        protected Configuration(string? sectionName)
+            : this()
+        {
+            if (sectionName != null)
+            {
+                SectionName = sectionName;
+            }
+        }
+
         public string SectionName { get; }
 
         internal void Attach(IConfigurationRepo repo) => _repo = repo;

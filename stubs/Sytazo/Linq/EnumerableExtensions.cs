@@ -67,14 +67,17 @@ namespace Sytazo.Linq
         /// <summary>
         /// Index of the first item matching <paramref name="predicate"/>, or -1.
         /// </summary>
-        public static int FirstIndexOf<T>(this IList<T> source, Func<T, bool> predicate)
+        public static int FirstIndexOf<T>(this IEnumerable<T> source, Func<T, bool> predicate)
         {
-            for (var i = 0; i < source.Count; i++)
+            var i = 0;
+            foreach (var item in source)
             {
-                if (predicate(source[i]))
+                if (predicate(item))
                 {
                     return i;
                 }
+
+                i++;
             }
 
             return -1;

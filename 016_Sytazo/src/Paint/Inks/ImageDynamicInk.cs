@@ -9,6 +9,7 @@ using System.Windows.Media.Imaging;
 using Sytazo.Diagnostics.Annotations;
 using Sytazo.Paint.Framework;
 using Sytazo.Paint.Settings;
+using Sytazo.Windows.Mathematics;
 using Sytazo.Windows.Mathematics.Geometries;
 using LineSegment = Sytazo.Windows.Mathematics.Geometries.LineSegment;
 

@@ -11,7 +11,7 @@ namespace Sytazo.Paint.Inks
     /// <summary>
     /// 静态笔迹元素
     /// </summary>
-    public class Ink : Element, IErasableInk
+    public class Ink : Element, IErasableInk, IIdDefinition
     {
         private Stroke _innerStroke;
 
@@ -53,8 +53,6 @@ namespace Sytazo.Paint.Inks
             get => InnerStroke?.GetBounds() ?? base.Bounds;
             set => base.Bounds = value;
         }
-
-        public void SetId(string id) => Id = id;
 
         public void OnErasingStarted() => IsErasing = true;
 

@@ -7,5 +7,10 @@ namespace Sytazo.Net.Http
     public class DownloadFileRequest : HttpRequest
     {
         public string FilePath { get; set; } = string.Empty;
+
+        /// <summary>
+        /// Milliseconds until the response headers must arrive; 0 for the client's default.
+        /// </summary>
+        public int TimeOut { get; set; }
     }
 }

@@ -78,15 +78,25 @@ namespace Sytazo.Net.WebServices
         /// <summary>
         /// Saves the body of a GET to the request's file, reporting the bytes received.
         /// </summary>
-        public async Task<HttpResponse> DownloadFileAsync(DownloadFileRequest request, IProgress<DownloadProgress>? progress, CancellationToken cancellationToken)
+        public Task<HttpResponse> DownloadFileAsync(DownloadFileRequest request, IProgress<DownloadProgress>? progress, CancellationToken cancellationToken)
+            => DownloadFileAsync<HttpResponse>(request, progress, cancellationToken);
+
+        public async Task<TResponse> DownloadFileAsync<TResponse>(DownloadFileRequest request, IProgress<DownloadProgress>? progress, CancellationToken cancellationToken)
+            where TResponse : HttpResponse, new()
         {
             request.ResolvedUrl = ResolveUrl(request, Host);
             try
             {
-                using var response = await Client.GetAsync(request.GetRequestUrl(), HttpCompletionOption.ResponseHeadersRead, cancellationToken).ConfigureAwait(false);
+                using var timeout = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
+                if (request.TimeOut > 0)
+                {
+                    timeout.CancelAfter(request.TimeOut);
+                }
+
+                using var response = await Client.GetAsync(request.GetRequestUrl(), HttpCompletionOption.ResponseHeadersRead, timeout.Token).ConfigureAwait(false);
                 if (!response.IsSuccessStatusCode)
                 {
-                    return new HttpResponse(response.StatusCode, null) { Url = request.Url };
+                    return new TResponse { StatusCode = response.StatusCode, Url = request.Url };
                 }
 
                 var total = response.Content.Headers.ContentLength ?? -1;
@@ -102,11 +112,11 @@ namespace Sytazo.Net.WebServices
                     progress?.Report(new DownloadProgress(current, total));
                 }
 
-                return new HttpResponse(response.StatusCode, null) { Url = request.Url };
+                return new TResponse { StatusCode = response.StatusCode, Url = request.Url };
             }
             catch (Exception ex)
             {
-                return new HttpResponse(0, ex) { Url = request.Url };
+                return new TResponse { Error = ex, Url = request.Url };
             }
         }
 

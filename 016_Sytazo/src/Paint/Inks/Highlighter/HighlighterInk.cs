@@ -1,4 +1,6 @@
 using System;
+using System.Globalization;
+using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Ink;
@@ -91,7 +93,8 @@ public class HighlighterInk : Element, IInk, ISavable<HighlighterInkSaveInfo>, I
       Points = innerStroke.StylusPoints,
       Thickness = innerStroke.DrawingAttributes.Width,
       Foreground = innerStroke.DrawingAttributes.Color,
-      HighlighterOpacity = HighlighterOpacity
+      HighlighterOpacity = HighlighterOpacity,
+      ClipGeometry = (ClipGeometry ?? Geometry.Empty).GetFlattenedPathGeometry().ToString(CultureInfo.InvariantCulture)
     };
     saveInfo.SetType(HighlighterInkType);
     return saveInfo;
@@ -154,4 +157,10 @@ public class HighlighterInkSaveInfo : InkSaveInfo {
   /// </summary>
   [SaveInfoMember("HighlighterOpacity", Description = "荧光笔透明度", IsRuntime = true)]
   public double HighlighterOpacity { get; set; }
+
+  /// <summary>
+  /// 蒙层的裁剪区域（路径标记语法）
+  /// </summary>
+  [SaveInfoMember("ClipGeometry")]
+  public string ClipGeometry { get; set; }
 }
