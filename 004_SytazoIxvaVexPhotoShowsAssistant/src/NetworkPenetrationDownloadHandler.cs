@@ -39,14 +39,16 @@ namespace Sytazo.IxvaVex.PhotoShowsAssistant
                     var handler = new SocketsHttpHandler
                     { ConnectCallback = (context, token) => new ValueTask<Stream>(new NetworkStream(client.Client, false)) };
                     using var httpClient = new HttpClient(handler);
+                    HttpStatusCode statusCode;
                     using (var file = File.OpenWrite(fullName))
                     {
-                        // The status code is not checked, so an error response body is written to
-                        // the file and the method still reports OK.
+                        // The phone's status is passed on, so an error page saved here is not
+                        // taken for the photo.
                         var response = await httpClient.GetAsync(url);
+                        statusCode = response.StatusCode;
                         await response.Content.CopyToAsync(file);
                     }
-                    return new HttpResponse(HttpStatusCode.OK, null);
+                    return new HttpResponse(statusCode, null);
                 }
                 catch (Exception e)
                 {
