@@ -10,7 +10,7 @@ namespace Sytazo.Windows
 {
     public static class MonitorExtensions
     {
-        public static MonitorInfo GetMonitor(this Visual visual)
+        public static Monitor GetMonitor(this Visual visual)
         {
             var hwnd = (PresentationSource.FromVisual(visual) as HwndSource)?.Handle ?? IntPtr.Zero;
             var monitor = MonitorFromWindow(hwnd, MonitorDefaultToNearest);
@@ -18,7 +18,7 @@ namespace Sytazo.Windows
             GetMonitorInfo(monitor, ref info);
             var factor = (hwnd == IntPtr.Zero ? Dpi.System.FactorX : GetDpiForWindow(hwnd) / 96.0);
             var r = info.rcMonitor;
-            return new MonitorInfo(new Rect(r.Left, r.Top, r.Right - r.Left, r.Bottom - r.Top), new Dpi(factor, factor));
+            return new Monitor(new Rect(r.Left, r.Top, r.Right - r.Left, r.Bottom - r.Top), new Dpi(factor, factor));
         }
 
         private const uint MonitorDefaultToNearest = 2;
