@@ -10,7 +10,7 @@ namespace Sytazo.IxvaVex.UI.Connection
 	/// </summary>
 	public partial class QrWindow : Window
 	{
-		public QrWindow(ImageSource qrCode, MonitorInfo monitor)
+		public QrWindow(ImageSource qrCode, Monitor monitor)
 		{
 			InitializeComponent();
 			QrImage.Source = qrCode;

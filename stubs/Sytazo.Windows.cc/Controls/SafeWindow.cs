@@ -5,8 +5,8 @@ using System.Windows;
 namespace Sytazo.Windows.Controls
 {
     /// <summary>
-    /// A window that can be shown and closed from anywhere on its thread: Show after Close does
-    /// nothing instead of throwing.
+    /// A window that can be closed more than once, and shown after closing, without throwing: Show
+    /// after Close does nothing.
     /// </summary>
     public class SafeWindow : Window
     {

@@ -8,18 +8,17 @@ namespace Sytazo.Windows.Threading
     public static class ThreadSwitcher
     {
         /// <summary>
-        /// Awaiting the result continues on <paramref name="dispatcher"/>'s thread (at once when
-        /// already there).
+        /// Awaiting this continues on the dispatcher's thread.
         /// </summary>
-        public static DispatcherThreadSwitcher ResumeForegroundAsync(Dispatcher dispatcher) => new(dispatcher);
+        public static DispatcherSwitcher ResumeForegroundAsync(this Dispatcher dispatcher) => new DispatcherSwitcher(dispatcher);
 
-        public readonly struct DispatcherThreadSwitcher : INotifyCompletion
+        public readonly struct DispatcherSwitcher : INotifyCompletion
         {
             private readonly Dispatcher _dispatcher;
 
-            public DispatcherThreadSwitcher(Dispatcher dispatcher) => _dispatcher = dispatcher;
+            public DispatcherSwitcher(Dispatcher dispatcher) => _dispatcher = dispatcher;
 
-            public DispatcherThreadSwitcher GetAwaiter() => this;
+            public DispatcherSwitcher GetAwaiter() => this;
 
             public bool IsCompleted => _dispatcher.CheckAccess();
 

@@ -17,6 +17,18 @@ namespace Sytazo.Configurations
                 : name;
         }
 
+        /// <summary>
+        /// A view over the given section; null for the class-name section.
+        /// </summary>
+        protected Configuration(string? sectionName)
+            : this()
+        {
+            if (sectionName != null)
+            {
+                SectionName = sectionName;
+            }
+        }
+
         public string SectionName { get; }
 
         internal void Attach(IConfigurationRepo repo) => _repo = repo;
@@ -30,6 +42,9 @@ namespace Sytazo.Configurations
 
         protected double? GetDouble(string key)
             => double.TryParse(GetString(key), NumberStyles.Float, CultureInfo.InvariantCulture, out var value) ? value : null;
+
+        protected T? GetValue<T>(string key) where T : struct, System.Enum
+            => System.Enum.TryParse<T>(GetString(key), true, out var value) ? value : null;
 
         protected void SetValue(object? value, string key)
             => _repo?.SetValue($"{SectionName}.{key}", value is null ? null : System.Convert.ToString(value, CultureInfo.InvariantCulture));

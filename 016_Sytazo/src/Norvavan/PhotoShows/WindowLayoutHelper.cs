@@ -93,7 +93,7 @@ namespace Sytazo.Norvavan.PhotoShows
             }
             Rectangle rect = default;
             // A failed GetWindowRect counts as not visible.
-            if (User32.GetWindowRect(windowHandle, ref rect))
+            if (User32.GetWindowRect(windowHandle, out rect))
             {
                 var bounds = new Rect(rect.Left, rect.Top, rect.Width, rect.Height);
                 // Any overlap with any monitor is enough.

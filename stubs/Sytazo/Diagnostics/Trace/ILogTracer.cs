@@ -19,5 +19,7 @@ namespace Sytazo.Diagnostics.Trace
         void Error(string message, params string[] tags);
 
         void Error(Exception exception, string message, params string[] tags);
+
+        void Error(Exception exception);
     }
 }

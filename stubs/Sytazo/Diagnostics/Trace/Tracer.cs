@@ -42,6 +42,8 @@ namespace Sytazo.Diagnostics.Trace
                 TraceListener.Instance?.Trace(exception, message, Tags(tags));
             }
 
+            public void Error(Exception exception) => Error(exception, exception.Message);
+
             private void Write(TraceLevel level, string eventId, string message, string[] tags)
             {
                 if (level < TraceLevel)

@@ -4,6 +4,7 @@ namespace Sytazo.Windows.Native.Win32
 {
     public enum MonitorFlag : uint
     {
+        MONITOR_DEFAULTTOPRIMARY = 1,
         MONITOR_DEFAULTTONEAREST = 2,
     }
 }

@@ -7,5 +7,9 @@ namespace Sytazo.Windows.Native.Win32
         public int Top;
         public int Right;
         public int Bottom;
+
+        public int Width => Right - Left;
+
+        public int Height => Bottom - Top;
     }
 }
