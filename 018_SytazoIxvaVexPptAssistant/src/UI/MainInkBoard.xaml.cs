@@ -9,6 +9,7 @@ using Sytazo.Paint.Framework;
 using Sytazo.Paint.Framework.Settings;
 using Sytazo.Paint.Inks;
 using Sytazo.Paint.Settings;
+using SelectionMode = Sytazo.Paint.Framework.SelectionMode;
 
 namespace Sytazo.IxvaVex.PptAssistant.UI
 {

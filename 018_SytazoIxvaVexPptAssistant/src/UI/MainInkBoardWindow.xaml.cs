@@ -4,7 +4,7 @@ using System.Windows.Input;
 
 using Sytazo.Paint.Framework;
 
-using Sytazo.Windows.Controls;
+using Sytazo.Windows.Shell;
 
 namespace Sytazo.IxvaVex.PptAssistant.UI
 {

@@ -18,7 +18,11 @@ namespace Sytazo.Windows.Shell
             WindowStyle = WindowStyle.None;
             AllowsTransparency = true;
             Background = Brushes.Transparent;
+            // A choice made before the window has a handle is applied once it gets one.
+            SourceInitialized += (_, _) => SetExStyle(_isHitThrough);
         }
+
+        private bool _isHitThrough;
 
         /// <summary>
         /// Lets mouse and touch input pass through the whole window.
@@ -32,6 +36,7 @@ namespace Sytazo.Windows.Shell
 
         private void SetExStyle(bool transparent)
         {
+            _isHitThrough = transparent;
             var handle = new WindowInteropHelper(this).Handle;
             if (handle == IntPtr.Zero)
             {
