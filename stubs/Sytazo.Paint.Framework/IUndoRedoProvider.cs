@@ -11,6 +11,8 @@ namespace Sytazo.Paint.Framework
 
         void Undo(int levels = 1);
 
+        bool Redo() => false;
+
         void ClearAll();
     }
 }

@@ -10,5 +10,13 @@ namespace Sytazo.Windows.Shell
             window.WindowStyle = WindowStyle.None;
             window.WindowState = WindowState.Maximized;
         }
+
+        /// <summary>
+        /// Back to the window's normal size; the border style is left as it is.
+        /// </summary>
+        public static void EndFullScreen(Window window)
+        {
+            window.WindowState = WindowState.Normal;
+        }
     }
 }

@@ -8,7 +8,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Media;
-using WPF.Transparent;
 
 namespace Sytazo.Paint.DesktopMode;
 
