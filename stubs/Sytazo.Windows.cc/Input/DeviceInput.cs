@@ -23,6 +23,12 @@ namespace Sytazo.Windows.Input
             return actions;
         }
 
+        public static void CaptureDevice(UIElement element)
+        {
+            element.CaptureMouse();
+            element.CaptureStylus();
+        }
+
         public static void ReleaseDeviceCapture(UIElement element)
         {
             element.ReleaseMouseCapture();

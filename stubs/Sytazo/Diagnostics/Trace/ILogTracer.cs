@@ -1,16 +1,25 @@
 // Stand-in for Sytazo.Diagnostics.Trace.ILogTracer (the maker's diagnostics library).
+using System;
 
 namespace Sytazo.Diagnostics.Trace
 {
     /// <summary>
-    /// Writes tagged trace messages.
+    /// A named tracer: messages at or above <see cref="TraceLevel"/> go to <see cref="TraceListener.Instance"/>.
     /// </summary>
     public interface ILogTracer
     {
-        void Debug(string message);
+        TraceLevel TraceLevel { get; set; }
 
-        void Error(string message);
+        void Debug(string message, params string[] tags);
 
-        void Error(System.Exception exception);
+        void Info(string message, params string[] tags);
+
+        void Warn(string message, params string[] tags);
+
+        void Error(string message, params string[] tags);
+
+        void Error(Exception exception);
+
+        void Error(Exception exception, string message, params string[] tags);
     }
 }

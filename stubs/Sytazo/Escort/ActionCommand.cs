@@ -1,9 +1,12 @@
-// Stand-in for Sytazo.Windows.Input.ActionCommand (the maker's WPF library).
+// Stand-in for Sytazo.Escort.ActionCommand (the maker's MVVM library).
 using System;
 using System.Windows.Input;
 
-namespace Sytazo.Windows.Input
+namespace Sytazo.Escort
 {
+    /// <summary>
+    /// A command that always can execute and runs one action.
+    /// </summary>
     public class ActionCommand : ICommand
     {
         private readonly Action _action;
