@@ -13,7 +13,7 @@ namespace Sytazo.Paint.Framework
 
         protected virtual Mode? GetTargetMode() => null;
 
-        protected void ActivateTargetMode()
+        protected virtual void ActivateTargetMode()
         {
             ActiveTargetMode = GetTargetMode();
             if (ActiveTargetMode != null)

@@ -6,7 +6,7 @@ namespace Sytazo.Paint.Framework
     /// <summary>
     /// State of the modifier keys during board input.
     /// </summary>
-    public static class InputProcessor
+    public abstract class InputProcessor : Mode
     {
         public static bool WithShift => (Keyboard.Modifiers & ModifierKeys.Shift) != 0;
 

@@ -4,6 +4,18 @@ namespace Sytazo.Paint.Framework
 {
     public abstract partial class Mode
     {
+        private readonly System.Collections.Generic.List<int> _devices = new();
+
         public bool IsOn => IsSwitchedOn;
+
+        /// <summary>
+        /// The devices down on the mode now.
+        /// </summary>
+        protected int GetDeviceCount() => _devices.Count;
+
+        /// <summary>
+        /// The first device still down, or -1.
+        /// </summary>
+        protected int GetMainDeviceId() => _devices.Count > 0 ? _devices[0] : -1;
     }
 }

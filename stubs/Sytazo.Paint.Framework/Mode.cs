@@ -77,11 +77,19 @@ namespace Sytazo.Paint.Framework
         /// <summary>
         /// Hands one input of the board to the mode.
         /// </summary>
-        public void RaiseDeviceDown(ModeInputEventArgs e) => OnDeviceDown(e);
+        public void RaiseDeviceDown(ModeInputEventArgs e)
+        {
+            _devices.Add(e.Id);
+            OnDeviceDown(e);
+        }
 
         public void RaiseDeviceMove(ModeInputEventArgs e) => OnDeviceMove(e);
 
-        public void RaiseDeviceUp(ModeInputEventArgs e) => OnDeviceUp(e);
+        public void RaiseDeviceUp(ModeInputEventArgs e)
+        {
+            _devices.Remove(e.Id);
+            OnDeviceUp(e);
+        }
 
         protected virtual void OnElementClicked(ModeInputEventArgs e)
         {
