@@ -9,6 +9,11 @@ namespace Sytazo.Paint.Framework
         public bool IsOn => IsSwitchedOn;
 
         /// <summary>
+        /// The hit testing of the board this mode is on.
+        /// </summary>
+        public HitTestController HitTestController { get; internal set; } = new HitTestController();
+
+        /// <summary>
         /// The devices down on the mode now.
         /// </summary>
         protected int GetDeviceCount() => _devices.Count;

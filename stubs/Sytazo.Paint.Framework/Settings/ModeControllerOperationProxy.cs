@@ -11,5 +11,7 @@ namespace Sytazo.Paint.Framework.Settings
         public Mode Mode { get; }
 
         public void SetCurrentSlide(Slide? slide) => Mode.CurrentSlide = slide;
+
+        public void SetHitTestController(HitTestController controller) => Mode.HitTestController = controller;
     }
 }
