@@ -30,6 +30,9 @@ namespace Sytazo.IxvaVex
             ["Lang.FeedbackWindow.NoPhoneNumber"] = "请填写联系电话",
             ["Lang.FeedbackWindow.SubmitFailed"] = "提交失败，请稍后重试",
             ["Lang.FeedbackWindow.SubmitSucceed"] = "提交成功，感谢您的反馈",
+            ["Lang.ResponseException.CheckNetWorkAuthentication"] = "网络异常，请检查网络是否需要认证",
+            ["Lang.ResponseException.FailStatusCode"] = "请求失败，错误码：{0}",
+            ["Lang.ResponseException.DefaultMessage"] = "网络请求失败：{0}",
         };
 
         protected override Task RunAsync(StartupContext context)
