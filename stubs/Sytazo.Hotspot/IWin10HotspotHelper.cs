@@ -5,20 +5,12 @@ namespace Sytazo.Hotspot
 {
     public interface IWin10HotspotHelper
     {
-        Task<bool> CheckIsSupported();
-
         Task<HotspotStatus> GetHotSpotStatusAsync();
 
         Task<(string ssid, string password)> GetHotSpotSSIDAndPasswordAsync();
 
-        Task<string?> GetHotSpotIPAsync();
-
         Task<bool> StartHotSpotAsync();
 
-        Task<bool> StopHotSpotAsync();
-
         void StartWifiDirectHotSpot(string ssid, string password);
-
-        void StopWifiDirectHotSpot();
     }
 }

@@ -6,9 +6,9 @@ namespace Sytazo.Storage
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class SaveInfoContractAttribute : Attribute
     {
-        public SaveInfoContractAttribute(string name) => Name = name;
-
-        public string Name { get; }
+        public SaveInfoContractAttribute(string name)
+        {
+        }
 
         public string? Description { get; set; }
     }

@@ -8,13 +8,7 @@ namespace Sytazo.Storage
     {
         public SaveInfoExtensionAttribute(string name, Type extendedType)
         {
-            Name = name;
-            ExtendedType = extendedType;
         }
-
-        public string Name { get; }
-
-        public Type ExtendedType { get; }
 
         public string? Description { get; set; }
     }

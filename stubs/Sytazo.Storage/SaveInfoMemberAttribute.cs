@@ -6,9 +6,9 @@ namespace Sytazo.Storage
     [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field)]
     public sealed class SaveInfoMemberAttribute : Attribute
     {
-        public SaveInfoMemberAttribute(string name) => Name = name;
-
-        public string Name { get; }
+        public SaveInfoMemberAttribute(string name)
+        {
+        }
 
         public string? Description { get; set; }
 

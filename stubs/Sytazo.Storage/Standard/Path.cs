@@ -12,8 +12,5 @@ namespace Sytazo.Storage.Standard
 
         public static implicit operator Path(System.Windows.Media.Geometry geometry) =>
             new Path { Value = PathGeometry.CreateFromGeometry(geometry).ToString(System.Globalization.CultureInfo.InvariantCulture) };
-
-        public static explicit operator System.Windows.Media.Geometry(Path path) =>
-            System.Windows.Media.Geometry.Parse(path.Value ?? string.Empty);
     }
 }

@@ -7,6 +7,5 @@ namespace Sytazo.Storage.Standard
     /// </summary>
     public class SlideSaveInfo : SaveInfo
     {
-        public string? Id { get; set; }
     }
 }

@@ -9,12 +9,5 @@ namespace Sytazo.Storage.Standard
     /// </summary>
     public class TimeSpanArray : List<TimeSpan>
     {
-        public TimeSpanArray()
-        {
-        }
-
-        public TimeSpanArray(IEnumerable<TimeSpan> items) : base(items)
-        {
-        }
     }
 }

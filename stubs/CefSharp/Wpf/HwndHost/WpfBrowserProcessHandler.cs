@@ -8,9 +8,6 @@ namespace CefSharp.Wpf.HwndHost
     {
         public WpfBrowserProcessHandler(Dispatcher dispatcher)
         {
-            Dispatcher = dispatcher;
         }
-
-        public Dispatcher Dispatcher { get; }
     }
 }

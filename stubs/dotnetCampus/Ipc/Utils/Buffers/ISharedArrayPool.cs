@@ -3,8 +3,5 @@ namespace dotnetCampus.Ipc.Utils.Buffers
 {
     public interface ISharedArrayPool
     {
-        byte[] Rent(int minLength);
-
-        void Return(byte[] array);
     }
 }

@@ -7,10 +7,7 @@ namespace dotnetCampus.Ipc.Utils.Logging
     {
         public IpcLogger(string name)
         {
-            Name = name;
         }
-
-        public string Name { get; }
 
         internal void LogInformation(string message) => Log(LogLevel.Information, message, null, (state, _) => state);
 
