@@ -21,6 +21,15 @@ namespace Sytazo.Windows
             return new Monitor(new Rect(r.Left, r.Top, r.Right - r.Left, r.Bottom - r.Top), new Dpi(factor, factor));
         }
 
+        /// <summary>
+        /// Device pixels per WPF unit on each axis where the visual is shown.
+        /// </summary>
+        public static Size GetScalingRatioToDevice(this Visual visual)
+        {
+            var dpi = visual.GetMonitor().Dpi;
+            return new Size(dpi.FactorX, dpi.FactorY);
+        }
+
         private const uint MonitorDefaultToNearest = 2;
 
         [StructLayout(LayoutKind.Sequential)]

@@ -4,7 +4,7 @@ using System.Windows.Input;
 
 using Sytazo.Paint.Framework;
 
-using Sytazo.Windows.Shell;
+using Sytazo.Windows.Controls;
 
 namespace Sytazo.IxvaVex.PptAssistant.UI
 {

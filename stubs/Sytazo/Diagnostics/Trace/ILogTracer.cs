@@ -18,8 +18,8 @@ namespace Sytazo.Diagnostics.Trace
 
         void Error(string message, params string[] tags);
 
-        void Error(Exception exception, string message, params string[] tags);
-
         void Error(Exception exception);
+
+        void Error(Exception exception, string message, params string[] tags);
     }
 }

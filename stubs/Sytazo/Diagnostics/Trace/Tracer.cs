@@ -36,13 +36,13 @@ namespace Sytazo.Diagnostics.Trace
 
             public void Error(string message, params string[] tags) => Write(TraceLevel.Error, "[Error]", message, tags);
 
+            public void Error(Exception exception) => Write(TraceLevel.Error, "[Error]", exception.ToString(), Array.Empty<string>());
+
             public void Error(Exception exception, string message, params string[] tags)
             {
                 Write(TraceLevel.Error, "[Error]", $"{message} {exception}", tags);
                 TraceListener.Instance?.Trace(exception, message, Tags(tags));
             }
-
-            public void Error(Exception exception) => Error(exception, exception.Message);
 
             private void Write(TraceLevel level, string eventId, string message, string[] tags)
             {

@@ -8,6 +8,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Media;
+using Sytazo.Windows.Controls;
 
 namespace Sytazo.Paint.DesktopMode;
 

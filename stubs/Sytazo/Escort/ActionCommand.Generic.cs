@@ -1,8 +1,8 @@
-// Stand-in for Sytazo.Windows.Input.ActionCommand<T> (the maker's WPF library).
+// Stand-in for Sytazo.Escort.ActionCommand<T> (the maker's MVVM library).
 using System;
 using System.Windows.Input;
 
-namespace Sytazo.Windows.Input
+namespace Sytazo.Escort
 {
     public class ActionCommand<T> : ICommand
     {
