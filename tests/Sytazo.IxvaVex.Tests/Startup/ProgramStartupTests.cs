@@ -38,7 +38,7 @@ public class ProgramStartupTests
                      "CultureStartup", "ContainerStartup", "EABasicInfoStartup", "LogStartup", "CollectionStartup", "GuardStartup",
                      "AutoUpdaterStartup", "MessageDispatcherStartup", "IpcStartup", "UdiStartup", "MqttMessageDispatcherStartup",
                      "InstantMessagingStartup", "SocketServerStartup", "CommonAssistantStartup", "TeacherTabletAssistantStartup",
-                     "PhotoShowsAssistantStartup", "WebRtcAssistantStartup", "UIStartup",
+                     "PhotoShowsAssistantStartup", "WebRtcAssistantStartup", "PptAssistantStartup", "UIStartup",
                  })
         {
             Assert.Contains(name, tasks.Keys);
