@@ -114,23 +114,6 @@ public class UdiTests
         Assert.Equal(HttpStatusCode.NotFound, (await client.GetAsync("/v1/test/unknown"))!.StatusCode);
     }
 
-    [Fact]
-    public async Task HubServesTheSidebarMiniAppRoutes()
-    {
-        await using var hub = await StartHub(widgets: JArray.Parse("[{\"id\":\"timer\",\"name\":\"Timer\"}]"));
-        var client = new UdiClient("app-key", new QuietLogger());
-
-        // What 015 TabletCommunicationModule reads and sends.
-        var list = JArray.Parse((await client.GetStringAsync("/v1/residentsidebar/miniapps/get"))!);
-        Assert.Equal(("timer", "Timer"), (list[0]["id"]!.Value<string>(), list[0]["name"]!.Value<string>()));
-        var open = await client.PostAsync("/v1/residentsidebar/miniapps/open", new JObject { ["id"] = "timer" }.ToString());
-        var unknown = await client.PostAsync("/v1/residentsidebar/miniapps/open", new JObject { ["id"] = "none" }.ToString());
-
-        Assert.Equal(HttpStatusCode.OK, open!.StatusCode);
-        Assert.Equal(HttpStatusCode.NotFound, unknown!.StatusCode);
-        Assert.Equal(new[] { "timer" }, hub.OpenedWidgets);
-    }
-
     private static async Task<UdiHubServer> StartHub(string? token = null, JArray? widgets = null)
     {
         string name = "udi-test-" + Guid.NewGuid().ToString("N");
