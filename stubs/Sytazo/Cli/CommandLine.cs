@@ -10,7 +10,6 @@ namespace Sytazo.Cli
 
         private CommandLine(IReadOnlyList<string> arguments)
         {
-            Arguments = arguments;
             List<string>? values = null;
             foreach (var argument in arguments)
             {
@@ -28,8 +27,6 @@ namespace Sytazo.Cli
                 }
             }
         }
-
-        public IReadOnlyList<string> Arguments { get; }
 
         public static CommandLine Parse(string[] args) => new(args);
 

@@ -11,9 +11,6 @@ namespace Sytazo.Contracts
         public MemberNullException(string memberName)
             : base($"{memberName} is null.")
         {
-            MemberName = memberName;
         }
-
-        public string MemberName { get; }
     }
 }

@@ -4,7 +4,6 @@ namespace Sytazo.IO
     public enum DirectoryOverwriteStrategy
     {
         Skip,
-        Overwrite,
         OverwriteIfNewer,
     }
 }

@@ -1,19 +1,7 @@
-// Stand-in for Sytazo.Net: the raw outcome of one attempt, shown to a host backup handler.
-using System;
-using System.Net;
-
+// Stand-in for Sytazo.Net: the outcome of one attempt, handed to a host backup handler (which reads none of it).
 namespace Sytazo.Net
 {
     public class HttpWebResponseWrapper
     {
-        public HttpWebResponseWrapper(HttpStatusCode statusCode, Exception? error)
-        {
-            StatusCode = statusCode;
-            Error = error;
-        }
-
-        public HttpStatusCode StatusCode { get; }
-
-        public Exception? Error { get; }
     }
 }

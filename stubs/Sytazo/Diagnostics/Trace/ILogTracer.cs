@@ -14,8 +14,6 @@ namespace Sytazo.Diagnostics.Trace
 
         void Info(string message, params string[] tags);
 
-        void Warn(string message, params string[] tags);
-
         void Error(string message, params string[] tags);
 
         void Error(Exception exception);

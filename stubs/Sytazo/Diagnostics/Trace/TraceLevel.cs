@@ -5,7 +5,6 @@ namespace Sytazo.Diagnostics.Trace
     {
         Debug,
         Info,
-        Warning,
         Error,
     }
 }

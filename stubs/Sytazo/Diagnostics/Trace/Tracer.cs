@@ -32,8 +32,6 @@ namespace Sytazo.Diagnostics.Trace
 
             public void Info(string message, params string[] tags) => Write(TraceLevel.Info, "[Info]", message, tags);
 
-            public void Warn(string message, params string[] tags) => Write(TraceLevel.Warning, "[Warning]", message, tags);
-
             public void Error(string message, params string[] tags) => Write(TraceLevel.Error, "[Error]", message, tags);
 
             public void Error(Exception exception) => Write(TraceLevel.Error, "[Error]", exception.ToString(), Array.Empty<string>());
@@ -66,9 +64,6 @@ namespace Sytazo.Diagnostics.Trace
                         break;
                     case TraceLevel.Info:
                         Sytazo.IO.Log.Info(text);
-                        break;
-                    case TraceLevel.Warning:
-                        Sytazo.IO.Log.Warn(text);
                         break;
                     default:
                         Sytazo.IO.Log.Error(text);

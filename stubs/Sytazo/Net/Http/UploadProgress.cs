@@ -1,16 +1,7 @@
-// Stand-in for Sytazo.Net.Http: how much of an upload has been sent.
+// Stand-in for Sytazo.Net.Http: the progress an upload reports (its callers read none of it).
 namespace Sytazo.Net.Http
 {
     public class UploadProgress
     {
-        public UploadProgress(long sentBytes, long totalBytes)
-        {
-            SentBytes = sentBytes;
-            TotalBytes = totalBytes;
-        }
-
-        public long SentBytes { get; }
-
-        public long TotalBytes { get; }
     }
 }

@@ -124,7 +124,7 @@ namespace Sytazo.Net.WebServices
             CancellationToken cancellationToken) where TResponse : HttpResponse, new()
         {
             request.Method = request.GetType().GetCustomAttribute<RequestAttribute>()?.Method ?? defaultMethod;
-            var context = new HttpRequestHostBackupContext(request, Host);
+            var context = new HttpRequestHostBackupContext(Host);
             request.ResolvedUrl = ResolveUrl(request, context.Host);
 
             foreach (var filter in _requestFilters)
@@ -148,7 +148,7 @@ namespace Sytazo.Net.WebServices
             var response = await SendOnceAsync<TResponse>(request, content, cancellationToken).ConfigureAwait(false);
             for (var attempt = 0; handler != null && attempt < MaxBackupAttempts && ((int)response.StatusCode == 0 || (int)response.StatusCode >= 500); attempt++)
             {
-                if (!await handler.TryGetNextBackupContext(new HttpWebResponseWrapper(response.StatusCode, response.Error), context).ConfigureAwait(false))
+                if (!await handler.TryGetNextBackupContext(new HttpWebResponseWrapper(), context).ConfigureAwait(false))
                 {
                     break;
                 }
@@ -261,7 +261,7 @@ namespace Sytazo.Net.WebServices
 
             var bytes = File.ReadAllBytes(filePath);
             content.Add(new ByteArrayContent(bytes), string.IsNullOrEmpty(fileKey) ? "file" : fileKey, Path.GetFileName(filePath));
-            uploadProgress?.Report(new UploadProgress(bytes.Length, bytes.Length));
+            uploadProgress?.Report(new UploadProgress());
             return content;
         }
     }

@@ -3,13 +3,10 @@ namespace Sytazo.Net.Http.HostBackup
 {
     public class HttpRequestHostBackupContext
     {
-        public HttpRequestHostBackupContext(HttpRequest request, string host)
+        public HttpRequestHostBackupContext(string host)
         {
-            Request = request;
             Host = host;
         }
-
-        public HttpRequest Request { get; }
 
         public string Host { get; set; }
     }
