@@ -9,3 +9,5 @@ namespace Sytazo.Extensions { internal static class NamespaceHolder { } }
 namespace Sytazo.Core { internal static class NamespaceHolder { } }
 namespace Sytazo.Net.Core.Extensions { internal static class NamespaceHolder { } }
 namespace Sytazo.Reflection { internal static class NamespaceHolder { } }
+namespace Sytazo.Diagnostics.Applications { internal static class NamespaceHolder { } }
+namespace Sytazo.Net.WebServices.Exceptions { internal static class NamespaceHolder { } }
