@@ -4,23 +4,12 @@ using System.Collections.Generic;
 namespace Sytazo.Linq
 {
     /// <summary>
-    /// A queue that drops its oldest items beyond a fixed capacity.
+    /// A queue with a fixed capacity.
     /// </summary>
     public class FixedQueue<T> : Queue<T>
     {
-        public FixedQueue(int capacity) => Capacity = capacity;
+        public FixedQueue(int capacity) => MaxCount = capacity;
 
-        public int Capacity { get; }
-
-        public int MaxCount => Capacity;
-
-        public new void Enqueue(T item)
-        {
-            base.Enqueue(item);
-            while (Count > Capacity)
-            {
-                Dequeue();
-            }
-        }
+        public int MaxCount { get; }
     }
 }
