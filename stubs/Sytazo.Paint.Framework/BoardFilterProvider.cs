@@ -12,7 +12,5 @@ namespace Sytazo.Paint.Framework
         private static readonly ConditionalWeakTable<Board, List<Filter>> Filters = new();
 
         public static void AddFilter(Board board, Filter filter) => Filters.GetOrCreateValue(board).Add(filter);
-
-        public static IReadOnlyList<Filter> GetFilters(Board board) => Filters.GetOrCreateValue(board);
     }
 }

@@ -21,8 +21,5 @@ namespace Sytazo.Paint.Framework
 
         public static void SetElementPartAdapterManager(DependencyObject element, ElementPartAdapterManager value) =>
             element.SetValue(ElementPartAdapterManagerProperty, value);
-
-        public static ElementPartAdapterManager? GetElementPartAdapterManager(DependencyObject element) =>
-            (ElementPartAdapterManager?) element.GetValue(ElementPartAdapterManagerProperty);
     }
 }

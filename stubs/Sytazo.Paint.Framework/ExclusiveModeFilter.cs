@@ -12,7 +12,5 @@ namespace Sytazo.Paint.Framework
             "IsExclusiveMode", typeof(bool), typeof(ExclusiveModeFilter), new PropertyMetadata(false));
 
         public static void SetIsExclusiveMode(DependencyObject element, bool value) => element.SetValue(IsExclusiveModeProperty, value);
-
-        public static bool GetIsExclusiveMode(DependencyObject element) => (bool) element.GetValue(IsExclusiveModeProperty);
     }
 }

@@ -20,8 +20,6 @@ namespace Sytazo.Paint.Framework
 
             protected void SetOriginCornerVisible(Visibility visibility) => IsOriginCornerVisible = visibility == Visibility.Visible;
 
-            protected void OnContentScaleChanged(DependencyPropertyChangedEventArgs e) => ContentScaleChanged?.Invoke(this, e);
-
             protected void SetFrameLineDotted(bool isDotted) => IsFrameLineDotted = isDotted;
     }
 }

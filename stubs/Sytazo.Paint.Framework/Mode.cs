@@ -99,10 +99,6 @@ namespace Sytazo.Paint.Framework
         {
         }
 
-        protected virtual void OnElementDragDelta(ModeInputDragEventArgs e)
-        {
-        }
-
         protected virtual void OnElementDragCompleted(ModeInputDragEventArgs e)
         {
         }

@@ -14,10 +14,7 @@ namespace Sytazo.Windows
         public SlantGridImage(BitmapSource image, Thickness imageThickness)
         {
             Source = image;
-            ImageThickness = imageThickness;
             Stretch = Stretch.Fill;
         }
-
-        public Thickness ImageThickness { get; }
     }
 }

@@ -67,10 +67,5 @@ namespace Sytazo.Paint.Framework
             DragDeltaEvent?.Invoke(this, args);
             DragCompletedEvent?.Invoke(this, args);
         }
-
-        /// <summary>
-        /// The drag was given up before it selected anything.
-        /// </summary>
-        public void CancelDrag() => DragCancelEvent?.Invoke(this, new SelectEventArgs(new List<Element>()));
     }
 }

@@ -19,9 +19,5 @@ namespace Sytazo.Windows.Input
         /// The element positions are measured against; the source element when unset.
         /// </summary>
         public IInputElement? Container { get; set; }
-
-        public static void SetCanRespond(DependencyObject element, bool value) => element.SetValue(CanRespondProperty, value);
-
-        public static bool GetCanRespond(DependencyObject element) => (bool) element.GetValue(CanRespondProperty);
     }
 }

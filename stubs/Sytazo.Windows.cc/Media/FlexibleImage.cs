@@ -33,8 +33,6 @@ namespace Sytazo.Windows.Media
         /// </summary>
         public static void SetOutOfTreeSize(DependencyObject element, Size value) => element.SetValue(OutOfTreeSizeProperty, value);
 
-        public static BitmapRenderingMode GetRenderingMode(DependencyObject element) => (BitmapRenderingMode)element.GetValue(RenderingModeProperty);
-
         public FlexibleImage()
         {
             Stretch = Stretch.Fill;

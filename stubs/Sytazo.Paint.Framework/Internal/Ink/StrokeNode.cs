@@ -32,8 +32,6 @@ namespace Sytazo.Internal.Ink
 
         public float PressureFactor => _thisNode.PressureFactor;
 
-        private Size NodeSize => _operations == null ? Size.Empty : new Size(_operations.Size.Width * PressureFactor, _operations.Size.Height * PressureFactor);
-
         private Rect NodeRect(StrokeNodeData data) => _operations == null
             ? Rect.Empty
             : new Rect(data.Position.X - _operations.Size.Width * data.PressureFactor / 2, data.Position.Y - _operations.Size.Height * data.PressureFactor / 2,

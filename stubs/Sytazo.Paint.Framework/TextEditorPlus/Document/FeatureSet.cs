@@ -21,13 +21,5 @@ namespace Sytazo.Windows.TextEditorPlus.Document
                 Value &= ~feature;
             }
         }
-
-        public void Include(params Features[] features)
-        {
-            foreach (var feature in features)
-            {
-                Value |= feature;
-            }
-        }
     }
 }
