@@ -3,10 +3,6 @@ namespace Microsoft.Office.Interop.PowerPoint
 {
     public enum PpSlideShowState
     {
-        ppSlideShowRunning = 1,
-        ppSlideShowPaused = 2,
-        ppSlideShowBlackScreen = 3,
-        ppSlideShowWhiteScreen = 4,
         ppSlideShowDone = 5,
     }
 }

@@ -3,7 +3,7 @@ namespace Microsoft.Office.Interop.PowerPoint
 {
     public interface SlideShowView
     {
-        PpSlideShowState State { get; set; }
+        PpSlideShowState State { get; }
 
         int CurrentShowPosition { get; }
 

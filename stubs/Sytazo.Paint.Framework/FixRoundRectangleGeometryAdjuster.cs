@@ -7,8 +7,8 @@ namespace Sytazo.Paint.Framework
     /// </summary>
     public class FixRoundRectangleGeometryAdjuster
     {
-        public FixRoundRectangleGeometryAdjuster(double radiusRatio) => RadiusRatio = radiusRatio;
-
-        public double RadiusRatio { get; }
+        public FixRoundRectangleGeometryAdjuster(double radiusRatio)
+        {
+        }
     }
 }

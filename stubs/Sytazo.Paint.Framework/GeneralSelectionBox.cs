@@ -12,14 +12,14 @@ namespace Sytazo.Paint.Framework
         public static readonly DependencyProperty BoardContentScaleProperty = DependencyProperty.Register(
             "BoardContentScale", typeof(double), typeof(GeneralSelectionBox), new PropertyMetadata(1.0));
 
-            public bool IsFrameLineDotted { get; private set; }
-
             public event DependencyPropertyChangedEventHandler? ContentScaleChanged;
 
-            public bool IsOriginCornerVisible { get; private set; }
+            protected void SetOriginCornerVisible(Visibility visibility)
+            {
+            }
 
-            protected void SetOriginCornerVisible(Visibility visibility) => IsOriginCornerVisible = visibility == Visibility.Visible;
-
-            protected void SetFrameLineDotted(bool isDotted) => IsFrameLineDotted = isDotted;
+            protected void SetFrameLineDotted(bool isDotted)
+            {
+            }
     }
 }

@@ -10,11 +10,8 @@ namespace Sytazo.Paint.Framework
         public RoutedElementsChangedEventArgs(RoutedEvent routedEvent, IList<ElementDelta> deltas, bool isFinal) : base(routedEvent)
         {
             Deltas = deltas;
-            IsFinal = isFinal;
         }
 
         public IList<ElementDelta> Deltas { get; }
-
-        public bool IsFinal { get; }
     }
 }

@@ -1,5 +1,4 @@
 // Stand-in for Sytazo.Paint.Framework.SimulatedKeyboard (the maker's whiteboard framework).
-using System;
 using System.Windows.Input;
 
 namespace Sytazo.Paint.Framework
@@ -9,12 +8,12 @@ namespace Sytazo.Paint.Framework
     /// </summary>
     public class SimulatedKeyboard
     {
-        public event EventHandler<Key>? KeyPressed;
+        public void KeyDown(Key key)
+        {
+        }
 
-        public event EventHandler<Key>? KeyReleased;
-
-        public void KeyDown(Key key) => KeyPressed?.Invoke(this, key);
-
-        public void KeyUp(Key key) => KeyReleased?.Invoke(this, key);
+        public void KeyUp(Key key)
+        {
+        }
     }
 }

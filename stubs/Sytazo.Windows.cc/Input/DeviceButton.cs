@@ -6,7 +6,6 @@ namespace Sytazo.Windows.Input
     {
         None,
         Primary,
-        Middle,
         Right,
     }
 }

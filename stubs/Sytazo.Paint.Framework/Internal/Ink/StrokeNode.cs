@@ -17,14 +17,11 @@ namespace Sytazo.Internal.Ink
             Index = index;
             _thisNode = nodeData;
             _lastNode = lastNodeData;
-            IsLastNode = isLastNode;
         }
 
         public bool IsValid => _operations != null;
 
         public int Index { get; }
-
-        public bool IsLastNode { get; }
 
         public bool IsEllipse => _operations?.IsEllipse ?? false;
 
