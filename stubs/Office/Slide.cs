@@ -3,8 +3,6 @@ namespace Microsoft.Office.Interop.PowerPoint
 {
     public interface Slide
     {
-        int SlideIndex { get; }
-
         void Export(string FileName, string FilterName, int ScaleWidth, int ScaleHeight);
     }
 }

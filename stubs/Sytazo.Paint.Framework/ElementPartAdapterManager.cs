@@ -15,8 +15,6 @@ namespace Sytazo.Paint.Framework
 
         private readonly List<ElementLineAdapter> _adapters = new List<ElementLineAdapter>();
 
-        public IReadOnlyList<ElementLineAdapter> Adapters => _adapters;
-
         public void Add(ElementLineAdapter adapter) => _adapters.Add(adapter);
 
         public static void SetElementPartAdapterManager(DependencyObject element, ElementPartAdapterManager value) =>

@@ -31,8 +31,6 @@ namespace Sytazo.Windows.Threading
             };
         }
 
-        public bool IsRunning => _timer.IsEnabled;
-
         /// <summary>
         /// Whether the task has been started and not yet run or stopped.
         /// </summary>
