@@ -17,22 +17,17 @@ namespace Sytazo.Internal.Ink
             Index = index;
             _thisNode = nodeData;
             _lastNode = lastNodeData;
-            IsLastNode = isLastNode;
         }
 
         public bool IsValid => _operations != null;
 
         public int Index { get; }
 
-        public bool IsLastNode { get; }
-
         public bool IsEllipse => _operations?.IsEllipse ?? false;
 
         public Point Position => _thisNode.Position;
 
         public float PressureFactor => _thisNode.PressureFactor;
-
-        private Size NodeSize => _operations == null ? Size.Empty : new Size(_operations.Size.Width * PressureFactor, _operations.Size.Height * PressureFactor);
 
         private Rect NodeRect(StrokeNodeData data) => _operations == null
             ? Rect.Empty
