@@ -6,6 +6,7 @@ using Sytazo.Diagnostics.Trace;
 using Sytazo.IxvaVex.PptAssistant.Helper;
 using Sytazo.IxvaVex.PptAssistant.UI;
 using Microsoft.Office.Interop.PowerPoint;
+using Sytazo.Windows.Native.Win32;
 using Window = System.Windows.Window;
 
 namespace Sytazo.IxvaVex.PptAssistant.PptService
@@ -17,8 +18,6 @@ namespace Sytazo.IxvaVex.PptAssistant.PptService
     /// </summary>
     internal class SlideShowController
     {
-        private const int MonitorDefaultToNearest = 2;
-
         private readonly ILogTracer _log;
         private readonly MainWindow _mainWindow;
         private readonly MainViewModel _viewModel;
@@ -142,15 +141,14 @@ namespace Sytazo.IxvaVex.PptAssistant.PptService
 
             _log.IgnoreException(() =>
             {
-                var monitor = MonitorFromWindow(new IntPtr(slideShowWindow.HWND), MonitorDefaultToNearest);
-                var info = new MonitorInfo { Size = Marshal.SizeOf<MonitorInfo>() };
-                if (!GetMonitorInfo(monitor, ref info))
+                var monitor = User32.MonitorFromWindow(slideShowWindow.HWND, MonitorFlag.MONITOR_DEFAULTTONEAREST);
+                var info = new MonitorInfo { Size = (uint)Marshal.SizeOf<MonitorInfo>() };
+                if (!User32.GetMonitorInfo(monitor, ref info))
                 {
                     return;
                 }
 
-                var bounds = new Rect(info.Monitor.Left, info.Monitor.Top, info.Monitor.Right - info.Monitor.Left,
-                    info.Monitor.Bottom - info.Monitor.Top);
+                var bounds = new Rect(info.MonitorRect.Left, info.MonitorRect.Top, info.MonitorRect.Width, info.MonitorRect.Height);
                 MoveTo(_mainWindow.MainInkBoardWindow, bounds);
                 MoveTo(_mainWindow, bounds);
             });
@@ -202,30 +200,6 @@ namespace Sytazo.IxvaVex.PptAssistant.PptService
             });
             return done;
         }
-
-        [StructLayout(LayoutKind.Sequential)]
-        private struct NativeRect
-        {
-            public int Left;
-            public int Top;
-            public int Right;
-            public int Bottom;
-        }
-
-        [StructLayout(LayoutKind.Sequential)]
-        private struct MonitorInfo
-        {
-            public int Size;
-            public NativeRect Monitor;
-            public NativeRect WorkArea;
-            public int Flags;
-        }
-
-        [DllImport("user32.dll")]
-        private static extern IntPtr MonitorFromWindow(IntPtr hwnd, int flags);
-
-        [DllImport("user32.dll")]
-        private static extern bool GetMonitorInfo(IntPtr monitor, ref MonitorInfo info);
 
         [DllImport("user32.dll")]
         private static extern bool AllowSetForegroundWindow(int processId);
