@@ -6,6 +6,7 @@ using Newtonsoft.Json.Linq;
 using System.Collections.Generic;
 using System.Linq;
 using Sytazo.IxvaVex.Api.Utility;
+using WiiShowCommunicationMessageType = Sytazo.IxvaVex.PhotoShowsAssistant.PhotoShowsMessageIDs;
 
 namespace Sytazo.IxvaVex.PhotoShowsAssistant;
 

@@ -1,6 +1,7 @@
 using Sytazo.Composition;
 using Sytazo.Norvavan.PhotoShows;
 using Sytazo.IxvaVex.Api.Utility;
+using WiiShowCommunicationMessageType = Sytazo.IxvaVex.PhotoShowsAssistant.PhotoShowsMessageIDs;
 using Newtonsoft.Json.Linq;
 using System.Collections.Generic;
 using System.Linq;
