@@ -4,9 +4,8 @@ using System.IO;
 namespace Sytazo.IxvaVex.Api
 {
     /// <summary>
-    /// Roaming data under %AppData%\family\product, configuration under
-    /// %LocalAppData%\family\product\Configs (as <see cref="ConfigUtils"/>), temporary files under
-    /// %TEMP%\family\product.
+    /// Roaming data under %AppData%\family\product, configuration in its Data folder (as
+    /// <see cref="ConfigUtils"/>), temporary files under %TEMP%\family\product.
     /// </summary>
     public class SIAPath : IAppPath
     {
@@ -29,7 +28,6 @@ namespace Sytazo.IxvaVex.Api
         public string GetTempFolder()
             => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), _productFamily, _productName)).FullName;
 
-        public string GetConfigFilePath()
-            => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), _productFamily, _productName, "Configs");
+        public string GetConfigFilePath() => Path.Combine(ApplicationDataFolder, "Data");
     }
 }

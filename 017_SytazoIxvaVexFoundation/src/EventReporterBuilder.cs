@@ -31,6 +31,7 @@ internal class EventReporterBuilder
             key = FridayConfig.FridayKey;
         }
 
+        EventReporter.ReportUrl = AppConfigurator.Of<EventReportConfiguration>().Url;
         // Common properties are attached by the provider to every event this reporter sends.
         var eventReporter = new SiaAssistantEventReporter(key, new EventCommonPropertiesProvider())
         {

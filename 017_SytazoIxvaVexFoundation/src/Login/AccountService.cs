@@ -1,26 +1,44 @@
 using System;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Sytazo.Net.WebServices.Account.Velsatec.QrCode;
 using Sytazo.IxvaVex.Api;
+using Sytazo.IxvaVex.Foundation.Login.LoginBySso;
+using Sytazo.IxvaVex.Foundation.Login.LoginModel;
 
 namespace Sytazo.IxvaVex.Foundation.Login
 {
     /// <summary>
-    /// The account of the program. Signing in (SSO and QR code) needs the account cloud, which is
-    /// not part of this code, so no one is ever signed in.
+    /// The account of the program: signed in from the newest SSO account registered on this PC (the
+    /// teacher tablet registers them), or through the account service's QR code login.
     /// </summary>
     internal class AccountService : IAccountService
     {
+        private readonly AccountSsoService _accountSsoService = new();
+        private readonly QrCodeLoginService _qrCodeLoginService = new();
+
         public bool IsAuth => !string.IsNullOrEmpty(Token);
 
         public string Token { get; private set; } = string.Empty;
 
         public string UserId { get; private set; } = string.Empty;
 
-        public event EventHandler<QrStateInfo>? QrCodeStateChanged;
+        public event EventHandler<QrStateInfo>? QrCodeStateChanged
+        {
+            add => _qrCodeLoginService.QrCodeStateChanged += value;
+            remove => _qrCodeLoginService.QrCodeStateChanged -= value;
+        }
 
-        public Task AutoLoginBySsoAsync() => Task.CompletedTask;
+        public async Task AutoLoginBySsoAsync()
+        {
+            var users = await _accountSsoService.GetUsersAsync(SsoLoginType.Local).ConfigureAwait(false);
+            if (users.UsersData?.OrderByDescending(x => x.TimeStamp).FirstOrDefault() is { } user)
+            {
+                Token = user.Token;
+                UserId = user.UserId;
+            }
+        }
 
         public void Logout()
         {
@@ -28,9 +46,9 @@ namespace Sytazo.IxvaVex.Foundation.Login
             UserId = string.Empty;
         }
 
-        public Task<QrCodeImage?> GetQrCodePictureAsync(string appCode) => Task.FromResult<QrCodeImage?>(null);
+        public Task<QrCodeImage?> GetQrCodePictureAsync(string appCode) => _qrCodeLoginService.GetQrCodePictureAsync(appCode);
 
         public void WaitingLogin(string barCode, CancellationTokenSource cancellationTokenSource, ManualResetEvent manualResetEvent)
-            => QrCodeStateChanged?.Invoke(this, new QrStateInfo { BarCode = barCode, State = QrState.Error });
+            => _qrCodeLoginService.WaitingLogin(barCode, cancellationTokenSource, manualResetEvent);
     }
 }

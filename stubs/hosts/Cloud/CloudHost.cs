@@ -1,3 +1,6 @@
+// Replacement for the cloud and telemetry endpoints the Foundation jobs call: upload policy and
+// CStore upload, PC module check, school licence status, hot questions and feedback, ES and
+// event-report sinks.
 using System.Collections.Concurrent;
 using System.Net;
 using System.Net.Sockets;

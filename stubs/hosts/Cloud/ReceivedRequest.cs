@@ -1,3 +1,4 @@
+// Part of the cloud endpoints' replacement: one request it received, as tests read it.
 using System.Collections.Specialized;
 
 namespace Sytazo.IxvaVex.Hosts.Cloud;

@@ -1,6 +1,9 @@
 using System.IO.Compression;
+using Sytazo.Configurations.Core;
+using Sytazo.IxvaVex.Api;
 using Sytazo.IxvaVex.Foundation;
 using Sytazo.IxvaVex.Foundation.Feedback;
+using Sytazo.IxvaVex.Foundation.Properties;
 using Sytazo.IxvaVex.Foundation.Web.PcModuleCheck;
 
 namespace Sytazo.IxvaVex.Tests.Foundation;
@@ -46,12 +49,25 @@ public class CloudServiceTests
     }
 
     [Fact]
-    public async Task TheLogUploadGetsAPolicyThenStoresTheZipAndAppendsItsUrl()
+    public async Task TheLogUploadGetsAPolicyThenStoresTheZipWithTheSettingsFileAndAppendsItsUrl()
     {
         var logFolder = Directory.CreateDirectory(Path.Combine(fixture.AppPath.ApplicationDataFolder, "Log")).FullName;
         await File.WriteAllTextAsync(Path.Combine(logFolder, "upload-probe.log"), "probe");
-
-        var content = await LogFileHandler.AttachLogFile("feedback text");
+        // The program's own company and product name, and its settings file where Program reads it.
+        SIA.SetAppInfo(new AppInfo(typeof(Sytazo.IxvaVex.Program).Assembly));
+        var configHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(fixture.Root, "Roaming"));
+        string content;
+        try
+        {
+            ConfigurationFactory.FromFile(ConfigUtils.GetConfigFilePath()).SetValue("Probe.Key", "probe-value");
+            content = await LogFileHandler.AttachLogFile("feedback text");
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", configHome);
+            fixture.PublishTestServices();
+        }
 
         var key = fixture.Host.StoredFiles.Keys.Single(k => k.StartsWith("SIA_LOG_", StringComparison.Ordinal));
         Assert.Equal($"feedback text\r\nLogAttachmentFile: {fixture.Host.Address}/cstore/files/{Uri.EscapeDataString(key)}\r\n", content);
@@ -59,6 +75,8 @@ public class CloudServiceTests
         Assert.Equal("loopback", fixture.Host.RequestsTo("/cstore/upload").Last().Headers["x-store-meta"]);
         using var zip = new ZipArchive(new MemoryStream(fixture.Host.StoredFiles[key]));
         Assert.Contains(zip.Entries, e => e.Name == "upload-probe.log");
+        using var settings = new StreamReader(zip.Entries.Single(e => e.Name == "config.fkv").Open());
+        Assert.Equal("Probe.Key=probe-value", settings.ReadToEnd().Trim());
     }
 
     [Fact]

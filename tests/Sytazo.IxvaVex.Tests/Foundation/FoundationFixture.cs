@@ -8,7 +8,7 @@ namespace Sytazo.IxvaVex.Tests.Foundation;
 
 /// <summary>
 /// Starts the cloud replacement and points the program's configuration at it (Cloud.EduHost,
-/// EsReport.Url), with the program's folders under a temporary one.
+/// EsReport.Url, EventReport.Url), with the program's folders under a temporary one.
 /// </summary>
 public sealed class FoundationFixture : IDisposable
 {
@@ -20,7 +20,7 @@ public sealed class FoundationFixture : IDisposable
         Repo = ConfigurationFactory.FromFile(Path.Combine(Root, "Configs", "IxvaVex.sconfig"));
         Repo.SetValue("Cloud.EduHost", Host.Address);
         Repo.SetValue("EsReport.Url", Host.Address + "/grail/api/report/raw");
-        EventReporter.ReportUrl = Host.Address + "/api/v1/events";
+        Repo.SetValue("EventReport.Url", Host.Address + "/api/v1/events");
         EventReporter.CacheFolder = Path.Combine(Root, "EventCache");
         PublishTestServices();
     }

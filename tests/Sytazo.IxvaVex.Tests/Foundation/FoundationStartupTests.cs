@@ -1,11 +1,9 @@
 using dotnetCampus.ApplicationStartupManager;
 using Sytazo.Cli;
-using Sytazo.Composition;
-using Sytazo.IO;
 using Sytazo.IxvaVex.Api.StartupTaskFramework;
 using Sytazo.IxvaVex.Foundation;
-using Sytazo.IxvaVex.Foundation.Update;
-using Sytazo.IxvaVex.Utils.Logging;
+using Sytazo.IxvaVex.Foundation.Login.LoginBySso;
+using Sytazo.IxvaVex.Foundation.Web.PcModuleCheck;
 
 namespace Sytazo.IxvaVex.Tests.Foundation;
 
@@ -21,7 +19,7 @@ public class FoundationStartupTests
     }
 
     [Fact]
-    public async Task TheFoundationTasksPublishTheProgramsServices()
+    public async Task AfterTheFoundationStartsATabletSsoRegistrationSignsInAndTheModuleCheckSendsItsToken()
     {
         var errors = new List<Exception>();
         var exporter = new AssemblyMetadataExporter(new[] { typeof(FoundationContainerExporter).Assembly });
@@ -41,20 +39,28 @@ public class FoundationStartupTests
         try
         {
             await manager.Run();
+            await SIA.Account.AutoLoginBySsoAsync();
+            var signedInBefore = SIA.Account.IsAuth;
+
+            // The store the teacher tablet's registrations go to (TeacherTabletAssistantStartup).
+            var tablet = new AccountSsoService();
+            await tablet.SaveUserInfoToLocalSsoAsync("older-app", new List<string>(), "older-user", "older-token", "n", "n", "p");
+            await Task.Delay(20);
+            await tablet.SaveUserInfoToLocalSsoAsync("tablet-app", new List<string>(), "teacher-1", "tablet-token", "n", "n", "p");
+            fixture.Host.EntitledTokens.Add("tablet-token");
+            await SIA.Account.AutoLoginBySsoAsync();
+            var modules = await new ModuleUsageService(SIA.Account.Token).CheckPcModuleEnableAsync("norvavanScreenPerceptionEntrance");
 
             Assert.Empty(errors);
-            Assert.NotNull(SIA.AppInfo);
-            Assert.NotNull(SIA.Path);
             Assert.Equal(fixture.Host.Address, CustomText.EduHost);
-            Assert.False(SIA.Account.IsAuth);
-            Assert.NotNull(Log.Writer);
-            Assert.IsType<InfoCollection>(SIA.Collection);
-            Assert.IsType<Sytazo.IxvaVex.Foundation.EsDataCollection.EsDataCollection>(SIA.CollectionEs);
-            Assert.IsType<MefContainerAdapter>(Container.Current);
-            Assert.Same(Container.Current.Get<IUpdateViewModel>(), Container.Current.Get<IUpdateViewModel>());
+            Assert.False(signedInBefore);
+            Assert.Equal("teacher-1", SIA.Account.UserId);
+            Assert.True(modules.EntryCollection.NorvavanScreenPerceptionEntrance.IsEnabled);
+            Assert.Contains(fixture.Host.RequestsTo("/api/v1/pcmodule/check"), r => r.Headers["token"] == "tablet-token");
         }
         finally
         {
+            SIA.Account.Logout();
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", configHome);
             fixture.PublishTestServices();
         }

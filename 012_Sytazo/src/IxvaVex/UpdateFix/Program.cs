@@ -1,4 +1,6 @@
+using Sytazo.Configurations.Core;
 using Sytazo.DotNet.SimpleEsReporter;
+using Sytazo.IxvaVex.Api;
 using Sytazo.IxvaVex.UpdateFix.Tasks;
 using Sytazo.IxvaVex.UpdateFix.Utils;
 
@@ -15,7 +17,9 @@ internal static class Program
 
     private static int Main(string[] args)
     {
-        LogHelper.Reporter = new SimpleReporter(ReportUrl, ReportAppId);
+        // The program's ES report settings, when set, say where the reports go.
+        var settings = ConfigurationFactory.FromFile(ConfigUtils.GetConfigFilePath());
+        LogHelper.Reporter = new SimpleReporter(settings.GetValue("EsReport.Url") ?? ReportUrl, settings.GetValue("EsReport.DataId") ?? ReportAppId);
         var context = new Context(new DirectoryInfo(Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory)));
         LogHelper.Log($"Sia.UpdateFix Start. {string.Join(" ", args)} {context.AppCurrentVersionDirectory.FullName}");
 

@@ -1,7 +1,3 @@
-using System;
-using System.Windows;
-using System.Windows.Media;
-using System.Windows.Ink;
 using Sytazo.Diagnostics.Annotations;
 using Sytazo.Paint.Framework;
 using Sytazo.Paint.Inks.Storage;

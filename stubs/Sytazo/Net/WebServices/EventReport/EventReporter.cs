@@ -32,7 +32,7 @@ namespace Sytazo.Net.WebServices.EventReport
         /// <summary>
         /// Where event batches are posted.
         /// </summary>
-        public static string ReportUrl { get; set; } = "https://friday.example/api/v1/events";
+        public static string ReportUrl { get; set; } = string.Empty;
 
         /// <summary>
         /// Where unsent events are kept between runs.
