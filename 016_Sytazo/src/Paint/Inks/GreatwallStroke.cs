@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows;
-using System.Windows.Ink;
 using System.Windows.Input;
 using System.Windows.Media;
 
@@ -45,12 +44,6 @@ namespace Sytazo.Paint.Inks
 
             context.DrawGeometry(Brush, Pen, geometry);
             PrePoint = point;
-        }
-
-        protected override void DrawCore(DrawingContext drawingContext, DrawingAttributes drawingAttributes)
-        {
-            PrePoint = new Point(double.NegativeInfinity, double.NegativeInfinity);
-            RoadStrokeDrawing.Draw(this, drawingContext, CheckPoint, DrawPoint);
         }
     }
 }

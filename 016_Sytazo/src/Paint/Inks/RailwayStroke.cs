@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows;
-using System.Windows.Ink;
 using System.Windows.Input;
 using System.Windows.Media;
 
@@ -38,12 +37,6 @@ namespace Sytazo.Paint.Inks
             context.DrawLine(Pen, PrePoint - half, point - half);
             context.DrawLine(Pen, point + half * 1.4, point - half * 1.4);
             PrePoint = point;
-        }
-
-        protected override void DrawCore(DrawingContext drawingContext, DrawingAttributes drawingAttributes)
-        {
-            PrePoint = new Point(double.NegativeInfinity, double.NegativeInfinity);
-            RoadStrokeDrawing.Draw(this, drawingContext, CheckPoint, DrawPoint);
         }
     }
 }

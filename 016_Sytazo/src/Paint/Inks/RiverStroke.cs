@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows;
-using System.Windows.Ink;
 using System.Windows.Input;
 using System.Windows.Media;
 
@@ -17,10 +16,23 @@ namespace Sytazo.Paint.Inks
         /// </summary>
         public static bool IsDirectionInit { get; set; }
 
+        private static double _firstDirection = 1;
+
+        /// <summary>
+        /// 1 或 -1：第一段笔迹向左时水波反向起伏，河流朝哪边画都先向同一侧起伏
+        /// </summary>
+        private readonly double _direction;
+
         public RiverStroke(StylusPointCollection stylusPoints, double scale)
             : base(stylusPoints, scale)
         {
-            IsDirectionInit = true;
+            if (!IsDirectionInit && stylusPoints.Count > 1)
+            {
+                _firstDirection = stylusPoints[1].X < stylusPoints[0].X ? -1 : 1;
+                IsDirectionInit = true;
+            }
+
+            _direction = _firstDirection;
             InitialDrawingAttributes(Color.FromRgb(0x3A, 0x9B, 0xE8), 3 * Scale);
             InitialDrawBehaviors();
         }
@@ -31,8 +43,8 @@ namespace Sytazo.Paint.Inks
             RoadHeight = 6 * Scale;
             DrawActions = new List<Action<DrawingContext, Point>>
             {
-                (context, point) => DrawWave(context, point, RoadHeight),
-                (context, point) => DrawWave(context, point, -RoadHeight),
+                (context, point) => DrawWave(context, point, _direction * RoadHeight),
+                (context, point) => DrawWave(context, point, -_direction * RoadHeight),
             };
         }
 
@@ -50,12 +62,6 @@ namespace Sytazo.Paint.Inks
 
             context.DrawGeometry(null, Pen, geometry);
             PrePoint = point;
-        }
-
-        protected override void DrawCore(DrawingContext drawingContext, DrawingAttributes drawingAttributes)
-        {
-            PrePoint = new Point(double.NegativeInfinity, double.NegativeInfinity);
-            RoadStrokeDrawing.Draw(this, drawingContext, CheckPoint, DrawPoint);
         }
     }
 }

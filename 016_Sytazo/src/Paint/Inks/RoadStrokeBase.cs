@@ -62,6 +62,44 @@ namespace Sytazo.Paint.Inks
 		}
 
 		#region Common
+		/// <summary>
+		/// 沿笔迹每隔一个步长画一次图案，第一个点只作为起点
+		/// </summary>
+		protected override void DrawCore(DrawingContext drawingContext, DrawingAttributes drawingAttributes)
+		{
+			PrePoint = new Point(double.NegativeInfinity, double.NegativeInfinity);
+			if (StylusPoints.Count == 0)
+			{
+				return;
+			}
+
+			var last = (Point)StylusPoints[0];
+			CheckPoint(last);
+			double walked = 0;
+			for (int i = 1; i < StylusPoints.Count; i++)
+			{
+				var current = (Point)StylusPoints[i];
+				var segment = current - last;
+				var length = segment.Length;
+				while (length > 0 && walked + length >= StepLength)
+				{
+					var point = last + segment / length * (StepLength - walked);
+					if (CheckPoint(point))
+					{
+						DrawPoint(drawingContext, point);
+					}
+
+					segment = current - point;
+					length = segment.Length;
+					last = point;
+					walked = 0;
+				}
+
+				walked += length;
+				last = current;
+			}
+		}
+
 		protected bool CheckPoint(Point point)
 		{
 			// Negative infinity marks a missing point and is never drawn.
