@@ -2,7 +2,7 @@ using Sytazo.IO;
 using Sytazo.Net.Http;
 using Sytazo.Net.WebServices.Exceptions;
 using Sytazo.Net.WebServices.Monitors;
-using Sytazo.IxvaVex.Utils;
+using Sytazo.DotNet.DataCollection.Utils;
 using Sytazo.Windows.Localization;
 using Newtonsoft.Json;
 using System;

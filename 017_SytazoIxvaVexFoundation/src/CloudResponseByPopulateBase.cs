@@ -1,5 +1,5 @@
 using Sytazo.IO;
-using Sytazo.IxvaVex.Utils;
+using Sytazo.DotNet.DataCollection.Utils;
 using Sytazo.Windows.Localization;
 using Newtonsoft.Json;
 using System;

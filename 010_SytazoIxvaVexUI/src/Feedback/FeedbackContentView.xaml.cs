@@ -5,6 +5,7 @@ using System.IO;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
+using Sytazo.DotNet.DataCollection.Utils;
 using Sytazo.IO;
 using Sytazo.QrCode;
 using Sytazo.IxvaVex.Api;

@@ -1,7 +1,7 @@
 using Sytazo.IO;
 using Sytazo.Net.Http;
 using Sytazo.Net.WebServices.Monitors;
-using Sytazo.IxvaVex.Utils;
+using Sytazo.DotNet.DataCollection.Utils;
 using Newtonsoft.Json;
 using System;
 using System.Net;
