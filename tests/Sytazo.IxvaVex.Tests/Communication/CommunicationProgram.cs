@@ -15,12 +15,13 @@ using Sytazo.IxvaVex.Communication.SocketServer;
 using Sytazo.IxvaVex.CommonAssistant;
 using Sytazo.IxvaVex.Hosts.UdiHub;
 using Sytazo.IxvaVex.TeacherTabletAssistant;
+using Sytazo.IxvaVex.WebRtcAssistant;
 using Sytazo.Udi;
 
 namespace Sytazo.IxvaVex.Tests.Communication;
 
 /// <summary>
-/// The program's start for 008, 011 and 015 as Program runs it, with the Foundation's SIA set by a
+/// The program's start for 008, 011, 015 and 006 as Program runs it, with the Foundation's SIA set by a
 /// dynamic task and a UDI hub on a temporary socket. The container, SIA and UdiConstants are
 /// process-wide, so these tests run alone.
 /// </summary>
@@ -55,7 +56,7 @@ public sealed class CommunicationProgram : IAsyncLifetime
         Container.Current = new Container();
         Container.Current.Set<IConnectionWindowManager>(() => ConnectionWindow);
         Configs = ConfigurationFactory.FromFile(Path.Combine(Folder, "test.sconfig"));
-        var assemblies = new[] { typeof(CommunicationContainerExporter).Assembly, typeof(CommonAssistantContainerExporter).Assembly, typeof(TeacherTabletAssistantContainerExporter).Assembly };
+        var assemblies = new[] { typeof(CommunicationContainerExporter).Assembly, typeof(CommonAssistantContainerExporter).Assembly, typeof(TeacherTabletAssistantContainerExporter).Assembly, typeof(WebRtcAssistantContainerExporter).Assembly };
         var exporter = new AssemblyMetadataExporter(assemblies);
         var errors = new List<Exception>();
         await new StartupManager(CommandLine.Parse(Array.Empty<string>()), Configs, e =>
@@ -149,22 +150,32 @@ public sealed class Phone : IDisposable
     public void Dispose() => _client.Stop();
 }
 
+/// <summary>
+/// The connection window: counts how often it is shown and minimised.
+/// </summary>
 public class TestConnectionWindowManager : IConnectionWindowManager
 {
     public int Shown;
+    public int Minimized;
 
     public event EventHandler? IsConnectionWindowShowingChanged;
 
-    public bool IsConnectionWindowShowing => Shown > 0;
+    public bool IsConnectionWindowShowing { get; private set; }
 
     public Task<bool> ShowConnectionWindow()
     {
         Interlocked.Increment(ref Shown);
+        IsConnectionWindowShowing = true;
         IsConnectionWindowShowingChanged?.Invoke(this, EventArgs.Empty);
         return Task.FromResult(true);
     }
 
     public Task<bool> CloseConnectionWindow() => Task.FromResult(true);
 
-    public Task<bool> MinimizeConnectionWindow() => Task.FromResult(true);
+    public Task<bool> MinimizeConnectionWindow()
+    {
+        Interlocked.Increment(ref Minimized);
+        IsConnectionWindowShowing = false;
+        return Task.FromResult(true);
+    }
 }

@@ -24,6 +24,6 @@ public class SecondInstanceTests
 
         Assert.Equal(shown + 2, _program.ConnectionWindow.Shown);
         // Only the launch without arguments is a desktop start.
-        Assert.Equal("SIA_Start_Desktop", Assert.Single(_program.Collection.Events.Skip(reported)));
+        Assert.Equal("SIA_Start_Desktop", Assert.Single(_program.Collection.Events.Skip(reported)).Id);
     }
 }

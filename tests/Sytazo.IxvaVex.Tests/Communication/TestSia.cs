@@ -6,7 +6,7 @@ using Sytazo.Net.WebServices.EventReport;
 namespace Sytazo.IxvaVex.Tests.Communication;
 
 /// <summary>
-/// What the Foundation tasks publish in SIA, as far as 008, 011 and 015 read it.
+/// What the Foundation tasks publish in SIA, as far as 008, 011, 015 and 006 read it.
 /// </summary>
 public static class TestSia
 {
@@ -28,20 +28,20 @@ public static class TestSia
 }
 
 /// <summary>
-/// Records the events reported.
+/// Records the events reported, with their parameters where given.
 /// </summary>
 public class TestCollection : IInfoCollection, IEventReporter
 {
-    public ConcurrentQueue<string> Events { get; } = new();
+    public ConcurrentQueue<(string Id, IDictionary<string, object>? Params)> Events { get; } = new();
 
-    public void ReportEvent(string eventId) => Events.Enqueue(eventId);
+    public void ReportEvent(string eventId) => Events.Enqueue((eventId, null));
     public Task CacheDataAsync() => Task.CompletedTask;
     public void FeedBack(string title, string content, string phone, IList<string> attachments, Action<bool> sentAction) { }
-    public void ReportEvent<T>(string eventId, T eventValue) where T : struct => Events.Enqueue(eventId);
-    public void ReportEvent(string eventId, string eventValue) => Events.Enqueue(eventId);
-    public void ReportEvent(string eventId, IDictionary<string, object> eventParams) => Events.Enqueue(eventId);
-    public void ReportEventImmediately(string eventId) => Events.Enqueue(eventId);
-    public void ReportEventImmediately<T>(string eventId, T eventValue) where T : struct => Events.Enqueue(eventId);
-    public void ReportEventImmediately(string eventId, string eventValue) => Events.Enqueue(eventId);
-    public void ReportEventImmediately(string eventId, IDictionary<string, object> eventParams) => Events.Enqueue(eventId);
+    public void ReportEvent<T>(string eventId, T eventValue) where T : struct => Events.Enqueue((eventId, null));
+    public void ReportEvent(string eventId, string eventValue) => Events.Enqueue((eventId, null));
+    public void ReportEvent(string eventId, IDictionary<string, object> eventParams) => Events.Enqueue((eventId, eventParams));
+    public void ReportEventImmediately(string eventId) => Events.Enqueue((eventId, null));
+    public void ReportEventImmediately<T>(string eventId, T eventValue) where T : struct => Events.Enqueue((eventId, null));
+    public void ReportEventImmediately(string eventId, string eventValue) => Events.Enqueue((eventId, null));
+    public void ReportEventImmediately(string eventId, IDictionary<string, object> eventParams) => Events.Enqueue((eventId, eventParams));
 }

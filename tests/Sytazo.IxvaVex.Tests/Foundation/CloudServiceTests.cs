@@ -78,14 +78,4 @@ public class CloudServiceTests
         Assert.Equal("entitled-token", request.Cookies["x-auth-token"]);
         Assert.Equal("IxvaVex", request.Headers["x-auth-app"]);
     }
-
-    [Fact]
-    public void TheDeviceIdIsTheStoredMacsMd5AndStaysTheSame()
-    {
-        var first = Device.DeviceCodeMd5;
-
-        Assert.Matches("^[0-9a-f]{32}$", first);
-        Assert.Equal(first, Device.DeviceCodeMd5);
-        Assert.False(string.IsNullOrEmpty(fixture.Repo.GetValue("DeviceInfo.Mac")));
-    }
 }

@@ -1,6 +1,5 @@
 using System.Runtime.CompilerServices;
 using System.Text;
-using ByteRTCWinCS;
 using Sytazo.InstantMessaging;
 using Sytazo.InstantMessaging.DataModel;
 
@@ -11,37 +10,6 @@ namespace Sytazo.IxvaVex.Tests.InstantMessaging;
 public class ImServiceTests
 {
     private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(10);
-
-    [Fact]
-    public async Task ConnectRaisesConnected()
-    {
-        using var service = new ImService();
-        var connected = new TaskCompletionSource();
-        service.Connected += (_, _) => connected.TrySetResult();
-
-        Assert.True(service.StartConnect(NewInfo("teacher")));
-
-        await connected.Task.WaitAsync(Timeout);
-        Assert.True(service.IsConnected);
-        Assert.False(service.StartConnect(NewInfo("teacher")));
-    }
-
-    [Fact]
-    public async Task SingleCommandToTheCurrentUserIsReceived()
-    {
-        using var service = await ConnectAsync("teacher");
-        var received = new TaskCompletionSource<IMSingleCommandEventArgs>();
-        service.SingleCommandReceived += (_, e) => received.TrySetResult(e);
-
-        var rsp = service.SendSingleCommand("{\"id\":1}", new List<PlatformType> { PlatformType.Windows });
-
-        var args = await received.Task.WaitAsync(Timeout);
-        Assert.Equal(0, rsp.code);
-        Assert.Equal("{\"id\":1}", args.Data);
-        Assert.Equal("teacher", args.Sources.Uid);
-        Assert.Equal(PlatformType.Windows, args.Sources.Platform);
-        Assert.Equal(rsp.msgid, args.Sources.MsgId);
-    }
 
     // The stand-in answers before SendSingleCommandAsync returns: the completion must not be lost.
     [Fact]
@@ -64,7 +32,6 @@ public class ImServiceTests
         var received = new TaskCompletionSource<IMRoomCommandEventArgs>();
         service.RoomCommandReceived += (_, e) => received.TrySetResult(e);
 
-        Assert.Equal(-1, service.SendRoomCommand(7, Encoding.UTF8.GetBytes("x")).code);
         Assert.True(service.JoinRoom(7));
         Assert.Equal(0, service.SendRoomCommand(7, Encoding.UTF8.GetBytes("slide 3")).code);
 

@@ -61,7 +61,7 @@ public class PhoneProtocolTests
     public void TheBottomBarControlButtonTogglesTheConnectionWindowAndReportsOpening()
     {
         var program = Container.Current.Get<IConnectionWindowManager>();
-        var window = new ToggledConnectionWindow();
+        var window = new TestConnectionWindowManager();
         Container.Current.Set<IConnectionWindowManager>(() => window);
         try
         {
@@ -75,33 +75,6 @@ public class PhoneProtocolTests
             Container.Current.Set(() => program);
         }
 
-        Assert.Single(_program.Collection.Events, e => e == EventIds.SIAStartPPTBottomRegion);
-    }
-
-    private sealed class ToggledConnectionWindow : IConnectionWindowManager
-    {
-        public int Shown;
-        public int Minimized;
-
-        public event EventHandler? IsConnectionWindowShowingChanged;
-
-        public bool IsConnectionWindowShowing { get; private set; }
-
-        public Task<bool> ShowConnectionWindow()
-        {
-            Shown++;
-            IsConnectionWindowShowing = true;
-            IsConnectionWindowShowingChanged?.Invoke(this, EventArgs.Empty);
-            return Task.FromResult(true);
-        }
-
-        public Task<bool> CloseConnectionWindow() => Task.FromResult(true);
-
-        public Task<bool> MinimizeConnectionWindow()
-        {
-            Minimized++;
-            IsConnectionWindowShowing = false;
-            return Task.FromResult(true);
-        }
+        Assert.Single(_program.Collection.Events, e => e.Id == EventIds.SIAStartPPTBottomRegion);
     }
 }

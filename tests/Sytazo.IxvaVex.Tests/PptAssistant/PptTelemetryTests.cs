@@ -2,6 +2,7 @@ using System.Security.Cryptography;
 using Sytazo.IxvaVex.Api;
 using Sytazo.IxvaVex.PptAssistant;
 using Sytazo.IxvaVex.PptAssistant.PptService;
+using Sytazo.IxvaVex.Tests.Communication;
 using Sytazo.IxvaVex.Tests.Foundation;
 
 namespace Sytazo.IxvaVex.Tests.PptAssistant;
@@ -14,7 +15,7 @@ public class PptTelemetryTests
     public void EventsCarryWhetherTheShowIsOfficeOrWpsAndItsVersion()
     {
         var previous = SIA.Collection;
-        var collection = new RecordingCollection();
+        var collection = new TestCollection();
         SIA.SetCollection(collection);
         try
         {
@@ -28,13 +29,14 @@ public class PptTelemetryTests
             SIA.SetCollection(previous);
         }
 
-        var (wpsId, wps) = collection.Events[0];
+        var events = collection.Events.ToArray();
+        var (wpsId, wps) = events[0];
         Assert.Equal("PPT_ShowBegin", wpsId);
-        Assert.Equal("wps", wps["office_or_wps"]);
-        Assert.Equal("11.2.0.11537", wps["office_version"]);
-        var (_, office) = collection.Events[1];
-        Assert.Equal("office", office["office_or_wps"]);
-        Assert.Equal("Office2013", office["office_version"]);
+        Assert.Equal("wps", wps!["office_or_wps"]);
+        Assert.Equal("11.2.0.11537", wps!["office_version"]);
+        var (_, office) = events[1];
+        Assert.Equal("office", office!["office_or_wps"]);
+        Assert.Equal("Office2013", office!["office_version"]);
     }
 
     [Fact]
@@ -48,21 +50,5 @@ public class PptTelemetryTests
         File.Delete(file);
         Assert.Equal(expected, SlideCacheService.GetAndCachePptFileMd5(file));
         Assert.Null(SlideCacheService.GetAndCachePptFileMd5(file + ".missing"));
-    }
-
-    private sealed class RecordingCollection : IInfoCollection
-    {
-        public List<(string Id, IDictionary<string, object> Params)> Events { get; } = new();
-
-        public void ReportEventImmediately(string eventId, IDictionary<string, object> eventParams) => Events.Add((eventId, eventParams));
-        public Task CacheDataAsync() => Task.CompletedTask;
-        public void FeedBack(string title, string content, string phone, IList<string> attachments, Action<bool> sentAction) { }
-        public void ReportEvent(string eventId) { }
-        public void ReportEvent<T>(string eventId, T eventValue) where T : struct { }
-        public void ReportEvent(string eventId, string eventValue) { }
-        public void ReportEvent(string eventId, IDictionary<string, object> eventParams) { }
-        public void ReportEventImmediately(string eventId) { }
-        public void ReportEventImmediately<T>(string eventId, T eventValue) where T : struct { }
-        public void ReportEventImmediately(string eventId, string eventValue) { }
     }
 }

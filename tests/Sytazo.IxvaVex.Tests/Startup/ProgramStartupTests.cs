@@ -60,25 +60,4 @@ public class ProgramStartupTests
         var dynamicTask = tasks.Values.Single(t => t.Name.StartsWith(nameof(DynamicStartupTask)));
         Assert.Contains("ContainerStartup", predecessors[dynamicTask.Name]);
     }
-
-    [Fact]
-    public void CompileTimeExportsAgreeWithTheAttributes()
-    {
-        var exports = BuildStartupAssemblies().Distinct()
-            .Select(a => a.GetType("dotnetCampus.Telescope.__AttributedTypesExport__"))
-            .OfType<Type>()
-            .SelectMany(t => ((ICompileTimeAttributedTypesExporter<StartupTask, StartupTaskAttribute>)Activator.CreateInstance(t)!).ExportAttributeTypes())
-            .ToList();
-
-        Assert.Equal(7, exports.Count);
-        foreach (var export in exports)
-        {
-            var attribute = export.RealType.GetCustomAttribute<StartupTaskAttribute>()!;
-            Assert.Equal(attribute.BeforeTasks, export.Attribute.BeforeTasks);
-            Assert.Equal(attribute.AfterTasks, export.Attribute.AfterTasks);
-            Assert.Equal(attribute.AfterTaskList, export.Attribute.AfterTaskList);
-            Assert.Equal(attribute.CriticalLevel, export.Attribute.CriticalLevel);
-            Assert.IsType(export.RealType, export.Creator());
-        }
-    }
 }

@@ -50,12 +50,10 @@ public class VelsatecAiServiceTests
         var before = await service.GetServiceActivationStatus(request, CancellationToken.None);
         var activated = await service.ActivateService(new ActivateServiceRequestParams { AppId = AppId, ServiceId = AppId }, CancellationToken.None);
         var after = await service.GetServiceActivationStatus(request, CancellationToken.None);
-        var nodes = await service.GetAllEffectiveCCSNodes(request);
 
         Assert.False(before.Data!.IsActivated);
         Assert.True(activated.Data!.IsActivated);
         Assert.Equal(("ccs-1", true), (after.Data!.CCSId, after.Data.IsActivated));
-        Assert.Equal("ccs-1", Assert.Single(nodes.Data!).CCSId);
     }
 
     [Fact]

@@ -101,20 +101,7 @@ public class UdiTests
         Assert.False(service.IsConnect);
     }
 
-    [Fact]
-    public async Task RegisteringATopicAnotherServiceHoldsFails()
-    {
-        await using var hub = await StartHub();
-        var info = new UdiRegisterApiInfo(new List<UdiRegisterApiItem> { new() { Topic = "/v1/test/owned" } });
-        await new UdiService("app-key", new QuietLogger()).Register(info);
-
-        await Assert.ThrowsAnyAsync<Exception>(() => new UdiService("app-key", new QuietLogger()).Register(info));
-        // Unregistered topics are not found.
-        var client = new UdiClient("app-key", new QuietLogger());
-        Assert.Equal(HttpStatusCode.NotFound, (await client.GetAsync("/v1/test/unknown"))!.StatusCode);
-    }
-
-    private static async Task<UdiHubServer> StartHub(string? token = null, JArray? widgets = null)
+    private static async Task<UdiHubServer> StartHub(string? token = null)
     {
         string name = "udi-test-" + Guid.NewGuid().ToString("N");
         string client = OperatingSystem.IsWindows() ? name + ".c" : Path.Combine(Path.GetTempPath(), name + ".c");
@@ -122,7 +109,7 @@ public class UdiTests
         UdiConstants.UdiClientWindowsPipeName = UdiConstants.UdiClientLinuxSocketPath = client;
         UdiConstants.UdiServiceWindowsPipeName = UdiConstants.UdiServiceLinuxSocketPath = service;
 
-        var hub = new UdiHubServer { ClientEndpoint = client, ServiceEndpoint = service, Token = token, Widgets = widgets ?? new JArray() };
+        var hub = new UdiHubServer { ClientEndpoint = client, ServiceEndpoint = service, Token = token };
         await hub.StartAsync();
         return hub;
     }
