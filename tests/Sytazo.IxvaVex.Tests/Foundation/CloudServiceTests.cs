@@ -56,7 +56,7 @@ public class CloudServiceTests
         // The program's own company and product name, and its settings file where Program reads it.
         SIA.SetAppInfo(new AppInfo(typeof(Sytazo.IxvaVex.Program).Assembly));
         var configHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(fixture.Root, "Roaming"));
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateDirectory(Path.Combine(fixture.Root, "Roaming")).FullName);
         string content;
         try
         {

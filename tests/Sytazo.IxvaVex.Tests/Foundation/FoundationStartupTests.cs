@@ -35,7 +35,7 @@ public class FoundationStartupTests
         // EABasicInfoStartup puts the program's data (and LogStartup its log) under the roaming
         // folder, which this test moves into its own.
         var configHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(fixture.Root, "Roaming"));
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateDirectory(Path.Combine(fixture.Root, "Roaming")).FullName);
         try
         {
             await manager.Run();
