@@ -1,13 +1,19 @@
 // Stand-in for Sytazo.Paint.Framework.TouchHelper (the maker's whiteboard framework).
-using System.Windows;
+using System.Linq;
 using System.Windows.Input;
 
 namespace Sytazo.Paint.Framework
 {
     public static class TouchHelper
     {
-        public static int GetTouchPointsCount() => 0;
+        private static int _touchPointsCount;
 
-        public static int GetTouchPointsCount(UIElement element) => element.TouchesOver is System.Collections.Generic.IEnumerable<TouchDevice> touches ? System.Linq.Enumerable.Count(touches) : 0;
+        static TouchHelper()
+        {
+            // Every frame reports a point per active touch; those lifting in this frame are no longer down.
+            Touch.FrameReported += (_, e) => _touchPointsCount = e.GetTouchPoints(null).Count(point => point.Action != TouchAction.Up);
+        }
+
+        public static int GetTouchPointsCount() => _touchPointsCount;
     }
 }

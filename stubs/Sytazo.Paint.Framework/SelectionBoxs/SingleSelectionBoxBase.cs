@@ -12,6 +12,15 @@ namespace Sytazo.Paint.Framework.SelectionBoxs
     {
         private IList<Element> _selectedElements = new List<Element>();
 
+        public SingleSelectionBoxBase()
+        {
+            // The derived boxes' XAML names these by StaticResource, which looks in the box's own resources.
+            Resources.MergedDictionaries.Add(new ResourceDictionary
+            {
+                Source = new Uri("/Sytazo.Paint.Framework;component/SelectionBoxs/SelectionBoxResources.xaml", UriKind.Relative)
+            });
+        }
+
         public IList<Element> SelectedElements
         {
             get => _selectedElements;
