@@ -102,6 +102,18 @@ namespace Sytazo.IxvaVex.WebRtcAssistant.Message
                 Reason = result.ToString(),
                 Answer = answer
             }));
+            if (result != StartMirrorResult.Success)
+            {
+                lock (_lock)
+                {
+                    if (_currentRtcClient != target)
+                    {
+                        return;
+                    }
+                    _currentRtcClient = null;
+                }
+                MirrorManager.EndMirror();
+            }
         }
 
         private void OnReceiveCandidates(ICommunicationClient client, Message<MessageContent<GatherCandidatesMessageContent>, GatherCandidatesMessageContent> message)
