@@ -271,7 +271,7 @@ internal static class MirrorManager
         {
             System.Windows.Application.Current.Dispatcher.InvokeAsync(() =>
             {
-                _mirrorWindow.ChangeOrientation(orientation);
+                _mirrorWindow?.ChangeOrientation(orientation);
             });
         }
     }
