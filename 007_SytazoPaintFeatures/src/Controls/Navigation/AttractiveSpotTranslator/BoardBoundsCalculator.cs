@@ -76,8 +76,8 @@ namespace Sytazo.Paint.Features.Controls.Navigation.AttractiveSpotTranslator
             Rect visibleBounds = this.VisibleBoundsInSlideCoordination;
             double marginLeft = caretMargin / 1;
             double marginTop = caretMargin / 1;
-            double marginRight = -(caretMargin * 1 + 15 * this._board.ContentScale);// 15为ColorStripe控件的宽度
-            double marginBottom = -(caretMargin * 1 + 15 * this._board.ContentScale);// 15为ColorStripe控件的宽度
+            double marginRight = -(caretMargin * 1 + 15 / this._board.ContentScale);// 15为ColorStripe控件的宽度
+            double marginBottom = -(caretMargin * 1 + 15 / this._board.ContentScale);// 15为ColorStripe控件的宽度
             double value1 = visibleBounds.Left - caretBounds.Left + marginLeft;
             double value2 = visibleBounds.Top - caretBounds.Top + marginTop;
             double value3 = visibleBounds.Right - caretBounds.Right + marginRight;
