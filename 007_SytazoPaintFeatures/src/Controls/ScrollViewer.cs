@@ -138,7 +138,7 @@ public class ScrollViewer : global::System.Windows.Controls.ScrollViewer, ISuppo
         if (
             PanningMode == PanningMode.None ||
             (PanningMode == PanningMode.HorizontalOnly && ComputedHorizontalScrollBarVisibility != Visibility.Visible) ||
-            (PanningMode == PanningMode.VerticalFirst && ComputedVerticalScrollBarVisibility != Visibility.Visible) ||
+            (PanningMode == PanningMode.VerticalOnly && ComputedVerticalScrollBarVisibility != Visibility.Visible) ||
             (ComputedHorizontalScrollBarVisibility != Visibility.Visible && ComputedVerticalScrollBarVisibility != Visibility.Visible)
         )
         {
