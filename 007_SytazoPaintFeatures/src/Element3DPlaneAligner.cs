@@ -140,11 +140,13 @@ namespace Sytazo.Paint.Features
                         normal3D = matrix3D.Transform(normal3D);
                     }
                     // The 2D normal is projected as a point from the origin, then turned back into
-                    // a vector after adding the element location.
+                    // a vector relative to the projected origin.
                     var normal = new Point() + plane.Normal;
                     normal = viewport.TranslatePoint(normal + offset, item);
                     normal.Offset(item.Location.X, item.Location.Y);
-                    var normal2D = normal - new Point();
+                    var origin = viewport.TranslatePoint(new Point() + offset, item);
+                    origin.Offset(item.Location.X, item.Location.Y);
+                    var normal2D = normal - origin;
                     var center = viewport.TranslatePoint(plane.Center + offset, item);
                     center.Offset(item.Location.X, item.Location.Y);
 
