@@ -98,10 +98,8 @@ namespace Sytazo.Paint.Features
                     return -1;
                 }
 
-                // Orders by hash code. Subtracting can overflow, for example int.MaxValue minus -1
-                // wraps to a negative number, and distinct elements with equal hashes compare as
-                // 0.
-                return x.GetHashCode() - y.GetHashCode();
+                // Orders by hash code. Distinct elements with equal hashes compare as 0.
+                return x.GetHashCode().CompareTo(y.GetHashCode());
             }
         }
     }
