@@ -104,7 +104,7 @@ namespace Sytazo.Paint.Features.Elements.Geometry3D
 
             // The surface's right vector; the pitch aligns the camera's right vector (look × up
             // after yaw) with it.
-            var originalCrossProduct = Vector3D.CrossProduct(upDirection, expandingNormal);
+            var originalCrossProduct = Vector3D.CrossProduct(upDirection, cameraNormal);
             afterYawRotationCrossProduct.Normalize();
             originalCrossProduct.Normalize();
             var pitchRotationAngle = Vector3D.AngleBetween(originalCrossProduct, afterYawRotationCrossProduct);
