@@ -227,8 +227,8 @@ namespace Sytazo.Paint.Features.Elements.Geometry3D
       // The offset is skipped when the centre is the origin.
       if (this.Center != new Point3D())
       {
-        foreach (var point in this.Positions)
-          point.Offset(Center.X, Center.Y, Center.Z);
+        for (int i = 0; i < this.Positions.Count; i++)
+          this.Positions[i] = this.Positions[i] + new Vector3D(Center.X, Center.Y, Center.Z);
       }
     }
 
