@@ -375,12 +375,13 @@ namespace Sytazo.Paint.Features.Elements.Geometry3D
 
       if (this.Center != new Point3D())
       {
-        this.TopCenter.Offset(Center.X, Center.Y, Center.Z);
-        this.BottomCenter.Offset(Center.X, Center.Y, Center.Z);
-        foreach (var point in this.TopPoints)
-          point.Offset(Center.X, Center.Y, Center.Z);
-        foreach (var point in this.BottomPoints)
-          point.Offset(Center.X, Center.Y, Center.Z);
+        var offset = new Vector3D(Center.X, Center.Y, Center.Z);
+        this.TopCenter += offset;
+        this.BottomCenter += offset;
+        for (var index = 0; index < this.TopPoints.Count; index++)
+          this.TopPoints[index] += offset;
+        for (var index = 0; index < this.BottomPoints.Count; index++)
+          this.BottomPoints[index] += offset;
       }
 
       this.TopPointIndexes = new List<int>();
