@@ -191,12 +191,24 @@ public abstract class Geometry3DElement<TGeometry, TSaveInfo>
         if (saveInfo.Edges is not null)
             Geometry3D.LineBrushes = saveInfo.Edges.ToDictionary(x => x.GroupId, y => (Brush)y.Stroke);
 
-        // Visibilities are applied only once loaded, and the refresh ignores line visibility so
-        // the restored flags are not recomputed straight away.
+        // Visibilities are applied once loaded, waiting for the Loaded event when needed, and the
+        // refresh ignores line visibility so the restored flags are not recomputed straight away.
         if (saveInfo.Visibilies != null && IsLoaded)
         {
             Geometry3D.GeometryBuilder.ApplyVisibiles(saveInfo.Visibilies);
             Geometry3D.ForceToUpdateIgnoringVisibility();
+        }
+        else if (saveInfo.Visibilies != null)
+        {
+            var visibilies = saveInfo.Visibilies;
+            RoutedEventHandler? onLoaded = null;
+            onLoaded = (_, _) =>
+            {
+                Loaded -= onLoaded;
+                Geometry3D.GeometryBuilder.ApplyVisibiles(visibilies);
+                Geometry3D.ForceToUpdateIgnoringVisibility();
+            };
+            Loaded += onLoaded;
         }
 
         // Expanding or folding happens only when the viewport's state differs from the restored
