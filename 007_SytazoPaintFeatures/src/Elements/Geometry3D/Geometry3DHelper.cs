@@ -48,10 +48,10 @@ public static class Geometry3DHelper
     /// <seealso cref="Geometry3DElement{TGeometry, TSaveInfo}.SetSaveInfo"/>
     public static void ForceToUpdateWithVisibilityIfUninitialized(this GeometryVisual3D geometry)
     {
-        // The visibility-aware refresh runs only when every line is visible, which is the state
-        // before initialisation. A geometry with any hidden line is left as it is. All returns
-        // true when there are no lines, so the refresh also runs then.
-        if (geometry.Lines.All(x => x.IsVisible))
+        // The visibility-aware refresh runs only when the first line is visible; while loading,
+        // every line is hidden, so the refresh is skipped then. A geometry with no lines is left
+        // as it is.
+        if (geometry.Lines.Any() && geometry.Lines.First().IsVisible)
         {
             var oldIsLineVisibilitySensitive = geometry.IsLineVisibilitySensitive;
             geometry.IsLineVisibilitySensitive = true;
