@@ -632,8 +632,8 @@ namespace Sytazo.Paint.Features.Elements.Geometry3D
 
         /// <summary>
         /// The source's LineBrush must be non-null. LineBrushes is not copied, so the clone starts
-        /// with default line colours. The list is filled after it is assigned, so the property
-        /// callback only sees it empty; the explicit call below applies the cloned entries.
+        /// with default line colours. The list is filled before it is assigned, so the property
+        /// callback applies the cloned entries.
         /// </summary>
         public virtual GeometryVisual3D DeepClone()
         {
@@ -645,11 +645,12 @@ namespace Sytazo.Paint.Features.Elements.Geometry3D
             visual.IsLineVisibilitySensitive = IsLineVisibilitySensitive;
             if (SurfaceBrushes != null)
             {
-                visual.SurfaceBrushes = new List<SurfaceInfo>(SurfaceBrushes.Count);
+                var surfaceBrushes = new List<SurfaceInfo>(SurfaceBrushes.Count);
                 foreach (var surface in SurfaceBrushes)
                 {
-                    visual.SurfaceBrushes.Add(surface.DeepClone());
+                    surfaceBrushes.Add(surface.DeepClone());
                 }
+                visual.SurfaceBrushes = surfaceBrushes;
                 visual.ApplyFillBrushToSurfaces();
             }
             return visual;
