@@ -414,9 +414,9 @@ namespace Sytazo.Paint.Features.Elements.Images
             }
 
             result.MetaData = GetPictureMetaData();
-            // A frame style is saved only when both the frame type and the preset style are
-            // non-Empty.
-            if (PictureRahmenInfo.PictureRahmenType != PictureRahmenType.Empty && PicturePresetStyle != PicturePresetStyleType.Empty)
+            // A frame style is saved only when the frame type is non-Empty and the preset style
+            // is Empty.
+            if (PictureRahmenInfo.PictureRahmenType != PictureRahmenType.Empty && PicturePresetStyle == PicturePresetStyleType.Empty)
             {
                 if (PictureRahmenInfo is ImageRahmenInfo imageRahmenInfo)
                 {
