@@ -59,7 +59,7 @@ namespace Sytazo.Paint.Features.Elements {
 
             // The existence check only applies when the original string begins with the file
             // scheme. An absolute path given without it is not checked here.
-            if (Source.IsFile && !File.Exists(Source.OriginalString) &&
+            if (Source.IsFile && !File.Exists(Source.LocalPath) &&
                               Source.OriginalString.StartsWith(Uri.UriSchemeFile, StringComparison.CurrentCultureIgnoreCase))
                 throw new FileNotFoundException(GetType().Name + " source file is not exists. " + Source.OriginalString);
         }
