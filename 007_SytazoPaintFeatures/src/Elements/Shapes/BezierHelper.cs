@@ -93,11 +93,12 @@ namespace Sytazo.Paint.Features.Elements.Shapes
                 InsertPointToCubic(e, index, p);
             }
 
-            // With editTypeIndex of -1 this inserts at 0; an index past the list end is ignored
-            // outside debug mode.
-            if (editTypeIndex + 1 < e.ShapeNodeIsBalance.Count)
+            // The flag goes right after the node that starts the edited segment; an index past the
+            // list end is ignored outside debug mode.
+            var nodeIndex = index - e.BezierInfo.BezierIndexList.Zip(e.BezierInfo.BezierTypes, (k, t) => k < index ? (t == BezierType.Cubic ? 2 : t == BezierType.Quadratic ? 1 : 0) : 0).Sum();
+            if (nodeIndex + 1 <= e.ShapeNodeIsBalance.Count)
             {
-                e.ShapeNodeIsBalance.Insert(editTypeIndex + 1, true);
+                e.ShapeNodeIsBalance.Insert(nodeIndex + 1, true);
             }
             else
             {
