@@ -81,11 +81,14 @@ namespace Sytazo.Paint.Features.Elements.Shapes
                 }
 
                 var start = pair.Key;
-                var first = pair.Value[0];
-                var last = pair.Value[1];
-                streamGeometryContext.BeginFigure(new Point(first.X - OffsetXy.X, first.Y - OffsetXy.Y), false, false);
-                streamGeometryContext.LineTo(new Point(start.X - OffsetXy.X, start.Y - OffsetXy.Y), true, false);
-                streamGeometryContext.LineTo(new Point(last.X - OffsetXy.X, last.Y - OffsetXy.Y), true, true);
+                for (var i = 0; i + 1 < pair.Value.Count; i += 2)
+                {
+                    var first = pair.Value[i];
+                    var last = pair.Value[i + 1];
+                    streamGeometryContext.BeginFigure(new Point(first.X - OffsetXy.X, first.Y - OffsetXy.Y), false, false);
+                    streamGeometryContext.LineTo(new Point(start.X - OffsetXy.X, start.Y - OffsetXy.Y), true, false);
+                    streamGeometryContext.LineTo(new Point(last.X - OffsetXy.X, last.Y - OffsetXy.Y), true, true);
+                }
             }
             streamGeometryContext.Close();
 
@@ -126,8 +129,8 @@ namespace Sytazo.Paint.Features.Elements.Shapes
         }
 
         /// <summary>
-        /// Arrow points are rebuilt on each refresh. They are keyed by the end point; if start and
-        /// end coincide and both have arrows, the second Add throws.
+        /// Arrow points are rebuilt on each refresh. They are keyed by the arrow tip; if start and
+        /// end coincide and both have arrows, both arrowheads share one entry.
         /// </summary>
         public override void RefreshKeyPoints()
         {
@@ -147,7 +150,14 @@ namespace Sytazo.Paint.Features.Elements.Shapes
                 Point firstArrowPoint = default, lastArrowPoint = default;
                 var preStartPoint = GetStartArrowPoint();
                 GetArrowPoints(preStartPoint, startPoint, ref firstArrowPoint, ref lastArrowPoint);
-                _arrowPointsDictionary.Add(startPoint, new List<Point> { firstArrowPoint, lastArrowPoint });
+                if (_arrowPointsDictionary.TryGetValue(startPoint, out var arrowPoints))
+                {
+                    arrowPoints.AddRange(new[] { firstArrowPoint, lastArrowPoint });
+                }
+                else
+                {
+                    _arrowPointsDictionary.Add(startPoint, new List<Point> { firstArrowPoint, lastArrowPoint });
+                }
             }
 
             RedrawGeometry();
