@@ -150,15 +150,15 @@ namespace Sytazo.Paint.Features.Elements.Shapes
                 });
             }
 
-            // If both ends coincide this Add throws, because the end arrow already used that point
-            // as key.
+            // If both ends coincide the start arrow replaces the end arrow, because the end arrow
+            // already used that point as key.
             if (StartArrow == ArrowType.Arrow)
             {
                 // 获取箭头的两个点
                 Point point1 = default;
                 Point point2 = default;
                 GetArrowPoints(endPoint, startPoint, ref point1, ref point2);
-                _arrowPointsDictionary.Add(startPoint, new List<Point>
+                _arrowPointsDictionary[startPoint] = (new List<Point>
                 {
                     point1,
                     point2
