@@ -86,6 +86,12 @@ namespace Sytazo.Paint.Features.Elements.Shapes.MiniLanguages
                     context.Command = commandChar;
                     // 执行解析
                     processor.Parse(ref context, ref index, visitor);
+                    // Pairs after a move are implicit lines: "M 1 2 3 4" reports M then L.
+                    if (commandChar == 'M' || commandChar == 'm')
+                    {
+                        context.Command = commandChar == 'M' ? 'L' : 'l';
+                        commandProcessor = SegmentParsers[context.Command];
+                    }
                 }
                 else
                 {
