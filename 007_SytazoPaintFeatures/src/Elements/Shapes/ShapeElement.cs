@@ -617,10 +617,11 @@ namespace Sytazo.Paint.Features.Elements.Shapes
 
         private void AddPath(Path path)
         {
-            // Paint layers are inserted before a text editor that is the last child, so the text
+            // Paint layers are inserted before the text grid when it is the last child, so the text
             // draws above the paints. This assumes Children is not empty, which holds once the
             // container grid has been added.
-            if (Children[Children.Count - 1] is PaintTextEditor)
+            if (Children[Children.Count - 1] is PaintTextEditor
+                || (TextGrid != null && ReferenceEquals(Children[Children.Count - 1], TextGrid)))
             {
                 Children.Insert(Children.Count - 1, path);
             }
