@@ -398,11 +398,11 @@ namespace Sytazo.Paint.Features.Elements.Shapes
                 }
             }
 
-            // neK and neC describe the perpendicular through center. (x, y) is its foot on the
-            // line, the point of the line closest to center.
-            double k = (f1.Y - f2.Y) / (f1.X - f2.X), c = f1.Y - (k * f1.X), neK = -1 / k, neC = center.Y - (neK * center.X);
-
-            double x = (c - neC) / (neK - k), y = (k * x) + c;
+            // (x, y) is the foot of the perpendicular from center on the line, the point of the
+            // line closest to center.
+            var dir = f2 - f1;
+            var t = ((center - f1) * dir) / dir.LengthSquared;
+            double x = f1.X + (t * dir.X), y = f1.Y + (t * dir.Y);
 
             var minx = f1.X > f2.X ? f2.X : f1.X;
             var maxx = f1.X > f2.X ? f1.X : f2.X;
