@@ -52,7 +52,10 @@ namespace Sytazo.Paint.Features.Elements.Shapes.Utils
             // Start resets everything from the last render; the cached path text is cleared too,
             // so GetPathData rebuilds it.
             PathGeometry.Clear();
+            PathGeometry.FillRule = FillRule.EvenOdd;
+            HasClosedSegments = false;
             AllPoints.Clear();
+            _lastPoint = default;
             TotalPointCount = 0;
             _currentPathData = null;
         }
@@ -320,6 +323,7 @@ namespace Sytazo.Paint.Features.Elements.Shapes.Utils
         void IPathSyntaxVisitor.M(in CommandContext context, Point startPoint)
         {
             _lastCommand = 'M';
+            startPoint = MakeAbsoluteEndPoint(context.Command, startPoint);
             M(startPoint);
         }
 
