@@ -71,14 +71,14 @@ namespace Sytazo.Paint.Features.Elements.Shapes.Utils
         public void A(Size size, double rotationAngle, bool isLargeArc, bool isClockwise, Point endPoint)
         {
             // 执行缩放处理.
-            var scaledSizeWidth = ScaleX(size.Width);
-            var scaledSizeHeight = ScaleY(size.Height);
+            var scaledSizeWidth = size.Width * System.Math.Abs(_scaleX);
+            var scaledSizeHeight = size.Height * System.Math.Abs(_scaleY);
             // 椭圆弧的大小(长轴短轴长度)不能为负数, 对缩放系数求绝对值即可, 这里直接消掉负数吧.
             scaledSizeWidth = scaledSizeWidth < 0 ? 0 : scaledSizeWidth;
             scaledSizeHeight = scaledSizeHeight < 0 ? 0 : scaledSizeHeight;
             // 椭圆是否逆时针图形变化, 均会导致顺时针属性发生变化.
-            var scaledClockwise = _scaleX < 0 ? !isClockwise : isClockwise;
-            // Only the sign of _scaleX decides the sweep flip. rotationAngle and isLargeArc are
+            var scaledClockwise = (_scaleX < 0) != (_scaleY < 0) ? !isClockwise : isClockwise;
+            // A mirror on exactly one axis flips the sweep. rotationAngle and isLargeArc are
             // forwarded as given.
             _realGeometryVisitor.A(new Size(scaledSizeWidth, scaledSizeHeight), rotationAngle,
                 isLargeArc, scaledClockwise, Scale(endPoint));
