@@ -42,7 +42,7 @@ namespace Sytazo.Paint.Features.Elements.Texts
             pen.DashStyle = new DashStyle(ParseBorderType(BorderType), 1);
             // The pen is centred on the rectangle edge, so half of BorderThickness falls outside
             // the element bounds.
-            dc.DrawRectangle(Fill, pen, new Rect(0, 0, Width, Height));
+            dc.DrawRectangle(Fill, pen, new Rect(0, 0, ActualWidth, ActualHeight));
         }
 
         private DoubleCollection ParseBorderType(BorderType type)
