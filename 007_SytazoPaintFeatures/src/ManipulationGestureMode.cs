@@ -430,7 +430,7 @@ namespace Sytazo.Paint.Features
         {
           _context.ManipulationElementInfo.Element.EndOperation();
         }
-        else
+        else if (_context.IsValid)
         {
           IOperation op = new ManipulationGestureOperation(board, _context.OldScale, _context.OldOffset, board.ContentScale, board.ContentOffset);
           board.UndoRedoProvider.Insert(op);
