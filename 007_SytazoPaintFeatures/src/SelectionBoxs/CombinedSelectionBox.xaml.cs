@@ -472,9 +472,9 @@ namespace Sytazo.Paint.Features.SelectionBoxs
         private void SetRenderBehavior()
         {
             SelectionBoxBehavior.SetRenderBehavior(PART_LeftTopCorner, TransformBehavior.Scale);
-            SelectionBoxBehavior.SetRenderBehavior(PART_LeftBottomCorner, TransformBehavior.RotateAnticlockwise);
-            SelectionBoxBehavior.SetRenderBehavior(PART_RightBottomCorner, TransformBehavior.RotateClockwise);
-            SelectionBoxBehavior.SetRenderBehavior(PART_RightTopCorner, TransformBehavior.Flip);
+            SelectionBoxBehavior.SetRenderBehavior(PART_LeftBottomCorner, TransformBehavior.Scale);
+            SelectionBoxBehavior.SetRenderBehavior(PART_RightBottomCorner, TransformBehavior.Scale);
+            SelectionBoxBehavior.SetRenderBehavior(PART_RightTopCorner, TransformBehavior.Scale);
             SelectionBoxBehavior.SetRenderBehavior(PART_RotateCorner, TransformBehavior.Rotate);
         }
 
