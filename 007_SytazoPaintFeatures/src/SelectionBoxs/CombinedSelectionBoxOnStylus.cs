@@ -534,12 +534,12 @@ namespace Sytazo.Paint.Features.SelectionBoxs
 		private void SetTranslateCoverEnabled()
 		{
 			// Any predicate matching any selected element, or an active stylus device with other
-			// than exactly one selected element, sets this flag, which is passed straight through
-			// as the cover visibility value.
+			// than exactly one selected element, sets this flag; the cover is shown only when it
+			// is not set.
 			var disableTranslate = SelectedElements.Any(x => _elementCoverPredicateList.Any(func => func(x))) ||
 			                       (Stylus.CurrentStylusDevice != null && SelectedElements.Count != 1);
 
-			SetTranslateCoverEnabled(disableTranslate);
+			SetTranslateCoverEnabled(!disableTranslate);
 		}
 
 		#region ManipulationOnStylus
@@ -703,6 +703,8 @@ namespace Sytazo.Paint.Features.SelectionBoxs
 					_rotateOriginCorner = GetChangeRotateOriginCorner();
 					Children.Add(_rotateOriginCorner);
 				}
+
+				_rotateOriginCorner.Visibility = Visibility.Visible;
 			}
 			else
 			{
