@@ -15,9 +15,9 @@ namespace Sytazo.Paint.Features.SelectionBoxs
 
         public override object ConvertFrom(ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value)
         {
-            // Parsed with the current culture rather than the culture argument; any value that is
+            // Parsed with the culture argument (invariant when none is given); any value that is
             // not a parsable string throws ArgumentException.
-            if (value is string s && double.TryParse(s, out double doubleValue))
+            if (value is string s && double.TryParse(s, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, culture ?? System.Globalization.CultureInfo.InvariantCulture, out double doubleValue))
             {
                 return new ScaleCornerRotationCursorSensor(doubleValue);
             }
