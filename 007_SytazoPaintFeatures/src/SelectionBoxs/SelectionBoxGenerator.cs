@@ -42,8 +42,8 @@ namespace Sytazo.Paint.Features.SelectionBoxs
             foreach (var parentElement in OnFilter(slide, elementsToSelect))
             {
                 ISelectionBox box = GenerateSelectionBoxCore(parentElement);
-                // A null box ends the loop, so later elements get no box.
-                if (box == null) break;
+                // A null box skips only this element; later elements still get boxes.
+                if (box == null) continue;
 
                 parentElement.SetValue(CurrentSelectionBoxProperty, box);
 
