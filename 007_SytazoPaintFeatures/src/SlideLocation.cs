@@ -187,7 +187,7 @@ namespace Sytazo.Paint.Features
             if (e.NewValue != null)
             {
                 // Asked after the old slide is saved; null means the new slide has never stored a
-                // scale, so the values captured at the switch are used.
+                // scale, so the values captured at the switch are used, apart from an offset set on it.
                 double? scale = SlideLocation.GetScale(e.NewValue);
                 if (scale == null)
                 {
@@ -198,13 +198,13 @@ namespace Sytazo.Paint.Features
                         board.ContentScaleY = (double)board.GetValue(InitSlideScaleYProperty) * heightRatio;
                         // The initial offset may be null if the board's ContentOffset was never
                         // captured; the cast would then throw.
-                        board.ContentOffset = new Vector(((Vector)board.GetValue(InitSlideOffsetProperty)).X * widthRatio, ((Vector)board.GetValue(InitSlideOffsetProperty)).Y * heightRatio);
+                        board.ContentOffset = new Vector(((Vector)(e.NewValue.GetValue(SlideOffsetProperty) ?? board.GetValue(InitSlideOffsetProperty))).X * widthRatio, ((Vector)(e.NewValue.GetValue(SlideOffsetProperty) ?? board.GetValue(InitSlideOffsetProperty))).Y * heightRatio);
                     }
                     else
                     {
                         board.ContentScaleX = board.ContentScale;
                         board.ContentScaleY = board.ContentScale;
-                        board.ContentOffset = (Vector)board.GetValue(InitSlideOffsetProperty) * ratio;
+                        board.ContentOffset = (Vector)(e.NewValue.GetValue(SlideOffsetProperty) ?? board.GetValue(InitSlideOffsetProperty)) * ratio;
                     }
                 }
                 else
@@ -214,15 +214,15 @@ namespace Sytazo.Paint.Features
                     {
                         board.ContentScaleX = (double)e.NewValue.GetValue(SlideScaleXProperty) * widthRatio;
                         board.ContentScaleY = (double)e.NewValue.GetValue(SlideScaleYProperty) * heightRatio;
-                        // Assumes the slide has a saved offset whenever it has a saved scale, as
-                        // both are written together when a slide is left.
-                        board.ContentOffset = new Vector(((Vector)e.NewValue.GetValue(SlideOffsetProperty)).X * widthRatio, ((Vector)e.NewValue.GetValue(SlideOffsetProperty)).Y * heightRatio);
+                        // Falls back to the initial offset when the slide has a saved scale but no
+                        // saved offset.
+                        board.ContentOffset = new Vector(((Vector)(e.NewValue.GetValue(SlideOffsetProperty) ?? board.GetValue(InitSlideOffsetProperty))).X * widthRatio, ((Vector)(e.NewValue.GetValue(SlideOffsetProperty) ?? board.GetValue(InitSlideOffsetProperty))).Y * heightRatio);
                     }
                     else
                     {
                         board.ContentScaleX = board.ContentScale;
                         board.ContentScaleY = board.ContentScale;
-                        board.ContentOffset = (Vector)e.NewValue.GetValue(SlideOffsetProperty) * ratio;
+                        board.ContentOffset = (Vector)(e.NewValue.GetValue(SlideOffsetProperty) ?? board.GetValue(InitSlideOffsetProperty)) * ratio;
                     }
                 }
             }
@@ -292,7 +292,7 @@ namespace Sytazo.Paint.Features
 
             if (IsSlideIndependent(board))
             {
-                if (board.CurrentSlide.Equals(slide))
+                if (Equals(board.CurrentSlide, slide))
                 {
                     return board.ContentScale;
                 }
@@ -351,9 +351,8 @@ namespace Sytazo.Paint.Features
                 }
                 else
                 {
-                    // Returns null cast to Vector, and therefore throws, for a slide never left in
-                    // independent mode.
-                    return (Vector)slide.GetValue(SlideOffsetProperty);
+                    // Returns the initial offset for a slide never left in independent mode.
+                    return (Vector)(slide.GetValue(SlideOffsetProperty) ?? board.GetValue(InitSlideOffsetProperty));
                 }
             }
             else
