@@ -123,7 +123,7 @@ namespace Sytazo.Paint.Images
                     dc.DrawRectangle(rectBursh, null, new Rect(runningX + Margin.Left, 0 + Margin.Top, width, height));
                     runningX += width;
                     var rect1 = new Rect(runningX + Margin.Left, 0 + Margin.Top, width, height);
-                    var rect2 = new Rect(runningX + rect1.Width + Margin.Left, 0 + Margin.Top, runWidth - rect1.Width,
+                    var rect2 = new Rect(runningX + rect1.Width + Margin.Left, 0 + Margin.Top, Math.Max(0, runWidth - rect1.Width),
                         height);
                     var geometrys = GetTriangleGeometry(rect1, rect2, true, true);
                     dc.DrawGeometry(rectBursh, null, geometrys.Item1);
@@ -169,7 +169,7 @@ namespace Sytazo.Paint.Images
                     dc.DrawRectangle(rectBursh, null, new Rect(runningX + Margin.Left, ActualHeight + Margin.Top, runWidth > width ? width : runWidth, height));
                     runningX += width;
                     var rect1 = new Rect(runningX + Margin.Left, ActualHeight + Margin.Top, width, height);
-                    var rect2 = new Rect(runningX + rect1.Width + Margin.Left, ActualHeight + Margin.Top, runWidth - rect1.Width,
+                    var rect2 = new Rect(runningX + rect1.Width + Margin.Left, ActualHeight + Margin.Top, Math.Max(0, runWidth - rect1.Width),
                         height);
                     var geometrys = GetTriangleGeometry(rect1, rect2, true, false);
                     dc.DrawGeometry(rectBursh, null, geometrys.Item1);
@@ -204,12 +204,12 @@ namespace Sytazo.Paint.Images
                 {
                     dc.DrawGeometry(rectBursh, null, GetTriangleGeometry(new Rect(0 + Margin.Left, runningY + Margin.Top, width, height), TriangleType.TopRight));
                 }
-                else if (runHeight <= 2 * width)
+                else if (runHeight <= 2 * height)
                 {
                     dc.DrawRectangle(rectBursh, null, new Rect(0 + Margin.Left, runningY + Margin.Top, width, height));
                     runningY += height;
                     var rect1 = new Rect(0 + Margin.Left, runningY + Margin.Top, width, height);
-                    var rect2 = new Rect(0 + Margin.Left, runningY + rect1.Height + Margin.Top, width, runHeight - rect1.Height);
+                    var rect2 = new Rect(0 + Margin.Left, runningY + rect1.Height + Margin.Top, width, Math.Max(0, runHeight - rect1.Height));
                     var geometrys = GetTriangleGeometry(rect1, rect2, false, false);
                     dc.DrawGeometry(rectBursh, null, geometrys.Item1);
                     dc.DrawGeometry(rectBursh, null, geometrys.Item2);
@@ -246,12 +246,12 @@ namespace Sytazo.Paint.Images
                     // edge.
                     dc.DrawGeometry(rectBursh, null, GetTriangleGeometry(new Rect(ActualWidth + Margin.Left, runningY + Margin.Top, width, height), TriangleType.TopLeft));
                 }
-                else if (runHeight <= 2 * width)
+                else if (runHeight <= 2 * height)
                 {
                     dc.DrawRectangle(rectBursh, null, new Rect(ActualWidth + Margin.Left, runningY + Margin.Top, width, height));
                     runningY += height;
                     var rect1 = new Rect(ActualWidth + Margin.Left, runningY + Margin.Top, width, height);
-                    var rect2 = new Rect(ActualWidth + Margin.Left, runningY + rect1.Height + Margin.Top, width, runHeight - rect1.Height);
+                    var rect2 = new Rect(ActualWidth + Margin.Left, runningY + rect1.Height + Margin.Top, width, Math.Max(0, runHeight - rect1.Height));
                     var geometrys = GetTriangleGeometry(rect1, rect2, false, true);
                     dc.DrawGeometry(rectBursh, null, geometrys.Item1);
                     dc.DrawGeometry(rectBursh, null, geometrys.Item2);
