@@ -257,7 +257,7 @@ namespace Sytazo.Paint.Features.Transformation.Manipulation
                 // The duplication is inserted into the shared transaction before any transform is
                 // recorded, so a cancel rolls both back together. This assumes PrepairForStarted
                 // has already opened the transaction.
-                _undoRedoTransaction.Insert(new ElementsDuplicationOperation(this.CurrentSlide, dragging, cloned, elementPairs, updated));
+                _undoRedoTransaction?.Insert(new ElementsDuplicationOperation(this.CurrentSlide, dragging, cloned, elementPairs, updated));
 
                 this._draggingElements.AddRange(dragging);
                 // These are static, so the clone lists are shared across all handler instances.
@@ -327,11 +327,9 @@ namespace Sytazo.Paint.Features.Transformation.Manipulation
 
                 if (!data.HasRotated)
                 {
-                    // An element that already sits off a multiple of 90 degrees counts as rotated
-                    // straight away (within 1 degree), so snapping on completion still runs for
-                    // it.
-                    data.HasRotated = !Nearly.Equals(host.Rotation % 90, 0, 1) ||
-                                      SelectionRotateTransformer.IsRotationBigEnough(e.CumulativeManipulation.Rotation, thresholdSetting?.ManipulationRotateThreshold ?? 1);
+                    // An element that already sits off a multiple of 90 degrees (within 1 degree)
+                    // is still snapped on completion; see NotifyCompleted.
+                    data.HasRotated = SelectionRotateTransformer.IsRotationBigEnough(e.CumulativeManipulation.Rotation, thresholdSetting?.ManipulationRotateThreshold ?? 1);
                 }
                 if (!data.HasScaled)
                 {
@@ -503,11 +501,8 @@ namespace Sytazo.Paint.Features.Transformation.Manipulation
 
                 // Rollback undoes the duplication record; UndoDuplication then restores the
                 // animations and removes the clones from the slide.
-                if (_undoRedoTransaction is not null)
-                {
-                    _undoRedoTransaction.Rollback();
-                    this.UndoDuplication();
-                }
+                _undoRedoTransaction?.Rollback();
+                this.UndoDuplication();
             }
             finally
             {
@@ -602,7 +597,7 @@ namespace Sytazo.Paint.Features.Transformation.Manipulation
 
             if (data != null)
             {
-                if (data.HasRotated)
+                if (data.HasRotated || !Nearly.Equals(host.Rotation % 90, 0, 1))
                 {
                     // Snapping on release: the angle moves to the nearest candidate only when the
                     // distance is below the board setting. With no setting the threshold is 0, so
@@ -683,7 +678,8 @@ namespace Sytazo.Paint.Features.Transformation.Manipulation
 
             // The commit is held back while any cloned host has not yet completed, so the
             // duplication and the transform stay one undoable step.
-            if (!ClonedElements.Any())
+            bool hasPendingClones = ClonedElements.Any();
+            if (!hasPendingClones)
             {
                 _undoRedoTransaction?.Commit();
             }
@@ -691,7 +687,22 @@ namespace Sytazo.Paint.Features.Transformation.Manipulation
             if (this._isElementsSelected)
                 this.CurrentSlide.Select(this._selectElements);
 
+            // Another clone has not completed, so the shared transaction and clone lists are kept
+            // for its completion; the transaction is detached so CleanState does not dispose it.
+            var transaction = _undoRedoTransaction;
+            var pendingClones = ClonedElements.ToList();
+            var duplicating = DuplicatingElements.ToList();
+            if (hasPendingClones)
+            {
+                _undoRedoTransaction = null;
+            }
             this.CleanState();
+            if (hasPendingClones)
+            {
+                _undoRedoTransaction = transaction;
+                ClonedElements.AddRange(pendingClones);
+                DuplicatingElements.AddRange(duplicating);
+            }
         }
 
         private void UndoDuplication()
