@@ -225,7 +225,7 @@ namespace Sytazo.Paint.Features.Transformation.Manipulation
                 {
                     moveResult = LevelMoveResultCollection.Combine(moveResult, CurrentSlide.LevelStorage.ExchangeLevel(oldObj, newObj));
                 }
-                _undoRedoTransaction.Insert(new ElementsDuplicationOperation(CurrentSlide, elements, newElements, elementPairs,
+                _undoRedoTransaction?.Insert(new ElementsDuplicationOperation(CurrentSlide, elements, newElements, elementPairs,
                     moveResult));
 
                 _draggingElements.AddRange(elements);
@@ -280,11 +280,8 @@ namespace Sytazo.Paint.Features.Transformation.Manipulation
                     (args.Slide ?? CurrentSlide)?.RaiseEvent(args);
                 }
 
-                if (_undoRedoTransaction != null)
-                {
-                    _undoRedoTransaction.Rollback();
-                    UndoDuplication();
-                }
+                _undoRedoTransaction?.Rollback();
+                UndoDuplication();
             }
             finally
             {
@@ -412,7 +409,8 @@ namespace Sytazo.Paint.Features.Transformation.Manipulation
             }
 
             // 若不存在克隆（新建或复制）的操作，则立刻提交以写入历史记录；否则待其新建或复制操作完成后一并提交
-            if (!ClonedElements.Any())
+            var hasPendingClones = ClonedElements.Any();
+            if (!hasPendingClones)
                 _undoRedoTransaction?.Commit();
 
             if (_isElementsSelected)
@@ -420,7 +418,17 @@ namespace Sytazo.Paint.Features.Transformation.Manipulation
                 CurrentSlide.Select(_selectElements);
             }
 
+            var transaction = _undoRedoTransaction;
+            var pendingClones = ClonedElements.ToList();
+            var duplicating = DuplicatingElements.ToList();
             CleanState();
+            if (hasPendingClones)
+            {
+                // 其它克隆操作尚未完成，保留共享的事务和克隆状态，待其完成时一并提交
+                _undoRedoTransaction = transaction;
+                ClonedElements.AddRange(pendingClones);
+                DuplicatingElements.AddRange(duplicating);
+            }
         }
 
         private void UndoDuplication()
