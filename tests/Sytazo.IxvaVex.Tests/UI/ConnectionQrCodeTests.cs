@@ -112,6 +112,28 @@ public class ConnectionQrCodeTests : IDisposable
         Assert.Equal(new byte[] { 0x03, 0x02 }, Convert.FromBase64String(Query(updates[1].QrCodeString!)["e"])[2..]);
     }
 
+    [Fact]
+    public void AHandlerThatThrowsOnceDoesNotStopLaterQrCodes()
+    {
+        var tokens = new TestTokenProvider();
+        Container.Current.Set<IQrcodeTokenProvider>(() => tokens);
+        Container.Current.Set(() => new ConnectionWindowViewModel());
+        IConnectionInfoProvider provider = new ConnectionInfoProvider();
+        var calls = 0;
+        provider.ConnectionInfoUpdated += (_, _) =>
+        {
+            if (++calls == 1)
+            {
+                throw new InvalidOperationException();
+            }
+        };
+
+        Assert.Throws<InvalidOperationException>(() => tokens.Refresh(1));
+        tokens.Refresh(2);
+
+        Assert.Equal(2, calls);
+    }
+
     private static Dictionary<string, string> Query(string url)
     {
         var question = url.IndexOf('?');
