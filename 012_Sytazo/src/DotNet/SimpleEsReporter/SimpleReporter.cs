@@ -23,13 +23,13 @@ public class SimpleReporter
     {
         // Runs first so the posted JSON always carries the fixed category and a fresh date_time.
         FilterCheck(log);
-        var client = new HttpClient();
+        using var client = new HttpClient();
         // The collector receives an array, so the single record is wrapped in brackets.
         var content = "[ " + log.ToJson() + " ]";
         client.DefaultRequestHeaders.Add("X-Data-Id", AppId);
         var httpContent = new StringContent(content, Encoding.UTF8, "application/json");
         // The response is not inspected, so a failing status code does not raise here.
-        await client.PostAsync(Url, httpContent).ConfigureAwait(false);
+        using var response = await client.PostAsync(Url, httpContent).ConfigureAwait(false);
     }
 
     private const string FixCategory = "SimpleEsReporter";
