@@ -21,7 +21,19 @@ internal class UninstallOldPptAssistantTask : IUpdateFixTask
             ?.GetValue("UninstallString")
             ?.ToString();
 
-        if (string.IsNullOrEmpty(path))
+        path = path?.Trim();
+        if (!string.IsNullOrEmpty(path) && path.StartsWith("\""))
+        {
+            var end = path.IndexOf('"', 1);
+            path = end > 0 ? path.Substring(1, end - 1) : path.Trim('"');
+        }
+        else if (!string.IsNullOrEmpty(path))
+        {
+            var exe = path.IndexOf(".exe", StringComparison.OrdinalIgnoreCase);
+            if (exe > 0) path = path.Substring(0, exe + 4);
+        }
+
+        if (string.IsNullOrEmpty(path) || !File.Exists(path))
         {
             path = @"C:\Program Files (x86)\Velsatec\PPTService\Uninstall.exe";
         }
@@ -31,8 +43,8 @@ internal class UninstallOldPptAssistantTask : IUpdateFixTask
             try
             {
                 LogHelper.Log("[UninstallOldPptAssistant] Start Uninstall", $"{path} /S");
-                // UninstallString is used as a file path, so a value carrying quotes or arguments
-                // fails the File.Exists check and is skipped.
+                // Only the executable part of UninstallString is run, with /S; any arguments
+                // it carried are not passed.
                 var process = Process.Start(path, "/S");
                 // Waits at most two minutes; a slower uninstall keeps running after this task
                 // returns.
