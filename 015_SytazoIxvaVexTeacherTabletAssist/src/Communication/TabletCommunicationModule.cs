@@ -125,8 +125,15 @@ public class TabletCommunicationModule
                 Message = "获取联登信息失败",
                 Code = -1
             };
-            await client.Send(message.MakeResponse(CommunicationTypes.TabletAssistantPipe,
-                TabletMessageContentIDs.ResponseSsoLoginInfo, error));
+            try
+            {
+                await client.Send(message.MakeResponse(CommunicationTypes.TabletAssistantPipe,
+                    TabletMessageContentIDs.ResponseSsoLoginInfo, error));
+            }
+            catch (Exception sendEx)
+            {
+                Log.Warn("[TeacherTablet] 发送获取SSO联登信息的失败响应失败", sendEx);
+            }
         }
     }
 
@@ -181,8 +188,15 @@ public class TabletCommunicationModule
                 Message = "注册联登信息失败",
                 Code = -1
             };
-            await client.Send(message.MakeResponse(CommunicationTypes.TabletAssistantPipe,
-                TabletMessageContentIDs.ResponseRegisterSsoLogin, error));
+            try
+            {
+                await client.Send(message.MakeResponse(CommunicationTypes.TabletAssistantPipe,
+                    TabletMessageContentIDs.ResponseRegisterSsoLogin, error));
+            }
+            catch (Exception sendEx)
+            {
+                Log.Warn("[TeacherTablet] 发送注册SSO联登信息的失败响应失败", sendEx);
+            }
         }
     }
 
@@ -234,8 +248,15 @@ public class TabletCommunicationModule
                 Message = "取消注册联登信息失败",
                 Code = -1
             };
-            await client.Send(message.MakeResponse(CommunicationTypes.TabletAssistantPipe,
-                TabletMessageContentIDs.ResponseUnregisterSsoLogin, error));
+            try
+            {
+                await client.Send(message.MakeResponse(CommunicationTypes.TabletAssistantPipe,
+                    TabletMessageContentIDs.ResponseUnregisterSsoLogin, error));
+            }
+            catch (Exception sendEx)
+            {
+                Log.Warn("[TeacherTablet] 发送取消注册SSO联登信息的失败响应失败", sendEx);
+            }
         }
     }
 
@@ -281,8 +302,15 @@ public class TabletCommunicationModule
                 Message = "获取PC侧边栏小工具列表失败",
                 Code = -1
             };
-            await client.Send(message.MakeResponse(CommunicationTypes.TabletAssistantPipe,
-                TabletMessageContentIDs.ResponseWidgetList, error));
+            try
+            {
+                await client.Send(message.MakeResponse(CommunicationTypes.TabletAssistantPipe,
+                    TabletMessageContentIDs.ResponseWidgetList, error));
+            }
+            catch (Exception sendEx)
+            {
+                Log.Warn("[TeacherTablet] 发送获取PC侧边栏小工具列表的失败响应失败", sendEx);
+            }
         }
     }
 
@@ -333,8 +361,15 @@ public class TabletCommunicationModule
                 Message = "启动PC侧边栏指定小工具失败",
                 Code = -1
             };
-            await client.Send(message.MakeResponse(CommunicationTypes.TabletAssistantPipe,
-                TabletMessageContentIDs.ResponseLaunchWidget, error));
+            try
+            {
+                await client.Send(message.MakeResponse(CommunicationTypes.TabletAssistantPipe,
+                    TabletMessageContentIDs.ResponseLaunchWidget, error));
+            }
+            catch (Exception sendEx)
+            {
+                Log.Warn("[TeacherTablet] 发送启动PC侧边栏指定小工具的失败响应失败", sendEx);
+            }
         }
     }
 }
