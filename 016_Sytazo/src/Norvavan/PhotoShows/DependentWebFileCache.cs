@@ -81,7 +81,8 @@ namespace Sytazo.Norvavan.PhotoShows
                 return state;
             }, (_, state) =>
             {
-                if (state.LocalFileTask.IsFaulted || state.LocalFileTask.IsCanceled)
+                if (state.LocalFileTask.IsFaulted || state.LocalFileTask.IsCanceled
+                    || (state.LocalFileTask.IsCompleted && state.LocalFileTask.Result is null))
                 {
                     // The old token belongs to the failed try, so the retry uses only the new
                     // caller's token.
