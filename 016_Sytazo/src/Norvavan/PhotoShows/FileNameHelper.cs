@@ -30,8 +30,8 @@ namespace Sytazo.Norvavan.PhotoShows
         {
             // The +1 moves past the slash, so this value is never below 0 and the fallback below
             // is never returned. With no slash, the whole URL is used.
-            var lastIndexOfSlash = url.LastIndexOf('/') + 1;
             var lastIndexOfQuestionMark = url.IndexOf('?');
+            var lastIndexOfSlash = (lastIndexOfQuestionMark < 0 ? url.LastIndexOf('/') : url.LastIndexOf('/', lastIndexOfQuestionMark)) + 1;
             if (lastIndexOfSlash < 0)
             {
                 return fallbackName;
