@@ -152,6 +152,7 @@ namespace Sytazo.Norvavan.PhotoShows
             // 将前一笔已完成但还在渲染的笔迹渲染完成
             if (_generator.TryComplete(id, out var previousInk))
             {
+                RemoveInkFromLayer(previousInk);
                 AddToSlide(previousInk);
             }
             var settings = _board.InkAttributesToBoardSettings(inkAttributes);
