@@ -43,7 +43,7 @@ namespace Sytazo.Norvavan.PhotoShows
         /// <summary>
         /// 当前的颜色
         /// </summary>
-        public Color CurrentColor => (Color)ColorListBox.SelectedItem;
+        public Color CurrentColor => ColorListBox.SelectedItem is Color selected ? selected : default;
 
         /// <summary>
         /// The selection syncs on Loaded, so Board and ItemsSource have to be set before the
