@@ -141,7 +141,7 @@ namespace Sytazo.Norvavan.PhotoShows
                 {
                     Visual = slide,
                     Stretch = Stretch.Uniform,
-                    ViewportUnits = BrushMappingMode.Absolute,
+                    ViewportUnits = BrushMappingMode.RelativeToBoundingBox,
                     Viewport = new Rect(0, 0, 1, 1),
                 };
 
