@@ -36,8 +36,13 @@ public partial class PhotoShowsBoard : UserControl, IDisposable
     private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
     {
         // DataContext must be an IPhotoShowsViewModel whose Board is a PhotoShowsBoardProxy; a
-        // null or other value throws here. A later DataContext change runs this again and builds a
-        // second provider.
+        // null value is ignored and any other value throws here. A later DataContext change runs
+        // this again and builds a second provider.
+        if (e.NewValue is null)
+        {
+            return;
+        }
+
         _boardProxy = (PhotoShowsBoardProxy)((IPhotoShowsViewModel)e.NewValue).Board;
         _boardProxy.Board = Board;
 
