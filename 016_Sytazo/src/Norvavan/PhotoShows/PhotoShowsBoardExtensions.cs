@@ -29,6 +29,7 @@ namespace Sytazo.Norvavan.PhotoShows
         public static void AddElementToCenter(this Slide slide, IEnumerable<Element> elements, bool withUndoRedo = false, Stretch stretch = Stretch.None)
         {
             slide.TryUnselect();
+            elements = elements as IReadOnlyList<Element> ?? elements.ToList();
 
             foreach(Element el in elements)
             {
@@ -119,7 +120,7 @@ namespace Sytazo.Norvavan.PhotoShows
             {
                 // Undo of the add and of the relayout is combined into one step, so a single undo
                 // reverts both.
-                var compo = new CombinationOperation(transformOperation, new AddElementsOperation(slide, elements));
+                var compo = new CombinationOperation(transformOperation, new AddElementsOperation(slide, enumerableToAdd));
                 slide.FindUndoRedoProvider().Insert(compo);
             }
         }
