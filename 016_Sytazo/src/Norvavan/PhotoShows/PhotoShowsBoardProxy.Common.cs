@@ -540,8 +540,8 @@ namespace Sytazo.Norvavan.PhotoShows
         private IEnumerable<(string photoId, PhotoDetail photo, Task<System.IO.FileInfo> fileTask)>
             EnumeratePhotosByIds(IEnumerable<string> photoIds)
         {
-            // Pending downloads are keyed by id. A repeated id overwrites the entry, so both sets
-            // of handlers complete the latest source, and the second SetResult throws.
+            // Pending downloads are keyed by id. A repeated id overwrites the entry, but each set
+            // of handlers completes its own source.
             var downloading = new Dictionary<string, TaskCompletionSource<System.IO.FileInfo>>(StringComparer.Ordinal);
             foreach (var photoId in photoIds.OfType<string>())
             {
@@ -560,10 +560,10 @@ namespace Sytazo.Norvavan.PhotoShows
                 }
                 // The handlers remove themselves on the first outcome, so each source is completed
                 // only once.
+                var fileTaskSource = new TaskCompletionSource<System.IO.FileInfo>();
                 photo.DownloadCompleted += Photo_DownloadCompleted;
                 photo.DownloadFailed += Photo_DownloadFailed;
                 photo.DownloadCanceled += Photo_DownloadCanceled;
-                var fileTaskSource = new TaskCompletionSource<System.IO.FileInfo>();
                 downloading[photoId] = fileTaskSource;
                 var fileTask = fileTaskSource.Task;
                 yield return (photoId, photo, fileTask);
@@ -574,7 +574,7 @@ namespace Sytazo.Norvavan.PhotoShows
                     photo.DownloadCompleted -= Photo_DownloadCompleted;
                     photo.DownloadFailed -= Photo_DownloadFailed;
                     photo.DownloadCanceled -= Photo_DownloadCanceled;
-                    downloading[photo.Id].SetResult(new System.IO.FileInfo(photo.Path));
+                    fileTaskSource.SetResult(new System.IO.FileInfo(photo.Path));
                 }
 
 
@@ -584,7 +584,7 @@ namespace Sytazo.Norvavan.PhotoShows
                     photo.DownloadCompleted -= Photo_DownloadCompleted;
                     photo.DownloadFailed -= Photo_DownloadFailed;
                     photo.DownloadCanceled -= Photo_DownloadCanceled;
-                    downloading[photo.Id].SetResult(null);
+                    fileTaskSource.SetResult(null);
                     IO.Log.Info($"[PhotoShows] 图片下载失败 {photo.Id}");
                 }
 
@@ -595,7 +595,7 @@ namespace Sytazo.Norvavan.PhotoShows
                     photo.DownloadFailed -= Photo_DownloadFailed;
                     photo.DownloadCanceled -= Photo_DownloadCanceled;
                     // A canceled download cancels its task, which makes awaiting all photos throw.
-                    downloading[photo.Id].SetCanceled();
+                    fileTaskSource.SetCanceled();
                 }
             }
         }
