@@ -86,9 +86,9 @@ internal abstract class PhotoShowsGridView<TView> : UniformGrid where TView : Fr
     {
         int photoCount = PhotoCount;
         // This makes a near-square grid. For example, 5 photos give ceil(sqrt 5) = 3 columns and
-        // ceil(5 / 3) = 2 rows. With 0 photos, 0/0 gives NaN, which casts to an undefined int.
+        // ceil(5 / 3) = 2 rows. With 0 photos, both counts are 0.
         double columnCount = Math.Ceiling(Math.Sqrt(photoCount));
-        double rowCount = Math.Ceiling(photoCount / columnCount);
+        double rowCount = columnCount == 0 ? 0 : Math.Ceiling(photoCount / columnCount);
         Rows = (int)rowCount;
         Columns = (int)columnCount;
         // Clearing first detaches the old views so the pool can hand them out again in the loop
