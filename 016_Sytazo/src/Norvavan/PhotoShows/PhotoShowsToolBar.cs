@@ -60,7 +60,7 @@ public class PhotoShowsToolBar : ItemsControl
     {
         if (e.OldValue is bool and true)
         {
-            d.ClearValue(PopupManagerProperty); // 清理掉已弹出的弹出窗
+            d.ClearValue(PopupManagerPropertyKey); // 清理掉已弹出的弹出窗
         }
 
         if (e.NewValue is bool and true)
