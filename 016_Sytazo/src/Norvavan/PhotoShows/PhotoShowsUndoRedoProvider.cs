@@ -173,6 +173,7 @@ internal class PhotoShowsUndoRedoProvider : IUndoRedoProvider
                 // disjoint.
                 _undoStack.Remove(operation);
                 _redoStack.Add(operation);
+                i--;
             }
 
             if (levels <= 0)
@@ -213,6 +214,7 @@ internal class PhotoShowsUndoRedoProvider : IUndoRedoProvider
             {
                 _redoStack.Remove(operation);
                 _undoStack.Add(operation);
+                i--;
             }
 
             if (levels <= 0)
