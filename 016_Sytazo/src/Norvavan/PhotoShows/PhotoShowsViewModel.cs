@@ -214,29 +214,37 @@ namespace Sytazo.Norvavan.PhotoShows
         /// </summary>
         private async void OnSyncStateFromOther(NotifyInfo e)
         {
-            var boardState = await Board.GetAllStatesAsync().ConfigureAwait(false);
-
-            _notifyFromPhotoShows.Notify<ReplySyncStateInfo>("ReplySyncStateFromPhotoShows", new ReplySyncStateInfo
+            try
             {
-                TraceID = e.TraceID,
-                IsExit = InteractiveData.PhotoShowsWindow == null,
-                WindowState = PhotoShowsWindowState,
-                Id = boardState.CurrentPhotoId,
-                Transform = boardState.CurrentPhotoId == null ? null : boardState[boardState.CurrentPhotoId].TransformForMessage,
-                PhotoStates = boardState.AllPhotoStates.Select(x => new PhotoStateInfo
+                var boardState = await Board.GetAllStatesAsync().ConfigureAwait(false);
+
+                _notifyFromPhotoShows.Notify<ReplySyncStateInfo>("ReplySyncStateFromPhotoShows", new ReplySyncStateInfo
                 {
-                    Id = x.Key,
-                    Rotation = x.Value.RotationForMessage
-                }).ToList(),
-                AnnotationStates = boardState.InkAttributes == null
-                    ? null
-                    : new AnnotationStateInfo
+                    TraceID = e.TraceID,
+                    IsExit = InteractiveData.PhotoShowsWindow == null,
+                    WindowState = PhotoShowsWindowState,
+                    Id = boardState.CurrentPhotoId,
+                    Transform = boardState.CurrentPhotoId == null ? null : boardState[boardState.CurrentPhotoId].TransformForMessage,
+                    PhotoStates = boardState.AllPhotoStates.Select(x => new PhotoStateInfo
                     {
-                        Color = boardState.InkAttributes.Color,
-                        Width = boardState.InkAttributes.Width,
-                        State = boardState.ModeName
-                    }
-            });
+                        Id = x.Key,
+                        Rotation = x.Value.RotationForMessage
+                    }).ToList(),
+                    AnnotationStates = boardState.InkAttributes == null
+                        ? null
+                        : new AnnotationStateInfo
+                        {
+                            Color = boardState.InkAttributes.Color,
+                            Width = boardState.InkAttributes.Width,
+                            State = boardState.ModeName
+                        }
+                });
+            }
+            catch (Exception ex)
+            {
+                // The listener of this reply takes only ReplySyncStateInfo, so no ReplyInfo is sent.
+                IO.Log.Error($"[PhotoShows] Sync state reply failed in {nameof(OnSyncStateFromOther)}.", ex);
+            }
         }
 
         /// <summary>
