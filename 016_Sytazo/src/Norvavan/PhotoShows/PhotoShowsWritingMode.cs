@@ -98,8 +98,8 @@ namespace Sytazo.Norvavan.PhotoShows
                         {
                             Ink = inkId,
                             Type = 0,
-                            X = this.CurrentSlide.SlideXToMessageX(e.Position.X),
-                            Y = this.CurrentSlide.SlideYToMessageY(e.Position.Y),
+                            X = this.CurrentSlide.SlideXToMessageX(x.X),
+                            Y = this.CurrentSlide.SlideYToMessageY(x.Y),
                         })
                         .ToArray()
                 };
