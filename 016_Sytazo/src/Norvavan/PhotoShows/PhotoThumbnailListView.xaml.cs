@@ -118,7 +118,7 @@ namespace Sytazo.Norvavan.PhotoShows
                 try
                 {
                     // The navigation page (index 0) gives -1 here, which clears the selection.
-                    this.PhotoListBox.SelectedIndex = newIndex - 1;
+                    this.PhotoListBox.SelectedIndex = Math.Max(newIndex - 1, -1);
                 }
                 finally
                 {
@@ -150,9 +150,10 @@ namespace Sytazo.Norvavan.PhotoShows
             // The navigation page is skipped; Index stays 1-based so it matches the slide's
             // position on the board.
             var newSlideItems = Board.Slides.Skip(1).Select((x, i) => new SlideItem { Index = i + 1, Slide = x, SlideBounds = new Rect(0, 0, x.Width, x.Height), UniformSlideSize = Board.SlideSize }).ToArray();
+            this.IsCollectionReady = false;
             this.CollectionViewSource.Source = newSlideItems;
 
-            this.PhotoListBox.SelectedIndex = Board.GetSlideIndex(Board.CurrentSlide) - 1;
+            this.PhotoListBox.SelectedIndex = Math.Max(Board.GetSlideIndex(Board.CurrentSlide) - 1, -1);
             // This is set last so SelectionChanged from the line above cannot run the command
             // while the items are being built.
             this.IsCollectionReady = true;
