@@ -31,6 +31,10 @@ namespace Sytazo.Norvavan.PhotoShows
             // Photos are cached before the window opens so the thumbnail elements can find their
             // records.
             CachePhotos(e.Photos, e.TraceID, e.DownloadType);
+            if (e.Photos == null)
+            {
+                return;
+            }
             string[] ids = e.Photos.Select(x => x.Id).ToArray();
             PhotoShowsViewModel.Instance.PhotoIds = ids;
             // The window must exist on the UI thread before the view model starts the show.
