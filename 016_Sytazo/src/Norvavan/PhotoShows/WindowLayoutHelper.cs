@@ -74,8 +74,8 @@ namespace Sytazo.Norvavan.PhotoShows
             var taskbarH = SystemParameters.PrimaryScreenHeight - SystemParameters.WorkArea.Height;
             // Example: a screen 1080 high, a window 600 high and a taskbar 40 high give 220, plus
             // the monitor's top.
-            window.Top = ((float)(rect.Height - window.ActualHeight - taskbarH) / 2) + monitor.PixelBounds.Top;
-            window.Left = ((float)(rect.Width - window.ActualWidth) / 2) + monitor.PixelBounds.Left;
+            window.Top = ((float)(rect.Height - window.ActualHeight - taskbarH) / 2) + (monitor.PixelBounds.Top / monitor.Dpi.FactorY);
+            window.Left = ((float)(rect.Width - window.ActualWidth) / 2) + (monitor.PixelBounds.Left / monitor.Dpi.FactorX);
         }
 
         public static bool CheckIsVisibleInAnyScreen(this Window window)
