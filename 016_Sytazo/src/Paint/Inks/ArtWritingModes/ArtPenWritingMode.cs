@@ -302,6 +302,10 @@ public class ArtPenWritingMode : HardPenInputFromBoardWritingMode
             // The empty gap between the two ends is either fixed by 空距 or taken as the distance
             // divided by 连笔长度比例. The rest is split between A's tail and B's head by 连笔前后比例.
             var lianbizonglen = SeamlessWritingSettings.空距 ?? (rangleVectorLength / SeamlessWritingSettings.连笔长度比例);
+            if (!(rangleVectorLength > lianbizonglen))
+            {
+                return;
+            }
             var qianlen = (rangleVectorLength - lianbizonglen) * SeamlessWritingSettings.连笔前后比例;
             var houlen = (rangleVectorLength - lianbizonglen) * (1 - SeamlessWritingSettings.连笔前后比例);
 
