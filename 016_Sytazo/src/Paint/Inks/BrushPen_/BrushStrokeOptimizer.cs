@@ -254,9 +254,9 @@ namespace Sytazo.Paint.Inks.BrushPen_
             //标记已完成由于第一次修整是用户移动数目达到30时的修整，也许要屡次修整，这会让性能遇到极大的问题。
             _done = true;
 
-            // At least every current point is reshaped. For example, with 12 points and pointCount
+            // At most every current point is reshaped. For example, with 12 points and pointCount
             // 30, only 12 points exist to take.
-            pointCount = Math.Max(pointCount, Stroke.StylusPoints.Count);
+            pointCount = Math.Min(pointCount, Stroke.StylusPoints.Count);
             //复制一个要被修整的副本。
             var pointWaitingForAdjustment = Stroke.StylusPoints.Take(pointCount).ToArray();
             //计算副本的"压感力度"。
@@ -322,8 +322,8 @@ namespace Sytazo.Paint.Inks.BrushPen_
                 // roughly doubles the tail's density so the taper looks smooth.
                 var stealMiddlePoint = new StylusPoint((stealDot.X + nextDot.X) / 2,
                     (stealDot.Y + nextDot.Y) / 2, (stealDot.PressureFactor + nextDot.PressureFactor) / 2);
-                stylusPointsAdjusted.Add(stealMiddlePoint);
                 stylusPointsAdjusted.Add(stealDot);
+                stylusPointsAdjusted.Add(stealMiddlePoint);
             }
             //补添加原笔迹的终点。
             stylusPointsAdjusted.Add(stylusPoints.Last());
