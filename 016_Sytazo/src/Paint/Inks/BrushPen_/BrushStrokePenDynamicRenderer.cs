@@ -133,7 +133,7 @@ namespace Sytazo.Paint.Inks.BrushPen_
                 var pointCountBeforeAdd = Optimizer.Stroke.StylusPoints.Count;
 
                 // The optimizer's pressure smoothing assumes one call per point in input order.
-                Optimizer.Add(new StylusPoint(point.X, point.Y));
+                Optimizer.Add(new StylusPoint(point.X, point.Y, point.PressureFactor));
 
                 // Starts one point before the new ones so the drawn piece joins the previous
                 // segment.
