@@ -123,7 +123,10 @@ public class DynamicRenderer : StylusPlugIn, DynamicRenderer.IInkStrokeTipBuilde
 
     public void Rest()
     {
-        this._strokeInfoList.Clear();
+        lock (this._strokeInfoList)
+        {
+            this._strokeInfoList.Clear();
+        }
         this.MouseStrokeInfo = null;
         this.InkCanvas.RunInTouchDispatcher(visual => visual.Children.Clear());
         this.InkCanvas.RunInMouseDispatcher(visual => visual.Children.Clear());
@@ -407,7 +410,10 @@ public class DynamicRenderer : StylusPlugIn, DynamicRenderer.IInkStrokeTipBuilde
     private StrokeInfo CreateAndAddStrokeInfo(int stylusDeviceId, int timestamp)
     {
         var strokeInfo = new StrokeInfo(stylusDeviceId, this.DrawingAttributes, this._fillSolidColorBrush, timestamp, new InkRenderInfo(this, this.GetContainerVisual(stylusDeviceId)));
-        this._strokeInfoList.Add(strokeInfo);
+        lock (this._strokeInfoList)
+        {
+            this._strokeInfoList.Add(strokeInfo);
+        }
         return strokeInfo;
     }
 
@@ -416,46 +422,49 @@ public class DynamicRenderer : StylusPlugIn, DynamicRenderer.IInkStrokeTipBuilde
     {
         StrokeInfo? tempStrokeInfo = null;
         bool isRepeat = false;
-        for (int i = 0; i < this._strokeInfoList.Count; i++)
+        lock (this._strokeInfoList)
         {
-            var strokeInfo = this._strokeInfoList[i];
-            // A device id can match more than one live stroke, because several contacts may report
-            // the same id. Position decides between them.
-            if (strokeInfo?.StylusDeviceId == stylusDeviceId)
+            for (int i = 0; i < this._strokeInfoList.Count; i++)
             {
-                if (isDown)
+                var strokeInfo = this._strokeInfoList[i];
+                // A device id can match more than one live stroke, because several contacts may report
+                // the same id. Position decides between them.
+                if (strokeInfo?.StylusDeviceId == stylusDeviceId)
                 {
-                    // A down arriving for an id that is already live marks that stroke as a double
-                    // down, even if a different entry is returned.
-                    strokeInfo.IsDoubleDown = true;
-                }
+                    if (isDown)
+                    {
+                        // A down arriving for an id that is already live marks that stroke as a double
+                        // down, even if a different entry is returned.
+                        strokeInfo.IsDoubleDown = true;
+                    }
 
-                // 不判断位置
-                if (stylusPointCollection is null)
-                {
-                    return strokeInfo;
-                }
+                    // 不判断位置
+                    if (stylusPointCollection is null)
+                    {
+                        return strokeInfo;
+                    }
 
-                // During a move with only one live stroke, the position check is skipped so fast
-                // strokes are not dropped.
-                if (isMove && this._strokeInfoList.Count == 1)
-                {
-                    return strokeInfo;
-                }
+                    // During a move with only one live stroke, the position check is skipped so fast
+                    // strokes are not dropped.
+                    if (isMove && this._strokeInfoList.Count == 1)
+                    {
+                        return strokeInfo;
+                    }
 
-                // 判断位置
-                if (!strokeInfo.IsLongDistancePoint(stylusPointCollection))
-                {
-                    return strokeInfo;
-                }
+                    // 判断位置
+                    if (!strokeInfo.IsLongDistancePoint(stylusPointCollection))
+                    {
+                        return strokeInfo;
+                    }
 
-                // 暂存
-                if (tempStrokeInfo is not null)
-                {
-                    isRepeat = true;
-                }
+                    // 暂存
+                    if (tempStrokeInfo is not null)
+                    {
+                        isRepeat = true;
+                    }
 
-                tempStrokeInfo = strokeInfo;
+                    tempStrokeInfo = strokeInfo;
+                }
             }
         }
 
@@ -498,7 +507,10 @@ public class DynamicRenderer : StylusPlugIn, DynamicRenderer.IInkStrokeTipBuilde
             return;
         }
 
-        this._strokeInfoList.Remove(strokeInfo);
+        lock (this._strokeInfoList)
+        {
+            this._strokeInfoList.Remove(strokeInfo);
+        }
     }
 
     private void CollectStrokes(StrokeInfo strokeInfo)
@@ -678,10 +690,15 @@ public class DynamicRenderer : StylusPlugIn, DynamicRenderer.IInkStrokeTipBuilde
                 // This runs on the touch dispatcher, where the stroke's visuals live, so no live
                 // stroke list is cleared from here.
                 this.InkCanvas.RunInTouchDispatcher(() => {
-                    var strokeInfo = this.GetStrokeInfo(stylusDeviceId, null);
+                    StrokeInfo? strokeInfo;
+                    lock (this._strokeInfoList)
+                    {
+                        strokeInfo = this.GetStrokeInfo(stylusDeviceId, null);
+                        this.RemoveStrokeInfo(strokeInfo);
+                    }
+
                     if (strokeInfo != null)
                     {
-                        this.RemoveStrokeInfo(strokeInfo);
 
                         var visualList = strokeInfo.InkRenderInfo.ContainerVisual.Children;
                         foreach (var inkDryVisual in InkRenderVisual.GetInkRenderDryingDrawVisual(strokeInfo.InkRenderInfo))
@@ -720,10 +737,13 @@ public class DynamicRenderer : StylusPlugIn, DynamicRenderer.IInkStrokeTipBuilde
                 List<StrokeInfo>? strokeInfoList = null;
                 try
                 {
-                    // The list is copied before clearing. If another thread changes it during the
-                    // copy, the leave is ignored.
-                    strokeInfoList = this._strokeInfoList.ToList();
-                    this._strokeInfoList.Clear();
+                    // The list is copied and cleared under its lock, so no other thread changes it
+                    // meanwhile.
+                    lock (this._strokeInfoList)
+                    {
+                        strokeInfoList = this._strokeInfoList.ToList();
+                        this._strokeInfoList.Clear();
+                    }
                 }
                 catch (InvalidOperationException)
                 {
