@@ -193,9 +193,9 @@ namespace Sytazo.Paint.Inks
 
             try
             {
-                // Both properties are read by reflection. MissingMethodException turns this path
-                // off for good. Any other exception, including MissingFieldException from the
-                // cache or a null report, returns null for this event only.
+                // Both properties are read by reflection. A missing member, including
+                // MissingFieldException from the cache, turns this path off for good. Any other
+                // exception, including a null report, returns null for this event only.
                 var inputReport = GetPropertyCache(args.OriginEventArgs, "InputReport");
                 var rawStylusInput = (System.Windows.Input.StylusPlugIns.RawStylusInput)GetPropertyCache(inputReport, "RawStylusInput");
                 if (rawStylusInput == null)
@@ -214,7 +214,7 @@ namespace Sytazo.Paint.Inks
                     Size = new Size(width, height)
                 };
             }
-            catch (MissingMethodException e)
+            catch (MissingMemberException e)
             {
                 _useRawInputMethod = false;
                 InkTracer.LogTracer.Error(e);
