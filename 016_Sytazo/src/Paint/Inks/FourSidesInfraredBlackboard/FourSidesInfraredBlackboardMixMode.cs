@@ -128,6 +128,8 @@ public class FourSidesInfraredBlackboardMixMode : Mode {
     _penMode.SwitchOff();
     _eraserMode.SwitchOff();
     _screenMode.SwitchOff();
+    _eraserIDs.Clear();
+    _penIDs.Clear();
   }
 
   private void DoWithFinally(Action action, Action finallyAction) {
