@@ -106,7 +106,7 @@ public class HighlighterInk : Element, IInk, ISavable<HighlighterInkSaveInfo>, I
       Height = saveInfo.Thickness,
       Color = saveInfo.Foreground
     });
-    HighlighterOpacity = HighlighterOpacity;
+    if (saveInfo.HighlighterOpacity > 0) HighlighterOpacity = saveInfo.HighlighterOpacity;
     InnerStroke = stroke;
     // The saved clip text is parsed with WPF path markup; the stroke is set first, replacing the
     // renderer.
