@@ -229,7 +229,12 @@ class HighlighterInk2 : Element, IInk, IEraseSensitive, ITransformedBounds {
       Height = saveInfo.Thickness,
       Color = saveInfo.Foreground
     });
-    HighlighterOpacity = HighlighterOpacity;
+    if (saveInfo.HighlighterOpacity > 0) HighlighterOpacity = saveInfo.HighlighterOpacity;
+    _innerStroke = new Stroke(saveInfo.Points, new DrawingAttributes {
+      Width = saveInfo.Thickness,
+      Height = saveInfo.Thickness,
+      Color = saveInfo.Foreground
+    });
     var strokeGeometry = segment.GetGeometry();
     var foreground = new SolidColorBrush(saveInfo.Foreground);
     if (foreground.CanFreeze) foreground.Freeze();
