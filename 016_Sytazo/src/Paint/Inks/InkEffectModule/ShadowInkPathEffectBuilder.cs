@@ -80,7 +80,7 @@ namespace Sytazo.Paint.Inks.InkEffectModule
                 mainPath.StrokeDashOffset = MainPathEffectProperty.StrokeDashOffset;
 
                 // 虽然此处先渲染阴影，但阴影会被后续上层渲染的主笔迹遮挡，类似于导出效果。
-                var catchPath = GetFinalPath(inksList, MainPathEffectProperty, mainPath.Data);
+                var catchPath = GetFinalPath(inksList, MainPathEffectProperty, mainPath.Data.Clone());
                 Vector locationOffset = MainPathEffectProperty.Offset;
 
                 // Negative offsets would push content above or left of the origin-based container,
