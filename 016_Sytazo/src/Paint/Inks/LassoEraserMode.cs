@@ -47,7 +47,7 @@ namespace Sytazo.Paint.Inks
 
         protected override void OnDeviceDown(ModeInputEventArgs e)
         {
-            _deleInk = new List<Ink>();
+            _deleInk ??= new List<Ink>();
             _points = new List<Point>();
             _strokeCollection = new StrokeCollection();
             var inkArrayTemp = CurrentSlide.Elements.OfType<Ink>();
@@ -117,7 +117,8 @@ namespace Sytazo.Paint.Inks
             {
                 // Inks removed from the slide elsewhere during the drag are skipped so they are
                 // not removed twice.
-                var inkList = _deleInk!.Where(ink => CurrentSlide.Contains(ink)).ToList();
+                var inkList = _deleInk!.Where(ink => CurrentSlide.Contains(ink)).Distinct().ToList();
+                _deleInk!.Clear();
                 CurrentSlide.Remove(inkList);
                 foreach (var ink in inkList)
                 {
