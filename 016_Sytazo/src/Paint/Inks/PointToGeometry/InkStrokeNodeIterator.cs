@@ -86,6 +86,7 @@ namespace Sytazo.Paint.Inks.PointToGeometry
         /// the same pen shape.
         /// </summary>
         private InkStrokeNodeIterator(StylusPointCollection stylusPoints, StrokeNodeOperations strokeNodeOperations)
+            : this((InkStrokeRenderSettings)null)
         {
             _stylusPoints = stylusPoints;
             _strokeNodeOperations = strokeNodeOperations;
