@@ -1041,9 +1041,9 @@ static class PolygonGenerator
         var up_big_idx = up_connect_info[0].big_idx;
         var up_small_idx = up_connect_info[0].small_idx; ;
         var up_add_point = up_connect_info[0].add_point;
-        // Up connect indexes are into sub_poly, where the down tail comes first, so down_sub_size
-        // is subtracted. Note that only down_sub_size-1 down points were actually placed there.
-        var up_connect_b_idx = up_big_idx - down_sub_size;
+        // Up connect indexes are into sub_poly, where the down tail comes first, so the
+        // down_sub_size-1 down points actually placed there are subtracted.
+        var up_connect_b_idx = up_big_idx - (down_sub_size - 1);
         var up_connect_s_idx = up_small_idx;
         var small_up = small_poly.UpPoly;
         var big_up = big_poly.UpPoly;
