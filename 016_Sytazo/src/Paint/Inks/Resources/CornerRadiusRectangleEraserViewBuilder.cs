@@ -83,7 +83,7 @@ namespace Sytazo.Paint.Inks.Resources
         {
             // The bounds of the whole icon, about 30 by 45, are used to stretch it to the explicit
             // Width and Height.
-            var bounds = DrawingVisual.DescendantBounds;
+            var bounds = DrawingVisual.ContentBounds;
             var width = Width;
             var height = Height;
             var transform = new ScaleTransform();
