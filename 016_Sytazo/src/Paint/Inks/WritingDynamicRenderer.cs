@@ -251,6 +251,7 @@ namespace Sytazo.Paint.Inks
 
             if (writingContext.IsCanceled)
             {
+                WritingContext = null;
                 this._writingMode.OnWritingCanceled(rawStylusInput.StylusDeviceId);
                 SetIsWaitingForDownToActivate(rawStylusInput.StylusDeviceId, true);
                 return;
