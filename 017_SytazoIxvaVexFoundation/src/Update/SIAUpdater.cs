@@ -52,9 +52,12 @@ namespace Sytazo.IxvaVex.Foundation.Update
                     // 必须确保同一时刻只能有1个正在升级
                     await SemaphoreSlim.WaitAsync();
                     // A concurrent install is already running, so this check stops here; the
-                    // semaphore is not released on this path.
+                    // semaphore is released before returning.
                     if (IsInstalling)
+                    {
+                        SemaphoreSlim.Release();
                         return;
+                    }
                     IsInstalling = true;
                     SemaphoreSlim.Release();
 
