@@ -43,6 +43,8 @@ internal class PerceptionManager : IDisposable
     /// </summary>
     private readonly Channel<int> _channel = Channel.CreateUnbounded<int>();
     private readonly CancellationTokenSource _cancellationTokenSource = new();
+    private readonly object _pageInfosLock = new();
+    private int _runningStarts;
 
     public PerceptionManager(MainViewModel mainViewModel, Presentation currentPresentation, PerceptionClient client)
     {
@@ -96,7 +98,7 @@ internal class PerceptionManager : IDisposable
         {
             // The list is cleared before Start rebuilds it, so pages from before the restart are
             // not matched again.
-            _currentPageInfos.Clear();
+            lock (_pageInfosLock) _currentPageInfos.Clear();
             UpdateToolBarStatus(false);
             _ = Start();
         });
@@ -138,6 +140,7 @@ internal class PerceptionManager : IDisposable
             string randomId = $"Sia_{Guid.NewGuid():N}";
             _documentId = randomId;
         }
+        Interlocked.Increment(ref _runningStarts);
         try
         {
             Log.Info($"[DocumentPerception] StartDocumentPerception for document {_documentId}");
@@ -162,7 +165,7 @@ internal class PerceptionManager : IDisposable
                     if (documentInfo?.PageInfos?.Any(p => p.ImageIndex == i) == true)
                     {
                         var pageInfo = documentInfo.PageInfos.FirstOrDefault(p => p.ImageIndex == i);
-                        _currentPageInfos.Add(new() { PageInfo = pageInfo, RuntimeDocumentId = _documentId });
+                        lock (_pageInfosLock) _currentPageInfos.Add(new() { PageInfo = pageInfo, RuntimeDocumentId = _documentId });
                         Log.Info($"[DocumentPerception] StartDocumentPerception {_documentId} page {i} already uploaded, url: {pageInfo.ImageUrl}");
                         if (i == CurrentSlideIndex)
                         {
@@ -206,7 +209,7 @@ internal class PerceptionManager : IDisposable
                             if (json.PageInfos?.Count == 1)
                             {
                                 var pageInfo = json.PageInfos[0];
-                                _currentPageInfos.Add(new() { PageInfo = pageInfo, RuntimeDocumentId = _documentId });
+                                lock (_pageInfosLock) _currentPageInfos.Add(new() { PageInfo = pageInfo, RuntimeDocumentId = _documentId });
                             }
                         }
                     }
@@ -222,6 +225,10 @@ internal class PerceptionManager : IDisposable
         catch (Exception ex)
         {
             Log.Error("[DocumentPerception] StartDocumentPerception failed", ex);
+        }
+        finally
+        {
+            Interlocked.Decrement(ref _runningStarts);
         }
     }
 
@@ -257,9 +264,13 @@ internal class PerceptionManager : IDisposable
                     var slideIndex = await _channel.Reader.ReadAsync(_cancellationTokenSource.Token);
                     // False means the page is not in the list yet, the request failed, or it
                     // threw. The loop retries every 200 ms and holds back later indices until it
-                    // gets true.
+                    // gets true, or drops the index if its page is missing and no Start is running.
                     while (!await StartSlidePerceptionInternal(slideIndex))
                     {
+                        if (Volatile.Read(ref _runningStarts) == 0 && !TryGetPageExByIndex(_documentId, slideIndex, out _))
+                        {
+                            break;
+                        }
                         await Task.Delay(200, _cancellationTokenSource.Token);
                     }
                 }
@@ -309,10 +320,13 @@ internal class PerceptionManager : IDisposable
         }
         // The parameter only guards against an empty id. Matching always uses the current
         // _documentId.
-        if (_currentPageInfos.Any(p => p.RuntimeDocumentId == _documentId && p.PageInfo.ImageIndex == slideIndex))
+        lock (_pageInfosLock)
         {
-            pageEx = _currentPageInfos.First(p => p.RuntimeDocumentId == _documentId && p.PageInfo.ImageIndex == slideIndex);
-            return true;
+            if (_currentPageInfos.Any(p => p.RuntimeDocumentId == _documentId && p.PageInfo.ImageIndex == slideIndex))
+            {
+                pageEx = _currentPageInfos.First(p => p.RuntimeDocumentId == _documentId && p.PageInfo.ImageIndex == slideIndex);
+                return true;
+            }
         }
         return false;
     }
