@@ -227,8 +227,6 @@ namespace Sytazo.IxvaVex.PptAssistant.PptService
             _log.IgnoreException(() =>
             {
                 ReleaseManager();
-                // Disposing also signs the account out.
-                SIA.Account.Logout();
                 _client.Dispose();
             });
         }
