@@ -61,9 +61,16 @@ namespace Sytazo.IxvaVex.PptAssistant.PptService
                     SyntacticSugar.IgnoreException(LogTracer, () =>
                     {
                         var tempFile = Path.Combine(SIA.Path.GetTempFolder(), $"{Guid.NewGuid()}.pptx");
-                        // The temp copy is not deleted here.
-                        File.Copy(pptFile, tempFile);
-                        md5 = Md5SecurityUtility.GetMd5HashFromFile(tempFile);
+                        // The temp copy is deleted once it has been hashed.
+                        try
+                        {
+                            File.Copy(pptFile, tempFile);
+                            md5 = Md5SecurityUtility.GetMd5HashFromFile(tempFile);
+                        }
+                        finally
+                        {
+                            File.Delete(tempFile);
+                        }
                         PptFileMd5Caches.AddOrUpdate(pptFile, (s) => md5, (s, s1) => md5);
                     }, memberName: nameof(GetAndCachePptFileMd5));
                 }
