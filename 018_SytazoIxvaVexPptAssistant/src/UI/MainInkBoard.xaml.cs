@@ -288,11 +288,10 @@ namespace Sytazo.IxvaVex.PptAssistant.UI
 
       private void OnCurrentSlidePageNumberChanged(int pageNumber)
       {
-         // Page numbers are 1-based; a negative value falls back to page 1. Zero passes through
-         // and becomes index -1 in GoTo.
-         if (pageNumber < 0)
+         // Page numbers are 1-based; a value below 1 falls back to page 1.
+         if (pageNumber < 1)
          {
-            Log.Warn($"页面页码不应该小于0，当前值：{pageNumber}，已自动重置为1");
+            Log.Warn($"页面页码不应该小于1，当前值：{pageNumber}，已自动重置为1");
             pageNumber = 1;
          }
          else if (pageNumber > InkBoard.Slides.Count)
