@@ -62,8 +62,8 @@ public partial class SlideManagerArea
     }
 
     /// <summary>
-    /// Clearing the animation returns Opacity to its local value, so the panel does not stay at 0.3
-    /// unless something else sets it; without this the held animated value would override any later
+    /// Clearing the animation returns Opacity to its local value, which is set to DefaultOpacity first
+    /// so the panel stays at 0.3; without this the held animated value would override any later
     /// assignment.
     /// </summary>
     private void StoryBoard_SmallTransparent_OnCompleted(object sender, System.EventArgs e)
@@ -72,6 +72,7 @@ public partial class SlideManagerArea
          * 动画完成就重置该值，因为实际业务代表可能会导致动画引导其设定的透明度变化，尽量以动画里设定的值作为优先判定
          * 该问题是因为 https://stackoverflow.com/questions/23500642/animations-and-forced-values-how-to-make-properties-return-to-their-original-v
          */
+        Panel.Opacity = DefaultOpacity;
         Panel.BeginAnimation(OpacityProperty, null);
     }
 }
