@@ -53,6 +53,12 @@ namespace TorleBex
                             Log?.Info(new[] { "HttpService", "证书" }, $"证书状态异常，当前证书状态：{sslPolicyErrors}");
                         }
 
+                        if (sslPolicyErrors.HasFlag(SslPolicyErrors.RemoteCertificateNameMismatch))
+                        {
+                            Log?.Error(new[] { "HttpService", "证书" }, $"证书错误：服务器证书，Requested URI: {sender.RequestUri}；服务器证书名称不匹配；");
+                            return false;
+                        }
+
                         var customChain = GetCustomX509Chain(providedRootCertificate, cert);
                         return IsValid(customChain, true) || (chain != null && IsValid(chain, false));
                     };

@@ -72,6 +72,20 @@ public class HttpServiceWithTwoWayAuthenticationTests : IDisposable
         Assert.IsType<HttpRequestException>(response.Error);
     }
 
+    [Fact]
+    public async Task ServerOfTheTrustedRootNamedForAnotherHostIsRefused()
+    {
+        using var listener = Listen(out var host);
+        var server = ServeOnceAsync(listener, NewCertificate("CN=other.example", "1.3.6.1.5.5.7.3.1", _root, "other.example"), (_, _) => { });
+        using var service = new HttpServiceWithTwoWayAuthentication(new HttpServiceConfiguration { Host = host });
+
+        var response = await service.SendAsync(new HttpJsonRequest<EchoResponse>(HttpMethod.Get, "api/echo"));
+        await server;
+
+        Assert.False(response.IsSuccessBusiness);
+        Assert.IsType<HttpRequestException>(response.Error);
+    }
+
     public void Dispose()
     {
         _root.Dispose();
@@ -145,12 +159,19 @@ public class HttpServiceWithTwoWayAuthenticationTests : IDisposable
     /// <summary>
     /// A certificate for the given purpose, issued by <paramref name="issuer"/> or self-signed when it is null.
     /// </summary>
-    private static X509Certificate2 NewCertificate(string subject, string purpose, X509Certificate2? issuer)
+    private static X509Certificate2 NewCertificate(string subject, string purpose, X509Certificate2? issuer, string? dnsName = null)
     {
         using var key = RSA.Create(2048);
         var request = new CertificateRequest(subject, key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
         var names = new SubjectAlternativeNameBuilder();
-        names.AddIpAddress(IPAddress.Loopback);
+        if (dnsName is null)
+        {
+            names.AddIpAddress(IPAddress.Loopback);
+        }
+        else
+        {
+            names.AddDnsName(dnsName);
+        }
         request.CertificateExtensions.Add(names.Build());
         request.CertificateExtensions.Add(new X509EnhancedKeyUsageExtension(new OidCollection { new Oid(purpose) }, false));
         using var certificate = issuer is null
