@@ -138,7 +138,7 @@ internal class PhotoShowsFromMobileRegister
         {
             TraceID = message.TraceID,
             DownloadType = message.Body.DownloadType,
-            Photos = message.Body.Photos.Select(m => new PhotoInfo
+            Photos = message.Body.Photos?.Select(m => new PhotoInfo
             {
                 DownloadUrl = m.DownloadUrl,
                 Extension = m.Extension,
