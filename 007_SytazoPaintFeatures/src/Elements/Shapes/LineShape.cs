@@ -158,11 +158,11 @@ namespace Sytazo.Paint.Features.Elements.Shapes
                 Point point1 = default;
                 Point point2 = default;
                 GetArrowPoints(endPoint, startPoint, ref point1, ref point2);
-                _arrowPointsDictionary[startPoint] = (new List<Point>
+                _arrowPointsDictionary[startPoint] = new List<Point>
                 {
                     point1,
                     point2
-                });
+                };
             }
 
             SetTextLocationInfo();
