@@ -33,34 +33,34 @@ internal class PhotoShowsFromMobileRegister
     {
         IMessageDispatcher messageDispatcher = Container.Current.Get<IMessageDispatcher>();
 
-        messageDispatcher.RegisterMessageType<JObject>(MessageTypeGroup.PhotoShows, 301, OnReplyVersionMessage);
+        messageDispatcher.RegisterMessageType<JObject>(MessageTypeGroup.PhotoShows, PhotoShowsMessageIDs.RequestVersionMessage, OnReplyVersionMessage);
 
-        messageDispatcher.RegisterMessageType<PhotosUploadCompletedMessage>(MessageTypeGroup.PhotoShows, 501, OnPhotosUploadCompletedFromMobile);
-        messageDispatcher.RegisterMessageType<JObject>(MessageTypeGroup.PhotoShows, 502, OnPhotosUploadCanceledFromMobile);
-        messageDispatcher.RegisterMessageType<StartupPhotoShowsMessage>(MessageTypeGroup.PhotoShows, 503, OnStartupPhotoShowsFromMobile);
-        messageDispatcher.RegisterMessageType<JObject>(MessageTypeGroup.PhotoShows, 505, OnExitPhotoShowsFromMobile);
-        messageDispatcher.RegisterMessageType<ReplyMessage>(MessageTypeGroup.PhotoShows, 509, OnReplyExitPhotoShowsFromMobile);
+        messageDispatcher.RegisterMessageType<PhotosUploadCompletedMessage>(MessageTypeGroup.PhotoShows, PhotoShowsMessageIDs.PhotosUploadCompletedFromMobile, OnPhotosUploadCompletedFromMobile);
+        messageDispatcher.RegisterMessageType<JObject>(MessageTypeGroup.PhotoShows, PhotoShowsMessageIDs.PhotosUploadCanceledFromMobile, OnPhotosUploadCanceledFromMobile);
+        messageDispatcher.RegisterMessageType<StartupPhotoShowsMessage>(MessageTypeGroup.PhotoShows, PhotoShowsMessageIDs.StartupPhotoShowsFromMobile, OnStartupPhotoShowsFromMobile);
+        messageDispatcher.RegisterMessageType<JObject>(MessageTypeGroup.PhotoShows, PhotoShowsMessageIDs.ExitPhotoShowsFromMobile, OnExitPhotoShowsFromMobile);
+        messageDispatcher.RegisterMessageType<ReplyMessage>(MessageTypeGroup.PhotoShows, PhotoShowsMessageIDs.ReplyExitPhotoShowsFromMobile, OnReplyExitPhotoShowsFromMobile);
 
-        messageDispatcher.RegisterMessageType<EnlargePhotoMessage>(MessageTypeGroup.PhotoShows, 511, OnEnlargePhotoFromMobile);
-        messageDispatcher.RegisterMessageType<ReplyMessage>(MessageTypeGroup.PhotoShows, 515, OnReplyEnlargePhotoFromMobile);
-        messageDispatcher.RegisterMessageType<JObject>(MessageTypeGroup.PhotoShows, 517, OnExitEnlargePhotoFromMobile);
-        messageDispatcher.RegisterMessageType<ReplyMessage>(MessageTypeGroup.PhotoShows, 521, OnReplyExitEnlargePhotoFromMobile);
+        messageDispatcher.RegisterMessageType<EnlargePhotoMessage>(MessageTypeGroup.PhotoShows, PhotoShowsMessageIDs.EnlargePhotoFromMobile, OnEnlargePhotoFromMobile);
+        messageDispatcher.RegisterMessageType<ReplyMessage>(MessageTypeGroup.PhotoShows, PhotoShowsMessageIDs.ReplyEnlargePhotoFromMobile, OnReplyEnlargePhotoFromMobile);
+        messageDispatcher.RegisterMessageType<JObject>(MessageTypeGroup.PhotoShows, PhotoShowsMessageIDs.ExitEnlargePhotoFromMobile, OnExitEnlargePhotoFromMobile);
+        messageDispatcher.RegisterMessageType<ReplyMessage>(MessageTypeGroup.PhotoShows, PhotoShowsMessageIDs.ReplyExitEnlargePhotoFromMobile, OnReplyExitEnlargePhotoFromMobile);
 
-        messageDispatcher.RegisterMessageType<AwardedMedalMessage>(MessageTypeGroup.PhotoShows, 523, OnAwardedMedalFromMobile);
+        messageDispatcher.RegisterMessageType<AwardedMedalMessage>(MessageTypeGroup.PhotoShows, PhotoShowsMessageIDs.AwardedMedalFromMobile, OnAwardedMedalFromMobile);
 
-        messageDispatcher.RegisterMessageType<TransformPhotoMessage>(MessageTypeGroup.PhotoShows, 527, OnTransformPhotoFromMobile);
+        messageDispatcher.RegisterMessageType<TransformPhotoMessage>(MessageTypeGroup.PhotoShows, PhotoShowsMessageIDs.TransformPhotoFromMobile, OnTransformPhotoFromMobile);
 
-        messageDispatcher.RegisterMessageType<ChangePhotoShowsStateMessage>(MessageTypeGroup.PhotoShows, 533, OnChangePhotoShowsStateFromMobile);
-        messageDispatcher.RegisterMessageType<ReplyMessage>(MessageTypeGroup.PhotoShows, 537, OnReplyChangePhotoShowsStateFromMobile);
+        messageDispatcher.RegisterMessageType<ChangePhotoShowsStateMessage>(MessageTypeGroup.PhotoShows, PhotoShowsMessageIDs.ChangePhotoShowsStateFromMobile, OnChangePhotoShowsStateFromMobile);
+        messageDispatcher.RegisterMessageType<ReplyMessage>(MessageTypeGroup.PhotoShows, PhotoShowsMessageIDs.ReplyChangePhotoShowsStateFromMobile, OnReplyChangePhotoShowsStateFromMobile);
 
-        messageDispatcher.RegisterMessageType<JObject>(MessageTypeGroup.PhotoShows, 561, OnSyncStateFromMobile);
+        messageDispatcher.RegisterMessageType<JObject>(MessageTypeGroup.PhotoShows, PhotoShowsMessageIDs.SyncStateFromMobile, OnSyncStateFromMobile);
 
         // Without this hook, a phone that disconnects while holding the lock would keep the
         // session bound to a client that no longer exists.
-        Container.Current.Get<IClientManager>().ClientChanged += MirrorMessageHandler_ClientChanged;
+        Container.Current.Get<IClientManager>().ClientChanged += ClientManager_ClientChanged;
     }
 
-    private void MirrorMessageHandler_ClientChanged(object? sender, ClientChangedEventArgs e)
+    private void ClientManager_ClientChanged(object? sender, ClientChangedEventArgs e)
     {
         // Only the locked phone's removal unlocks the session. Other phones disconnecting leave
         // the lock untouched.
@@ -334,6 +334,6 @@ internal class PhotoShowsFromMobileRegister
     {
         // The answer is built from the request with MakeResponse, so it is tied to the 301 query
         // that asked, and it is sent only to the phone that asked.
-        communicationClient.Send(message.MakeResponse(MessageTypeGroup.PhotoShows, 302, new PhotoShowsVersionMessage { Protocol = Protocol }));
+        communicationClient.Send(message.MakeResponse(MessageTypeGroup.PhotoShows, PhotoShowsMessageIDs.ReplyVersionMessage, new PhotoShowsVersionMessage { Protocol = Protocol }));
     }
 }
