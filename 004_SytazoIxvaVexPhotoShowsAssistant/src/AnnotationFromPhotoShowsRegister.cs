@@ -92,27 +92,27 @@ internal class AnnotationFromPhotoShowsRegister
     }
 
     /// <summary>
-    /// Replies go through the helper with the message type cast to its integer value rather than to
-    /// the current client directly, so routing the reply is left to the helper.
+    /// Replies go through the helper rather than to the current client directly, so routing the
+    /// reply is left to the helper.
     /// </summary>
     private void OnReplyStartAnnotating(ReplyInfo info)
     {
-        ReplyMessagehelper.ReplyToMoblieMessage((int)WiiShowCommunicationMessageType.ReplyStartAnnotating, info);
+        ReplyMessagehelper.ReplyToMoblieMessage(WiiShowCommunicationMessageType.ReplyStartAnnotating, info);
     }
     private void OnReplyStopAnnotating(ReplyInfo info)
     {
-        ReplyMessagehelper.ReplyToMoblieMessage((int)WiiShowCommunicationMessageType.ReplyStopAnnotating, info);
+        ReplyMessagehelper.ReplyToMoblieMessage(WiiShowCommunicationMessageType.ReplyStopAnnotating, info);
     }
     private void OnReplySetAnnotationPen(ReplyInfo info)
     {
-        ReplyMessagehelper.ReplyToMoblieMessage((int)WiiShowCommunicationMessageType.ReplySetAnnotationPen, info);
+        ReplyMessagehelper.ReplyToMoblieMessage(WiiShowCommunicationMessageType.ReplySetAnnotationPen, info);
     }
     private void OnReplyClearAnnotations(ReplyInfo info)
     {
-        ReplyMessagehelper.ReplyToMoblieMessage((int)WiiShowCommunicationMessageType.ReplyClearAnnotations, info);
+        ReplyMessagehelper.ReplyToMoblieMessage(WiiShowCommunicationMessageType.ReplyClearAnnotations, info);
     }
     private void OnReplyUndoRedoAnnotation(ReplyInfo info)
     {
-        ReplyMessagehelper.ReplyToMoblieMessage((int)WiiShowCommunicationMessageType.ReplyUndoRedoAnnotation, info);
+        ReplyMessagehelper.ReplyToMoblieMessage(WiiShowCommunicationMessageType.ReplyUndoRedoAnnotation, info);
     }
 }
