@@ -41,8 +41,8 @@ namespace Sytazo.IxvaVex.PhotoShowsAssistant
             var __ = new PhotoShowsFromMobileRegister();
 
             // 准备从照片演示指令
-            var _bagua1 = new AnnotationFromPhotoShowsRegister();
-            var _bagua2 = new PhotoShowsFromPhotoShowsRegister();
+            var annotationFromPhotoShowsRegister = new AnnotationFromPhotoShowsRegister();
+            var photoShowsFromPhotoShowsRegister = new PhotoShowsFromPhotoShowsRegister();
 
             return CompletedTask;
         }

@@ -174,13 +174,13 @@ namespace Sytazo.NorvavanNote.Utils
                     if (!ipAddresses.Any())
                         continue;
 
-                    var id = string.Empty;
+                    var networkName = string.Empty;
                     Guid adapterGuid;
                     // The network name is looked up only when the adapter id parses as a GUID.
                     // Otherwise the entry has an empty GUID and an empty name.
                     if (Guid.TryParse(i.Id, out adapterGuid))
                     {
-                        id = NetworkMonitoring.GetNetworkName(adapterGuid);
+                        networkName = NetworkMonitoring.GetNetworkName(adapterGuid);
                     }
                     else
                     {
@@ -195,7 +195,7 @@ namespace Sytazo.NorvavanNote.Utils
                             AdapterGuid = adapterGuid,
                             IPAddress = address.ToString(),
                             NetworkType = i.NetworkInterfaceType == NetworkInterfaceType.Wireless80211 ? NetworkType.Wlan : NetworkType.Eth,
-                            NetworkName = id
+                            NetworkName = networkName
                         });
                     }
                 }

@@ -64,8 +64,8 @@ namespace Sytazo.IxvaVex.CommonAssistant
                     {
                         foreach (var client in _clients.ToArray())
                         {
-                            var now = (DateTime.Now - client.LastHeartBeatTime);
-                            if (now.TotalSeconds > timeout.TotalSeconds)
+                            var elapsed = (DateTime.Now - client.LastHeartBeatTime);
+                            if (elapsed.TotalSeconds > timeout.TotalSeconds)
                             {
                                 _clientsLock.EnterWriteLock();
                                 try
