@@ -85,7 +85,7 @@ namespace Sytazo.DotNet.DataCollection.Filter
                     logData.StackTraceMessage = stackTraceInfo.Stack;
                 // A digest taken from the exception wins; the frame-based digest fills in only
                 // when that one is blank or reads NULL_DIGEST, compared without regard to case.
-                if (String.IsNullOrWhiteSpace(logData.StackTraceDigest) || String.Equals(logData.StackTraceDigest, "NULL_DIGEST", StringComparison.OrdinalIgnoreCase))
+                if (String.IsNullOrWhiteSpace(logData.StackTraceDigest) || String.Equals(logData.StackTraceDigest, LogDataBase.DefaultDigest, StringComparison.OrdinalIgnoreCase))
                     logData.StackTraceDigest = stackTraceInfo.StackDigest;
                 logData.MethodDigest = stackTraceInfo.MethodDigest;
             }

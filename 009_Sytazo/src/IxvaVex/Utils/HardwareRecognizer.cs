@@ -30,8 +30,7 @@ public static class HardwareRecognizer
                 return isIwb;
             }
             
-            var b= _isIwb.Value;
-            return b;
+            return _isIwb.Value;
         }
 
     }
@@ -47,8 +46,7 @@ public static class HardwareRecognizer
                 return b;
             }
             
-            var ib= _isVelsatecIwb.Value;
-            return ib;
+            return _isVelsatecIwb.Value;
         }
     }
 

@@ -46,8 +46,7 @@ namespace Sytazo.NorvavanUpdate3SDK.Utils
                 {
                     // The cast to int throws when the value is absent or of another type. The
                     // catch below turns that into an empty string.
-                    var keyValue = ((int)regKey.GetValue(keyName)).ToString();
-                    return keyValue;
+                    return ((int)regKey.GetValue(keyName)).ToString();
                 }
             }
             catch (Exception)
