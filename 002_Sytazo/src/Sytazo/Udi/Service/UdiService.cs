@@ -37,7 +37,7 @@ public class UdiService
     {
         // A stream that is still open means a previous registration succeeded; it is reused and
         // Connected is not raised again.
-        var _isReregistration = false;
+        var isReregistration = false;
 
         if (_stream is null)
         {
@@ -45,7 +45,7 @@ public class UdiService
         }
         else
         {
-            _isReregistration = true;
+            isReregistration = true;
         }
 
         try
@@ -77,7 +77,7 @@ public class UdiService
                         {
                             IsConnect = true;
 
-                            if (!_isReregistration)
+                            if (!isReregistration)
                             {
                                 Connected?.Invoke(this, EventArgs.Empty);
                             }

@@ -8,7 +8,7 @@ public abstract class UdiServiceMessage
 {
     public abstract string ToMessageString();
 
-    public static UdiServiceMessage? Parse(string[] lines, ILogger? _logger)
+    public static UdiServiceMessage? Parse(string[] lines, ILogger? logger)
     {
         // An empty array, as produced at end of stream, gives null without logging.
         if (lines.Length is not 0)
@@ -28,7 +28,7 @@ public abstract class UdiServiceMessage
                     var value = line[(colonIndex + 2)..];
                     if (dic.ContainsKey(key))
                     {
-                        _logger?.Warn($"Duplicate key {key}. Message string: {String.Join(Environment.NewLine, lines)}");
+                        logger?.Warn($"Duplicate key {key}. Message string: {String.Join(Environment.NewLine, lines)}");
                     }
                     // On a duplicate key the last value wins.
                     dic[key] = value;
@@ -54,12 +54,12 @@ public abstract class UdiServiceMessage
                 }
                 else
                 {
-                    _logger?.Warn($"Unknown message. Message string: {String.Join(Environment.NewLine, lines)}");
+                    logger?.Warn($"Unknown message. Message string: {String.Join(Environment.NewLine, lines)}");
                 }
             }
             catch (Exception e)
             {
-                _logger?.Warn($"Parse message failed. Message string: {String.Join(Environment.NewLine, lines)}", e);
+                logger?.Warn($"Parse message failed. Message string: {String.Join(Environment.NewLine, lines)}", e);
             }
         }
 
