@@ -277,7 +277,7 @@ namespace Sytazo.InstantMessaging
             {
                 // In user mode the user id is passed and the token position stays empty. The token
                 // travels only inside the JSON auth, as User.Token and Device.DeviceToken.
-                bool result = IMWrapper.InitIM(imHost, appId, String.Empty, userId, String.Empty, 1,
+                bool result = IMWrapper.InitIM(imHost, appId, String.Empty, userId, String.Empty, (int)PlatformType.Windows,
                                                json);
                 // App and user are recorded only on success. Later sends then default to the
                 // account that actually initialised, not the one last attempted.
@@ -317,7 +317,7 @@ namespace Sytazo.InstantMessaging
                 // Guest mode is the reverse: the user id position stays empty and the token is
                 // passed directly. The JSON carries only the guest id.
                 bool result = IMWrapper.InitIM(imHost, appId, String.Empty, String.Empty, token,
-                                               1, json);
+                                               (int)PlatformType.Windows, json);
                 OnInit(result, appId, userId);
                 return result;
             }

@@ -131,7 +131,7 @@ namespace Sytazo.IxvaVex.UI.Connection
             byte extraBytes = 0;
 
             //检查设置byte前7位
-            if ((((int) networkType) & 0xFFFF) == 1)
+            if ((((int) networkType) & 0xFFFF) == (int) NetworkType.Eth)
             {
                 extraBytes |= (1 << 0);
             }
