@@ -23,7 +23,7 @@ namespace Sytazo.InstantMessaging
         /// <summary>
         /// Live instance count: raised in the constructor and lowered in Dispose.
         /// </summary>
-        private static volatile int _instantCount;
+        private static volatile int _instanceCount;
 
         /// <summary>
         /// Set only by the obsolete constructor and read only by the obsolete StartConnect(userId,
@@ -105,9 +105,9 @@ namespace Sytazo.InstantMessaging
             // cannot both pass. The losing call undoes its own increment before throwing. For
             // example, with one live instance the count goes to 2, is put back to 1, and the
             // constructor throws.
-            if (Interlocked.Increment(ref _instantCount) > 1)
+            if (Interlocked.Increment(ref _instanceCount) > 1)
             {
-                Interlocked.Decrement(ref _instantCount);
+                Interlocked.Decrement(ref _instanceCount);
                 // The refused object holds no session: its finalizer must not tear down the live one's.
                 GC.SuppressFinalize(this);
                 throw new InvalidOperationException(
@@ -884,7 +884,7 @@ namespace Sytazo.InstantMessaging
 
             // Going below zero means more releases than constructions. This throws only after all
             // resources are already freed.
-            if (Interlocked.Decrement(ref _instantCount) < 0)
+            if (Interlocked.Decrement(ref _instanceCount) < 0)
             {
                 throw new InvalidOperationException(
                     "在释放完资源后，发现仍然存在未释放资源的 ImService 的实例。请确保同一时间只存在一个使用资源的 IMService 的实例，尤其检查是否因为线程不安全问题意外创建了多个。");

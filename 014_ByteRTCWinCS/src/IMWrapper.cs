@@ -35,21 +35,21 @@ namespace ByteRTCWinCS
     public delegate void RTCMessageAsyncCallbackWrapper(int code, string message, string context, string extra);
 
     /// <summary>
-    /// The native side passes p0 as the response slot and takes back a pointer, so the managed
-    /// handler's returned wrapper must be written into p0 before it is returned.
+    /// The native side passes response as the response slot and takes back a pointer, so the managed
+    /// handler's returned wrapper must be written into response before it is returned.
     /// </summary>
     [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-    unsafe internal delegate RTCOnRecvResponse* RTCOnMessageCallbackDelegate(RTCOnRecvResponse* p0, RTCMessageData* data);
+    unsafe internal delegate RTCOnRecvResponse* RTCOnMessageCallbackDelegate(RTCOnRecvResponse* response, RTCMessageData* data);
 
     public delegate RTCOnRecvResponseWrapper RTCOnMessageCallbackWrapper(RTCMessageDataWrapper data);
 
     [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-    unsafe internal delegate RTCInviteResponse* RTCOnInviteCallbackDelegate(RTCInviteResponse* p0, RTCInviteData* data);
+    unsafe internal delegate RTCInviteResponse* RTCOnInviteCallbackDelegate(RTCInviteResponse* response, RTCInviteData* data);
 
     public delegate RTCInviteResponseWrapper RTCOnInviteCallbackWrapper(RTCInviteDataWrapper data);
 
     [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-    unsafe internal delegate RTCOnRecvResponse* RTCOnByeCallbackDelegate(RTCOnRecvResponse* p0, RTCUidData* data);
+    unsafe internal delegate RTCOnRecvResponse* RTCOnByeCallbackDelegate(RTCOnRecvResponse* response, RTCUidData* data);
 
     public delegate RTCOnRecvResponseWrapper RTCOnByeCallbackWrapper(RTCUidDataWrapper data);
 

@@ -78,7 +78,7 @@ namespace Sytazo.IxvaVex.UI.Connection
 		{
 			// Subscriptions are made here and dropped in Unloaded so a closed window stops
 			// receiving events.
-			Container.Current.Get<IClientManager>().ClientChanged += ConnectionWindowViewModel_ClientChanged;
+			Container.Current.Get<IClientManager>().ClientChanged += ClientManager_ClientChanged;
 			NetworkMonitoring.NetworkInfoChanged += NetworkMonitoring_NetworkInfoChanged;
 
 			// 加载已经添加的设备列表
@@ -92,12 +92,12 @@ namespace Sytazo.IxvaVex.UI.Connection
 
 		private void ConnectionWindow_Unloaded(object sender, RoutedEventArgs e)
 		{
-			Container.Current.Get<IClientManager>().ClientChanged -= ConnectionWindowViewModel_ClientChanged;
+			Container.Current.Get<IClientManager>().ClientChanged -= ClientManager_ClientChanged;
 			NetworkMonitoring.NetworkInfoChanged -= NetworkMonitoring_NetworkInfoChanged;
 			Container.Current.Get<IConnectionInfoProvider>().ConnectionInfoUpdated -= ConnectionWindow_ConnectionInfoUpdated;
 		}
 
-		private void ConnectionWindowViewModel_ClientChanged(object sender, ClientChangedEventArgs e)
+		private void ClientManager_ClientChanged(object sender, ClientChangedEventArgs e)
 		{
 			// Client events can arrive on any thread; InvokeAsync keeps _clients mutations on the
 			// UI thread.

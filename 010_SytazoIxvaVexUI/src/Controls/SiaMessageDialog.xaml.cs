@@ -74,9 +74,9 @@ namespace Sytazo.IxvaVex.UI.Controls
             // the resource is missing, the style stays unchanged.
             if (cmd is Sytazo.Windows.Notifications.MessageCommand msgCommand && msgCommand.IsDefault && IsColorDefaultButton)
             {
-                if (TryFindResource("Style.Button.Dialog.Confirm.GreenText") is Style divingStatePauseButtonStyle)
+                if (TryFindResource("Style.Button.Dialog.Confirm.GreenText") is Style confirmButtonStyle)
                 {
-                    button.Style = divingStatePauseButtonStyle;
+                    button.Style = confirmButtonStyle;
                 }
             }
         }

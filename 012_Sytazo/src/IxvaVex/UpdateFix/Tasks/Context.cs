@@ -10,7 +10,7 @@ internal class Context
 
     public static string ShortcutFileName { get; } = "示例课堂助手";
 
-    public static string ProduceDisplayName { get; } = "示例课堂助手";
+    public static string ProductDisplayName { get; } = "示例课堂助手";
 
     public Context(DirectoryInfo appCurrentVersionDirectory)
     {

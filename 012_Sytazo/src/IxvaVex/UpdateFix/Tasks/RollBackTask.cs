@@ -64,11 +64,11 @@ internal class RollBackTask : IUpdateFixTask
 
             // When the move fails the registry already points at the old version, so the rollback
             // is reported only as a move failure, not undone.
-            if (!TryMoveCurrentFolder(currentDir.FullName, exePath, out var toDelFolder, out var monitorFailureMessage))
+            if (!TryMoveCurrentFolder(currentDir.FullName, exePath, out var toDelFolder, out var moveFailureMessage))
             {
                 LogHelper.Log("TryMoveCurrentFolder Failed.");
                 LogHelper.Log("RollBack End.");
-                LogHelper.Report("RollBackMoveFolderFailed", monitorFailureMessage);
+                LogHelper.Report("RollBackMoveFolderFailed", moveFailureMessage);
             }
             else
             {

@@ -62,7 +62,7 @@ internal class ShortcutTask : IUpdateFixTask
         }
 
         var shortcutPath = Path.Combine(desktopPath, shortcutFileName);
-        var startMenuPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonStartMenu), "希沃软件", Context.ProduceDisplayName);
+        var startMenuPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonStartMenu), "希沃软件", Context.ProductDisplayName);
         // Created here, on both run and uninstall, because File.Copy needs the folder to exist.
         Directory.CreateDirectory(startMenuPath);
         var startMenuShortcutPath = Path.Combine(startMenuPath, shortcutFileName);

@@ -53,19 +53,19 @@ namespace Sytazo.IxvaVex.UpdateFix.Utils
             {
                 
                 string fileName = Path.GetFileName(filePath);
-                string param1 = $"netsh advfirewall firewall add rule name=\"{fileName}\" dir=in action=allow program=\"{filePath}\"";
-                string param0 = $"netsh advfirewall firewall add rule name=\"{fileName}\" dir=out action=allow program=\"{filePath}\"";
-                ExecuteCommand(param1);
-                ExecuteCommand(param0);
+                string inRuleCommand = $"netsh advfirewall firewall add rule name=\"{fileName}\" dir=in action=allow program=\"{filePath}\"";
+                string outRuleCommand = $"netsh advfirewall firewall add rule name=\"{fileName}\" dir=out action=allow program=\"{filePath}\"";
+                ExecuteCommand(inRuleCommand);
+                ExecuteCommand(outRuleCommand);
 
                 // 处理文件简称 因为netsh通过文件名查询的规则会查到文件简称情况下的匹配规则
                 fileName = Path.GetFileNameWithoutExtension(filePath);
                 if (!string.IsNullOrEmpty(fileName))
                 {
-                    param1 = $"netsh advfirewall firewall add rule name=\"{fileName}\" dir=in action=allow program=\"{filePath}\"";
-                    param0 = $"netsh advfirewall firewall add rule name=\"{fileName}\" dir=out action=allow program=\"{filePath}\"";
-                    ExecuteCommand(param1);
-                    ExecuteCommand(param0);
+                    inRuleCommand = $"netsh advfirewall firewall add rule name=\"{fileName}\" dir=in action=allow program=\"{filePath}\"";
+                    outRuleCommand = $"netsh advfirewall firewall add rule name=\"{fileName}\" dir=out action=allow program=\"{filePath}\"";
+                    ExecuteCommand(inRuleCommand);
+                    ExecuteCommand(outRuleCommand);
                 }
             }
             catch (Exception ex)
@@ -163,19 +163,19 @@ namespace Sytazo.IxvaVex.UpdateFix.Utils
                 FileInfo fileInfo = new FileInfo(fileName);
 
                 string name = fileInfo.Name;
-                string param1 = $"netsh advfirewall firewall delete rule name=\"{name}\" dir=in program=\"{fileName}\"";
-                string param0 = $"netsh advfirewall firewall delete rule name=\"{name}\" dir=out program=\"{fileName}\"";
-                ExecuteCommand(param1);
-                ExecuteCommand(param0);
+                string inRuleCommand = $"netsh advfirewall firewall delete rule name=\"{name}\" dir=in program=\"{fileName}\"";
+                string outRuleCommand = $"netsh advfirewall firewall delete rule name=\"{name}\" dir=out program=\"{fileName}\"";
+                ExecuteCommand(inRuleCommand);
+                ExecuteCommand(outRuleCommand);
 
                 // 处理文件简称 因为netsh通过文件名查询的规则会查到文件简称情况下的匹配规则
                 name = Path.GetFileNameWithoutExtension(fileName);
                 if(!string.IsNullOrEmpty(name))
                 {
-                    param1 = $"netsh advfirewall firewall delete rule name=\"{name}\" dir=in program=\"{fileName}\"";
-                    param0 = $"netsh advfirewall firewall delete rule name=\"{name}\" dir=out program=\"{fileName}\"";
-                    ExecuteCommand(param1);
-                    ExecuteCommand(param0);
+                    inRuleCommand = $"netsh advfirewall firewall delete rule name=\"{name}\" dir=in program=\"{fileName}\"";
+                    outRuleCommand = $"netsh advfirewall firewall delete rule name=\"{name}\" dir=out program=\"{fileName}\"";
+                    ExecuteCommand(inRuleCommand);
+                    ExecuteCommand(outRuleCommand);
                 }
             }
             catch (Exception ex)
