@@ -61,14 +61,12 @@ internal class FillImageBrush : DependencyObject, IValueConverter
         var fillImageObject = (FillImageBrush)parameter;
 
         // Every conversion creates a new brush for its element.
-        var brush = FillImageExtension.CreateAttachedBrush(
+        return FillImageExtension.CreateAttachedBrush(
             frameworkElement,
             fillImageObject.Source,
             fillImageObject.Edge,
             fillImageObject.Background
         );
-
-        return brush;
     }
 
     object IValueConverter.ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)

@@ -88,10 +88,9 @@ internal static class SimpleJsonHelper
             return string.Empty;
 
         var sb = new System.Text.StringBuilder();
-        var src = rawText;
         // Worked example: a\"b followed by a newline becomes a\\\"b\n, each special character
         // expanding to two characters.
-        foreach (var ch in src)
+        foreach (var ch in rawText)
             if (JsonStringFilterDictionary.TryGetValue(ch, out var escapedChar))
                 sb.Append(escapedChar);
             else

@@ -35,8 +35,7 @@ internal class RollBackTask : IUpdateFixTask
             if (string.IsNullOrEmpty(lastVersionFolderPath))
             {
                 LogHelper.Log("Can't find old version folder, End RollBack.");
-                var reason = "RollBackFailed";
-                LogHelper.Report(reason,
+                LogHelper.Report("RollBackFailed",
                     $"OldVersionNotFound {exePath} {currentDir?.FullName} {installDir?.FullName}");
                 return;
             }
