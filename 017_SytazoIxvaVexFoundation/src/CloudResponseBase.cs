@@ -80,8 +80,7 @@ namespace Sytazo.IxvaVex.Foundation
                 return new Response(response.Success, code, msg, false);
             }
 
-            string message = ParseMsg(response);
-            response.Message = message;
+            response.Message = ParseMsg(response);
 
             return new Response(response.Success, response.Code, response.Message, response.IsSuccessStatusCode);
         }
@@ -110,17 +109,17 @@ namespace Sytazo.IxvaVex.Foundation
                 }
                 else if (response.Error is IOException ioExp)
                 {
-                    code = 40002;
+                    code = (int)ClientErrorCode.IOException;
                     Log.Error($"CloudResponseBase IOException({code})", ioExp);
                 }
                 else if (response.Error is UploadException uploadExp)
                 {
-                    code = 40001;
+                    code = (int)ClientErrorCode.UploadException;
                     Log.Error($"CloudResponseBase UploadException({code})", uploadExp);
                 }
                 else
                 {
-                    code = 40003;
+                    code = (int)ClientErrorCode.OtherException;
                     // A placeholder exception is used so the log entry still has one when Error is
                     // null.
                     Log.Error($"CloudResponseBase OtherException({code})", response.Error ?? new Exception("Empty Exception"));

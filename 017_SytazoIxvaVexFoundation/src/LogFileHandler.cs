@@ -24,7 +24,7 @@ public static class LogFileHandler
         return await Task.Run(() =>
         {
             var sourceLogFolder =
-                Path.Combine(((Api.IAppPath)SIA.Path).ApplicationDataFolder, "Log");
+                Path.Combine(SIA.Path.ApplicationDataFolder, "Log");
 
             // 用时间命名一个日志文件夹
             var zipFileName = $"SIA_LOG_[{DateTime.Now:yyyy-MM-dd.HHmmss.fff}]_[{System.Diagnostics.Process.GetCurrentProcess().Id}]";

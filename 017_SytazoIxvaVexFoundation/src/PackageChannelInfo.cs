@@ -113,10 +113,10 @@ internal class PackageChannelInfo
     {
         // This goes two directory levels up from the startup path. If the startup path is a root,
         // GetDirectoryName returns null and the marker is used.
-        var mainPath = Path.GetDirectoryName(Path.GetDirectoryName(((Api.IAppPath)SIA.Path).ApplicationStartupPath))!;
+        var mainPath = Path.GetDirectoryName(Path.GetDirectoryName(SIA.Path.ApplicationStartupPath))!;
         if (mainPath is null)
         {
-            _whyChannelIsEmpty.AppendLine($"MainPath is Null; {((Api.IAppPath)SIA.Path).ApplicationStartupPath}");
+            _whyChannelIsEmpty.AppendLine($"MainPath is Null; {SIA.Path.ApplicationStartupPath}");
             return _noChannelFile;
         }
 
