@@ -129,7 +129,7 @@ namespace Sytazo.IxvaVex.PptAssistant.UI
         /// </summary>
         private void ExitButton_OnClick(object sender, RoutedEventArgs e)
         {
-            // 修复  #M5-3024【演示助手】从全屏批注切换到全屏录制，橡皮力度栏未关闭
+            // 从全屏批注切换到全屏录制时，橡皮力度栏也需关闭
             ColorDiskPopup.IsOpen = false;
             // Both popups close before the slideshow exits, so neither stays open after the mode
             // changes.

@@ -76,7 +76,7 @@ namespace Sytazo.IxvaVex.PptAssistant.UI
             // OnClosed is what closed the board.
             MainInkBoardWindow.Closed += (sender, e) =>
             {
-                // 修复问题：BUG：40771【演示助手】鼠标右键暂停PPT的放映，此时ppt放映被关闭，MainInkBoardWindow窗口没有关闭
+                // 鼠标右键暂停PPT的放映后放映被关闭时，MainInkBoardWindow窗口也需随之关闭
                 Dispatcher.InvokeAsync(() =>
                 {
                     if (!IsClosed)
@@ -413,7 +413,7 @@ namespace Sytazo.IxvaVex.PptAssistant.UI
                 InnerBoard.Dispose();
                 ListenAppControlVisibilityChanged(false);
 
-                // 修复问题：259329【演示助手】开启笔迹到下一页，关闭调出设置工具栏，画板未关闭
+                // 开启笔迹到下一页后关闭调出的设置工具栏时，画板也需关闭
                 Dispatcher.InvokeAsync(() => MainInkBoardWindow.Close(), DispatcherPriority.Send);
             }
             IsClosed = true;
