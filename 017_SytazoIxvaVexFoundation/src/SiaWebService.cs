@@ -51,9 +51,9 @@ namespace Sytazo.IxvaVex.Foundation
 
                 // The trace id is read from the request so request and response log lines can be
                 // paired. It is null if no header was set.
-                var applyId = request.HeaderCollection.Get("X-APM-TraceId");
+                var traceId = request.HeaderCollection.Get("X-APM-TraceId");
 
-                string responseLog = $"{request.Method} {request.GetRequestUrl()} {(int)response.StatusCode} ; {businessResponse} ; TraceId:{applyId} ; {response.Error?.GetType().Name} {response.Error?.Message}";
+                string responseLog = $"{request.Method} {request.GetRequestUrl()} {(int)response.StatusCode} ; {businessResponse} ; TraceId:{traceId} ; {response.Error?.GetType().Name} {response.Error?.Message}";
                 if (response is IHttpWebServiceLogProvider logProvider)
                 {// 获取云端响应日志的扩充信息
                     responseLog += " " + logProvider.GetExtensionLogInfo();
@@ -79,15 +79,15 @@ namespace Sytazo.IxvaVex.Foundation
             {
                 AddCommonRequestHeader(request);
 
-                var applyId = request.HeaderCollection.Get("X-APM-TraceId");
+                var traceId = request.HeaderCollection.Get("X-APM-TraceId");
 
                 if (request is IHttpWebServiceLogProvider logProvider)
                 {
-                    Log.Info($@"[HTTP Request] {request.Method} {request.GetRequestUrl()} ; {logProvider.GetExtensionLogInfo()} ; TraceId: {applyId}");
+                    Log.Info($@"[HTTP Request] {request.Method} {request.GetRequestUrl()} ; {logProvider.GetExtensionLogInfo()} ; TraceId: {traceId}");
                 }
                 else
                 {
-                    Log.Info($@"[HTTP Request] {request.Method} {request.GetRequestUrl()} ; TraceId: {applyId}");
+                    Log.Info($@"[HTTP Request] {request.Method} {request.GetRequestUrl()} ; TraceId: {traceId}");
                 }
 
                 return CompletedTask.Value;

@@ -35,8 +35,8 @@ namespace Sytazo.IxvaVex.PptAssistant.UI
         private readonly MainViewModel _viewModel;
         private readonly SlideService _slideService;
         private QrWindow? _qrWindow;
-        private readonly Storyboard? _showShowControlViewStopStoryboard;
-        private readonly Storyboard? _hideShowControlViewStopStoryboard;
+        private readonly Storyboard? _showControlViewStoryboard;
+        private readonly Storyboard? _hideControlViewStoryboard;
         private readonly Storyboard? _showBottomToolBarStoryboard;
         private readonly Storyboard? _hideBottomToolBarStoryboard;
         private bool _isBottomToolbarVisible = true;
@@ -64,8 +64,8 @@ namespace Sytazo.IxvaVex.PptAssistant.UI
             _timer.Tick += TimerOnTick;
             // A missing storyboard key gives null here instead of throwing. Every later use goes
             // through ?. or a null check.
-            _showShowControlViewStopStoryboard = Resources["Storyboard.ShowControlView"] as Storyboard;
-            _hideShowControlViewStopStoryboard = Resources["Storyboard.HideControlView"] as Storyboard;
+            _showControlViewStoryboard = Resources["Storyboard.ShowControlView"] as Storyboard;
+            _hideControlViewStoryboard = Resources["Storyboard.HideControlView"] as Storyboard;
             _showBottomToolBarStoryboard = Resources["Storyboard.ShowBottomToolBar"] as Storyboard;
             _hideBottomToolBarStoryboard = Resources["Storyboard.HideBottomToolBar"] as Storyboard;
 
@@ -252,7 +252,7 @@ namespace Sytazo.IxvaVex.PptAssistant.UI
             CloseShareProcess();
             if (result.Success)
             {
-                ShowQeCodeWindow(result.QrCodePath!);
+                ShowQrCodeWindow(result.QrCodePath!);
             }
             else if (result.Message != null)
             {
@@ -280,7 +280,7 @@ namespace Sytazo.IxvaVex.PptAssistant.UI
             ClearShareProcessViewModel();
         }
 
-        private void ShowQeCodeWindow(string qrCodePath)
+        private void ShowQrCodeWindow(string qrCodePath)
         {
             // One QR window is created lazily and reused for every share. Being owned by this
             // window keeps it above this window.
@@ -432,8 +432,8 @@ namespace Sytazo.IxvaVex.PptAssistant.UI
             if (isVisible)
             {
                 _viewModel.ControlPanelViewModel.IsVisible = true;
-                _hideShowControlViewStopStoryboard?.Stop();
-                _showShowControlViewStopStoryboard?.Begin();
+                _hideControlViewStoryboard?.Stop();
+                _showControlViewStoryboard?.Begin();
                 // The bottom toolbar fades in again only if the user has not collapsed it.
                 // Otherwise the expand button stands in for it.
                 if (_isBottomToolbarVisible)
@@ -449,10 +449,10 @@ namespace Sytazo.IxvaVex.PptAssistant.UI
             }
             else if (_viewModel!.ControlPanelViewModel.IsVisible)
             {
-                if (_hideShowControlViewStopStoryboard != null)
+                if (_hideControlViewStoryboard != null)
                 {
-                    _showShowControlViewStopStoryboard?.Stop();
-                    _hideShowControlViewStopStoryboard?.Begin();
+                    _showControlViewStoryboard?.Stop();
+                    _hideControlViewStoryboard?.Begin();
                 }
                 else
                 {

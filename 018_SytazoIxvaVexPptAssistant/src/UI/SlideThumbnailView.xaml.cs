@@ -14,8 +14,8 @@ namespace Sytazo.IxvaVex.PptAssistant.UI
         /// Both storyboards come from the control's XAML resources; a missing key leaves the field
         /// null, and every use below tolerates that.
         /// </summary>
-        private readonly Storyboard _showThumbnailsListBoxStopStoryboard;
-        private readonly Storyboard _hideThumbnailsListBoxStopStoryboard;
+        private readonly Storyboard _showThumbnailsListBoxStoryboard;
+        private readonly Storyboard _hideThumbnailsListBoxStoryboard;
 
         public static readonly DependencyProperty SlideThumbnailViewPositionProperty = DependencyProperty.Register("SlideThumbnailViewPosition", typeof(HorizontalAlignment), typeof(SlideThumbnailView), new PropertyMetadata(HorizontalAlignment.Left));
 
@@ -44,8 +44,8 @@ namespace Sytazo.IxvaVex.PptAssistant.UI
             InitializeComponent();
             // The "as" casts mean a renamed resource key yields null rather than an exception, so
             // the show and hide animations are silently skipped.
-            _showThumbnailsListBoxStopStoryboard = Resources["Storyboard.ShowThumbnailsListBox"] as Storyboard;
-            _hideThumbnailsListBoxStopStoryboard = Resources["Storyboard.HideThumbnailsListBox"] as Storyboard;
+            _showThumbnailsListBoxStoryboard = Resources["Storyboard.ShowThumbnailsListBox"] as Storyboard;
+            _hideThumbnailsListBoxStoryboard = Resources["Storyboard.HideThumbnailsListBox"] as Storyboard;
         }
 
         public void ShowThumbnailList(HorizontalAlignment alignment)
@@ -64,18 +64,18 @@ namespace Sytazo.IxvaVex.PptAssistant.UI
             IsThumbnailsListOpen = true;
             // The hide storyboard is stopped first, because a running hide would otherwise
             // complete and close the list right after it opened.
-            _hideThumbnailsListBoxStopStoryboard?.Stop();
-            _showThumbnailsListBoxStopStoryboard?.Begin();
+            _hideThumbnailsListBoxStoryboard?.Stop();
+            _showThumbnailsListBoxStoryboard?.Begin();
         }
 
         public void HideThumbnailList(bool hideNow)
         {
             // With no hide storyboard there is nothing to animate, so the list closes immediately,
             // the same as hideNow.
-            if (hideNow == false && _hideThumbnailsListBoxStopStoryboard is not null)
+            if (hideNow == false && _hideThumbnailsListBoxStoryboard is not null)
             {
-                _showThumbnailsListBoxStopStoryboard?.Stop();
-                _hideThumbnailsListBoxStopStoryboard?.Begin();
+                _showThumbnailsListBoxStoryboard?.Stop();
+                _hideThumbnailsListBoxStoryboard?.Begin();
             }
             else
             {
