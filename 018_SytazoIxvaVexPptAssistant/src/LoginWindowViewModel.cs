@@ -44,8 +44,7 @@ public class LoginWindowViewModel : INotifyPropertyChanged, IDisposable
             return;
         }
 
-        var state = info.State;
-        switch (state)
+        switch (info.State)
         {
             case QrState.Success:
                 QrCodeStatus = QrCodeStatus.QrCodeScanned;

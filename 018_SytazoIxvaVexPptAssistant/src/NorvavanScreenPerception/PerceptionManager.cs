@@ -137,8 +137,7 @@ internal class PerceptionManager : IDisposable
         if (_documentId is null)
         {
             // "Sia_" plus 32 hex digits.
-            string randomId = $"Sia_{Guid.NewGuid():N}";
-            _documentId = randomId;
+            _documentId = $"Sia_{Guid.NewGuid():N}";
         }
         Interlocked.Increment(ref _runningStarts);
         try
