@@ -16,7 +16,7 @@ namespace Sytazo.Norvavan.PhotoShows
         /// Shared singleton view model, so the scripted run drives the same state the live display
         /// shows.
         /// </summary>
-        private readonly PhotoShowsViewModel _fake;
+        private readonly PhotoShowsViewModel _viewModel;
 
         /// <summary>
         /// Every scripted step goes through this sink, the same entry point used for messages from
@@ -28,7 +28,7 @@ namespace Sytazo.Norvavan.PhotoShows
         {
             // Resolved once in the constructor; the container must already have IPhotoShowsNotify
             // registered or construction fails.
-            _fake = PhotoShowsViewModel.Instance;
+            _viewModel = PhotoShowsViewModel.Instance;
             _notifyFromOther = Container.Current.Get<IPhotoShowsNotify>().NotifyFromOther;
         }
 

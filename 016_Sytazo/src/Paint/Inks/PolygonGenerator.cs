@@ -636,12 +636,12 @@ static class PolygonGenerator
 
         // 检查直线的最后一个短线和上方图形的关系
         var init_crs = check_point_poly_relation(curSmallP, sub_poly, max_x, max_y, min_x, min_y);
-        var curRoreletation = init_crs.relation;
+        var curRelation = init_crs.relation;
 
         init_crs.small_p_idx = small_next_idx;
         // If the first probed point of the new piece is not inside the tail of the outline, the
         // pieces are taken not to overlap, and an empty list makes the merge fail.
-        if (curRoreletation != point_poly_relation.in_poly)
+        if (curRelation != point_poly_relation.in_poly)
         {
             return on_poly_info;
         }
@@ -666,13 +666,13 @@ static class PolygonGenerator
 
             // A connection is recorded only when the walk crosses from inside or on the outline to
             // outside. Then the previous point and this one bracket the crossing.
-            if (shortpointpolyrelation.relation == point_poly_relation.out_poly && curRoreletation != point_poly_relation.out_poly)
+            if (shortpointpolyrelation.relation == point_poly_relation.out_poly && curRelation != point_poly_relation.out_poly)
             {
 
                 // The previous point was exactly a vertex of the outline on the same chain. That
                 // vertex itself serves as the joint, and its neighbour index depends on the chain
                 // direction.
-                if (curRoreletation == point_poly_relation.on_poly && init_crs.on_big_point.Direction == init_crs.small_point.Direction)
+                if (curRelation == point_poly_relation.on_poly && init_crs.on_big_point.Direction == init_crs.small_point.Direction)
                 {
                     //之前堵塞的点一直在线上，直到这一轮的点才冲出去
                     //此时线上的点加一，下一点这里是需要连接的地方
@@ -750,7 +750,7 @@ static class PolygonGenerator
                 }
             }
 
-            curRoreletation = shortpointpolyrelation.relation;
+            curRelation = shortpointpolyrelation.relation;
             init_crs = shortpointpolyrelation;
         }
 
@@ -940,8 +940,8 @@ static class PolygonGenerator
                 double cross_x = 0;
                 double cross_y = 0;
                 //此时肯定是可交情况，但是可能由于数据误差导致没有成功计算出有效顶点，也可算是另参考条件
-                bool uccess = line_cross(p1, p2, now_small_point, last_small_point, ref cross_x, ref cross_y);
-                if (uccess)
+                bool success = line_cross(p1, p2, now_small_point, last_small_point, ref cross_x, ref cross_y);
+                if (success)
                 {
                     PolyPoint new_cross_point = new PolyPoint() { Point = new Point(cross_x, cross_y) };
                     tmp.Add(new_cross_point);

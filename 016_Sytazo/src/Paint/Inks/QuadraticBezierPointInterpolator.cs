@@ -164,9 +164,9 @@ namespace Sytazo.Paint.Inks
             var y3 = handle.Y;
             
             // Standard quadratic Bezier: (1-t)^2*begin + 2t(1-t)*handle + t^2*end.
-            var ceilFlat = Math.Pow(1 - t, 2);
-            var x = ceilFlat * x1 + 2 * t * (1 - t) * x3 + t * t * x2;
-            var y = ceilFlat * y1 + 2 * t * (1 - t) * y3 + t * t * y2;
+            var oneMinusTSquared = Math.Pow(1 - t, 2);
+            var x = oneMinusTSquared * x1 + 2 * t * (1 - t) * x3 + t * t * x2;
+            var y = oneMinusTSquared * y1 + 2 * t * (1 - t) * y3 + t * t * y2;
             return new Point(x, y);
         }
     }

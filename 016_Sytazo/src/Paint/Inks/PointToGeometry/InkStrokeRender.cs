@@ -117,7 +117,7 @@ public class InkStrokeRender
             StrokeNode currentNode = nilStrokeNode;
             StrokeNode nextNode = nilStrokeNode;
             Rect currentQuadBounds = previousQuadBounds;
-            Rect lastQearBounds = previousQuadBounds;
+            Rect nextQuadBounds = previousQuadBounds;
             // Threshold passed to FuzzyContains after the first pass: 95 plus size/4, capped so it
             // stays just under 100. Size 8 gives 97; size 20 or more gives 99.99999.
             double bigSize = 95;
@@ -132,7 +132,7 @@ public class InkStrokeRender
             List<Point> tempPoints = new List<Point>(4);
             int nodeCount = iterator.Count;
             int nodeIndex = 0;
-            int indexAride = -1;
+            int previousIndex = -1;
             // Slides a window of three nodes (previous, current, next) over the iterator. A
             // default StrokeNode marks an empty slot, and each empty slot is refilled before
             // drawing.
@@ -150,7 +150,7 @@ public class InkStrokeRender
                     }
                     else
                     {
-                        previousNode = iterator[nodeIndex++, indexAride++];
+                        previousNode = iterator[nodeIndex++, previousIndex++];
                         previousQuadBounds = previousNode.GetBounds();
                         continue;
                     }
@@ -161,12 +161,12 @@ public class InkStrokeRender
                     if (nextNode.IsValid)
                     {
                         currentNode = nextNode;
-                        currentQuadBounds = lastQearBounds;
+                        currentQuadBounds = nextQuadBounds;
                         nextNode = nilStrokeNode;
                     }
                     else
                     {
-                        currentNode = iterator[nodeIndex++, indexAride];
+                        currentNode = iterator[nodeIndex++, previousIndex];
                         currentQuadBounds = currentNode.GetBounds();
                         RectCompareResult previousToCurrentContainResult =
                             StrokeRenderer.FuzzyContains(currentQuadBounds, previousQuadBounds,
@@ -178,7 +178,7 @@ public class InkStrokeRender
                             previousNode = iterator[nodeIndex - 1, previousNode.Index - 1];
                             previousQuadBounds = Rect.Union(currentQuadBounds, previousQuadBounds);
                             currentNode = nilStrokeNode;
-                            indexAride = nodeIndex - 1;
+                            previousIndex = nodeIndex - 1;
                             continue;
                         }
 
@@ -189,26 +189,26 @@ public class InkStrokeRender
                             continue;
                         }
 
-                        indexAride = nodeIndex - 1;
+                        previousIndex = nodeIndex - 1;
                         continue;
                     }
                 }
 
                 if (!nextNode.IsValid)
                 {
-                    nextNode = iterator[nodeIndex++, indexAride];
-                    lastQearBounds = nextNode.GetBounds();
-                    RectCompareResult currentToQearContainResult =
-                        StrokeRenderer.FuzzyContains(lastQearBounds, currentQuadBounds,
+                    nextNode = iterator[nodeIndex++, previousIndex];
+                    nextQuadBounds = nextNode.GetBounds();
+                    RectCompareResult currentToNextContainResult =
+                        StrokeRenderer.FuzzyContains(nextQuadBounds, currentQuadBounds,
                             isFirstLoop ? 99.99999 : bigSize);
-                    RectCompareResult previousToQearContainResult =
-                        StrokeRenderer.FuzzyContains(lastQearBounds, previousQuadBounds,
+                    RectCompareResult previousToNextContainResult =
+                        StrokeRenderer.FuzzyContains(nextQuadBounds, previousQuadBounds,
                             isFirstLoop ? 99.99999 : bigSize);
                     // On the first pass, a node overlapping both earlier nodes closes any open
                     // outline and restarts the window from a re-read previous node.
                     if (isFirstLoop &&
-                        currentToQearContainResult == RectCompareResult.Intersection &&
-                        previousToQearContainResult == RectCompareResult.Intersection)
+                        currentToNextContainResult == RectCompareResult.Intersection &&
+                        previousToNextContainResult == RectCompareResult.Intersection)
                     {
                         if (abPoints.Count > 0)
                         {
@@ -221,21 +221,21 @@ public class InkStrokeRender
                         previousQuadBounds = previousNode.GetBounds();
                         currentNode = nilStrokeNode;
                         nextNode = nilStrokeNode;
-                        indexAride = nodeIndex - 1;
+                        previousIndex = nodeIndex - 1;
                         continue;
                     }
 
                     // Next overlaps current, so they are merged only if the re-read node has a
                     // connecting quad. The angle is reset because the segment it was measured on
                     // has changed.
-                    if (currentToQearContainResult == RectCompareResult.Intersection)
+                    if (currentToNextContainResult == RectCompareResult.Intersection)
                     {
                         nextNode = iterator[nodeIndex - 1, currentNode.Index - 1];
                         if (!nextNode.GetConnectingQuad().IsEmpty)
                         {
                             currentNode = nextNode;
-                            currentQuadBounds = Rect.Union(lastQearBounds, currentQuadBounds);
-                            indexAride = nodeIndex - 1;
+                            currentQuadBounds = Rect.Union(nextQuadBounds, currentQuadBounds);
+                            previousIndex = nodeIndex - 1;
                         }
 
                         nextNode = nilStrokeNode;
@@ -244,18 +244,18 @@ public class InkStrokeRender
                     }
 
                     // Next lies inside current and is dropped.
-                    if (currentToQearContainResult == RectCompareResult.Rect2ContainsRect1)
+                    if (currentToNextContainResult == RectCompareResult.Rect2ContainsRect1)
                     {
                         nextNode = nilStrokeNode;
                         continue;
                     }
 
-                    indexAride = nodeIndex - 1;
+                    previousIndex = nodeIndex - 1;
                 }
 
                 // Previous and next overlapping means the span between them is short or tightly
                 // turned.
-                bool intersects = previousQuadBounds.IntersectsWith(lastQearBounds);
+                bool intersects = previousQuadBounds.IntersectsWith(nextQuadBounds);
                 // Opens a new outline. At the stroke start with overlap, the first node's full
                 // contour is added so the start cap is filled.
                 if (abPoints.Count == 0)
@@ -284,7 +284,7 @@ public class InkStrokeRender
                     needHoldPath = intersects && nextNode.PressureFactor != 1 &&
                                    Math.Abs(angleDelta) is > 30 and < 330;
                 double currentArea = currentQuadBounds.Height * currentQuadBounds.Width;
-                double lastArea = lastQearBounds.Height * lastQearBounds.Width;
+                double lastArea = nextQuadBounds.Height * nextQuadBounds.Width;
                 bool boundChanged = currentArea != lastArea ||
                                     currentArea != previousQuadBounds.Height * previousQuadBounds.Width;
                 bool nodeSizeMayChanged = false;
@@ -320,12 +320,12 @@ public class InkStrokeRender
                     }
                     else
                     {
-                        bool findNewNewPoint;
+                        bool missingIntersection;
                         // Otherwise the outline is extended through the middle of the segment, and
                         // it is closed if the call reports a new point.
                         nextNode.GetPointsAtMiddleSegment(currentNode, angleDelta,
-                            abPoints, dcPoints, out findNewNewPoint);
-                        if (findNewNewPoint)
+                            abPoints, dcPoints, out missingIntersection);
+                        if (missingIntersection)
                         {
                             currentNode.GetPointsAtEndOfSegment(abPoints, dcPoints);
                             StrokeRenderer.ReverseDCPointsRenderAndClear(
@@ -372,7 +372,7 @@ public class InkStrokeRender
                     StrokeRenderer.ReverseDCPointsRenderAndClear(
                         context, abPoints, dcPoints, tempPoints, true, false);
                     // Adds an end cap when the last two nodes' bounds overlap at threshold 70.
-                    if (StrokeRenderer.FuzzyContains(lastQearBounds, currentQuadBounds, 70) !=
+                    if (StrokeRenderer.FuzzyContains(nextQuadBounds, currentQuadBounds, 70) !=
                         RectCompareResult.NoItersection)
                     {
                         nextNode.GetContourPoints(tempPoints);
@@ -382,7 +382,7 @@ public class InkStrokeRender
                 else
                 {
                     StrokeRenderer.RenderTwoStrokeNodes(
-                        context, currentNode, currentQuadBounds, nextNode, lastQearBounds, abPoints, dcPoints, tempPoints);
+                        context, currentNode, currentQuadBounds, nextNode, nextQuadBounds, abPoints, dcPoints, tempPoints);
                 }
             }
         }
