@@ -13,7 +13,7 @@ internal class ClearInksOperationSender : PhotoShowsOperationInterceptor<RemoveI
         Container.Current.Get<IPhotoShowsNotify>().NotifyFromPhotoShows.Notify(PhotoShowsNotifyId.UndoRedoAnnotation, new UndoRedoAnnotationInfo
         {
             Action = operation.OperationId,
-            Type = 0
+            Type = PhotoShowsMessageExtensions.Undo
         });
     }
 
@@ -22,7 +22,7 @@ internal class ClearInksOperationSender : PhotoShowsOperationInterceptor<RemoveI
         Container.Current.Get<IPhotoShowsNotify>().NotifyFromPhotoShows.Notify(PhotoShowsNotifyId.UndoRedoAnnotation, new UndoRedoAnnotationInfo
         {
             Action = operation.OperationId,
-            Type = 1
+            Type = PhotoShowsMessageExtensions.Redo
         });
     }
 }

@@ -17,7 +17,7 @@ internal class InkOperationSender : PhotoShowsOperationInterceptor<AddInksOperat
         {
             Container.Current.Get<IPhotoShowsNotify>().NotifyFromPhotoShows
                 .Notify(PhotoShowsNotifyId.UndoRedoAnnotation,
-                    new UndoRedoAnnotationInfo { Type = 0, Action = inks[0].Id });
+                    new UndoRedoAnnotationInfo { Type = PhotoShowsMessageExtensions.Undo, Action = inks[0].Id });
         }
     }
 
@@ -28,7 +28,7 @@ internal class InkOperationSender : PhotoShowsOperationInterceptor<AddInksOperat
         {
             Container.Current.Get<IPhotoShowsNotify>().NotifyFromPhotoShows
                 .Notify(PhotoShowsNotifyId.UndoRedoAnnotation,
-                    new UndoRedoAnnotationInfo { Type = 1, Action = inks[0].Id });
+                    new UndoRedoAnnotationInfo { Type = PhotoShowsMessageExtensions.Redo, Action = inks[0].Id });
         }
     }
 }

@@ -123,20 +123,20 @@ namespace Sytazo.Norvavan.PhotoShows
                 {
                     // Type 1 starts a stroke, 0 adds points, and 2 ends it; any other type is
                     // ignored.
-                    case 1:
+                    case PhotoShowsMessageExtensions.TouchDown:
                         // The setting is read on each stroke start, so a change applies from the
                         // next stroke.
                         _pointGenerator.IsEnabled = InteractiveData.InjectAgency.AppConfigurator.Of<PhotoShowsConfiguration>().UseBezierInterpolation;
                         var startPoint = _pointGenerator.Start(new Point(x, y));
                         this.Down(positionInfo.Ink, startPoint.X, startPoint.Y, positionInfo.InkAttributes);
                         break;
-                    case 0:
+                    case PhotoShowsMessageExtensions.TouchMove:
                         foreach (var previewPoint in this._pointGenerator.Next(new Point(x, y)))
                         {
                             this.Move(positionInfo.Ink, previewPoint.X, previewPoint.Y);
                         }
                         break;
-                    case 2:
+                    case PhotoShowsMessageExtensions.TouchUp:
                         foreach (var previewPoint in this._pointGenerator.End(new Point(x, y)))
                         {
                             this.Up(positionInfo.Ink, previewPoint.X, previewPoint.Y);

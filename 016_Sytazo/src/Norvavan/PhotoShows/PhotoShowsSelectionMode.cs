@@ -182,8 +182,8 @@ namespace Sytazo.Norvavan.PhotoShows
             double newScale = photoElement.Transform.M11;
             // The scale is clamped to 1 to 5, e.g. a pinch ending at 0.6 springs back to 1 and one
             // at 7 settles at 5.
-            newScale = Math.Max(newScale, 1d);
-            newScale = Math.Min(newScale, 5d);
+            newScale = Math.Max(newScale, PhotoShowsBoardLimits.PhotoMinScaleRatio);
+            newScale = Math.Min(newScale, PhotoShowsBoardLimits.PhotoMaxScaleRatio);
             var pts = this.CurrentSlide.ScaleElementByTransformInSlideCenterWithBoundsLimits(photoElement, newScale, true);
             var newPlaceHolderTransformInElementUnits = pts.TransformInSlideOrigin;
 

@@ -179,7 +179,7 @@ namespace Sytazo.Norvavan.PhotoShows
                 {
                     TraceID = Guid.NewGuid().ToString(),
                     Action = "A",
-                    Type = 0,
+                    Type = PhotoShowsMessageExtensions.Undo,
                 });
 
             await Task.Delay(1000);
@@ -321,7 +321,7 @@ namespace Sytazo.Norvavan.PhotoShows
                         new AnnotationPositionInfo
                         {
                             Ink = id,
-                            Type = 1,
+                            Type = PhotoShowsMessageExtensions.TouchDown,
                             X = x,
                             Y = y,
                             InkAttributes = new InkAttributesInfo
@@ -348,7 +348,7 @@ namespace Sytazo.Norvavan.PhotoShows
                         new AnnotationPositionInfo
                         {
                             Ink = id,
-                            Type = 0,
+                            Type = PhotoShowsMessageExtensions.TouchMove,
                             X = x,
                             Y = y,
                         }
@@ -370,7 +370,7 @@ namespace Sytazo.Norvavan.PhotoShows
                         new AnnotationPositionInfo
                         {
                             Ink = id,
-                            Type = 2,
+                            Type = PhotoShowsMessageExtensions.TouchUp,
                             X = x,
                             Y = y,
                         }

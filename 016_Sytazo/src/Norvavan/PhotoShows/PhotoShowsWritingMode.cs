@@ -66,7 +66,7 @@ namespace Sytazo.Norvavan.PhotoShows
                     new()
                     {
                         Ink = inkId,
-                        Type = 1,
+                        Type = PhotoShowsMessageExtensions.TouchDown,
                         X = base.CurrentSlide.SlideXToMessageX(e.Position.X),
                         Y = base.CurrentSlide.SlideYToMessageY(e.Position.Y),
                         InkAttributes = new InkAttributesInfo
@@ -97,7 +97,7 @@ namespace Sytazo.Norvavan.PhotoShows
                         .Select(x => new AnnotationPositionInfo
                         {
                             Ink = inkId,
-                            Type = 0,
+                            Type = PhotoShowsMessageExtensions.TouchMove,
                             X = this.CurrentSlide.SlideXToMessageX(x.X),
                             Y = this.CurrentSlide.SlideYToMessageY(x.Y),
                         })
@@ -132,7 +132,7 @@ namespace Sytazo.Norvavan.PhotoShows
                         new()
                         {
                             Ink = inkId,
-                            Type = 2,
+                            Type = PhotoShowsMessageExtensions.TouchUp,
                             X = base.CurrentSlide.SlideXToMessageX(e.Position.X),
                             Y = base.CurrentSlide.SlideYToMessageY(e.Position.Y),
                         },
