@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using Sytazo.Norvavan.Resources;
-using Geomerty = System.Windows.Media.Geometry;
 
 namespace Sytazo.Norvavan.PhotoShows;
 
@@ -29,7 +28,7 @@ public class PhotoShowsToolBarButton : ButtonBase
     public static readonly DependencyProperty UIItemProperty = DependencyProperty.Register("UIItem", typeof(UIItem), typeof(PhotoShowsToolBarButton),
         new PropertyMetadata(null));
 
-    public static readonly DependencyProperty GeometryIconProperty = DependencyProperty.Register(nameof(GeometryIcon), typeof(Geomerty),
+    public static readonly DependencyProperty GeometryIconProperty = DependencyProperty.Register(nameof(GeometryIcon), typeof(Geometry),
         typeof(PhotoShowsToolBarButton), new PropertyMetadata(null));
 
     public static readonly DependencyProperty IconFillProperty = DependencyProperty.Register(nameof(IconFill), typeof(Brush), typeof(PhotoShowsToolBarButton),
@@ -301,9 +300,9 @@ public class PhotoShowsToolBarButton : ButtonBase
     }
 
     [Category("Appearance")]
-    public Geomerty GeometryIcon
+    public Geometry GeometryIcon
     {
-        get { return (Geomerty)GetValue(GeometryIconProperty); }
+        get { return (Geometry)GetValue(GeometryIconProperty); }
         set { SetValue(GeometryIconProperty, value); }
     }
 
