@@ -433,8 +433,7 @@ namespace Sytazo.Norvavan.PhotoShows
         {
             // A matrix that cannot be inverted makes Invert throw. This happens with a zero scale.
             var minvold = oldTransform; minvold.Invert();
-            var delta = Matrix.Multiply(minvold, newTransform);
-            return delta;
+            return Matrix.Multiply(minvold, newTransform);
         }
 
         /// <summary>

@@ -14,8 +14,8 @@ namespace Sytazo.Paint.Inks
     /// 自绘-动态墨水
     /// </summary>
     /// <remarks>
-    /// 主板上为提高性能复用DynamicInk对象，导致 BUG #62542 <br/>  
-    /// 根据 BUG #62542 的 Comments #3 PhotoShows 不复用 DynamicInk 对象，确保 IsPenMove、IsPenUp 事件均使用新的 DynamicInk 对象，避免上一个事件造成影响。
+    /// 主板上为提高性能复用DynamicInk对象，会导致上一个事件影响下一个事件 <br/>  
+    /// 因此 PhotoShows 不复用 DynamicInk 对象，确保 IsPenMove、IsPenUp 事件均使用新的 DynamicInk 对象，避免上一个事件造成影响。
     /// </remarks>
     public abstract class DynamicInk : Adorner
     {

@@ -38,8 +38,7 @@ namespace Sytazo.Paint.Inks
 						pointWithWidth = null;
 						return (new OutPoint[0], new OutPoint[0], false);
 					}
-					var t = single.add_point(thickness, inputPoint, out pointWithWidth);
-					return t;
+					return single.add_point(thickness, inputPoint, out pointWithWidth);
 				case PointerStatus.PointerStatusUp:
 					// Up removes the unit before its last point is added, so later events for this
 					// id find nothing.
@@ -48,8 +47,7 @@ namespace Sytazo.Paint.Inks
 						pointWithWidth = null;
 						return (new OutPoint[0], new OutPoint[0], false);
 					}
-					var h = removed.add_point(thickness, inputPoint, out pointWithWidth);
-					return h;
+					return removed.add_point(thickness, inputPoint, out pointWithWidth);
 				default://枚举值之外，不进行任何处理
 					pointWithWidth = null;
 					return (new OutPoint[0], new OutPoint[0], false);
