@@ -39,10 +39,10 @@ namespace Sytazo.Paint.Features.Elements.Geometry3D
             list.AddRange(topPositions);
             Positions = list;
 
-            var list2 = new List<List<int>>();
+            var indices = new List<List<int>>();
             // One triangle list per polygon, in PolygonIndices order: bottom, top, then each side.
-            list2.AddRange(PolygonIndices.Select(SurfaceModel3DBuilder.PolygonVertexIndicesToTriangleIndices));
-            Indices = list2;
+            indices.AddRange(PolygonIndices.Select(SurfaceModel3DBuilder.PolygonVertexIndicesToTriangleIndices));
+            Indices = indices;
         }
 
         public IReadOnlyList<Point3D> BottomPositions { get; }
@@ -115,15 +115,15 @@ namespace Sytazo.Paint.Features.Elements.Geometry3D
         public override IList<Line3DProjection> ToLines()
         {
             var list = new List<Line3DProjection>();
-            var num = 0;
+            var sideNumber = 0;
             // Per side: one vertical edge, one bottom edge and one top edge, each tagged with the
             // same 1-based side number, giving 3 * sideCount lines.
             for (var i = 0; i < _sideCount; i++)
             {
-                num++;
-                list.Add(CreateLine3DProjection(i, i + _sideCount, num));
-                list.Add(CreateLine3DProjection(i, (i + 1) % _sideCount, num));
-                list.Add(CreateLine3DProjection(i + _sideCount, (i + 1) % _sideCount + _sideCount, num));
+                sideNumber++;
+                list.Add(CreateLine3DProjection(i, i + _sideCount, sideNumber));
+                list.Add(CreateLine3DProjection(i, (i + 1) % _sideCount, sideNumber));
+                list.Add(CreateLine3DProjection(i + _sideCount, (i + 1) % _sideCount + _sideCount, sideNumber));
             }
             return list;
         }
@@ -139,10 +139,10 @@ namespace Sytazo.Paint.Features.Elements.Geometry3D
                 {
                     var point3D = MathHelper.Center(positions);
                     var point2D = TransformToScreen(point3D);
-                    var vector3D = positions[1] - positions[0];
-                    var vector3D2 = positions[2] - positions[0];
+                    var edge1 = positions[1] - positions[0];
+                    var edge2 = positions[2] - positions[0];
                     // Normal is not normalised; its length scales with face size.
-                    var v = Vector3D.CrossProduct(vector3D, vector3D2);
+                    var v = Vector3D.CrossProduct(edge1, edge2);
                     // Screen direction of the normal, measured from the shape center.
                     var normalEnds2D = TransformToScreen(Center + v) - TransformToScreen(Center);
                     var points2D = positions.Select(TransformToScreen);
@@ -156,23 +156,23 @@ namespace Sytazo.Paint.Features.Elements.Geometry3D
         private static (IReadOnlyList<Point3D>, IReadOnlyList<Point3D>) CalculatePositions(int sideCount, double radius,
             double height, Point3D center)
         {
-            var array = new Point3D[sideCount];
-            var array2 = new Point3D[sideCount];
+            var bottomPositions = new Point3D[sideCount];
+            var topPositions = new Point3D[sideCount];
             // 2π divided by side count: angle between neighbouring corners, e.g. 4 sides gives
             // π/2.
-            var num = 6.2831853071795862 / sideCount;
-            var vector3D = (Vector3D) center;
+            var angleStep = 2 * Math.PI / sideCount;
+            var centerOffset = (Vector3D) center;
             for (var i = 0; i < sideCount; i++)
             {
-                var a = num * i;
-                var num2 = Math.Sin(a);
-                var num3 = Math.Cos(a);
+                var a = angleStep * i;
+                var sin = Math.Sin(a);
+                var cos = Math.Cos(a);
                 // Negating the sine places corners counter-clockwise seen from +Y; bottom at
                 // -height/2, top at +height/2, both shifted by center.
-                array[i] = new Point3D(radius * num3, height * -0.5, -radius * num2) + vector3D;
-                array2[i] = new Point3D(radius * num3, height * 0.5, -radius * num2) + vector3D;
+                bottomPositions[i] = new Point3D(radius * cos, height * -0.5, -radius * sin) + centerOffset;
+                topPositions[i] = new Point3D(radius * cos, height * 0.5, -radius * sin) + centerOffset;
             }
-            return (array, array2);
+            return (bottomPositions, topPositions);
         }
 
         private static (IReadOnlyList<int>, IReadOnlyList<int>, IReadOnlyList<IReadOnlyList<int>>) CalculateIndices(
@@ -182,23 +182,23 @@ namespace Sytazo.Paint.Features.Elements.Geometry3D
             // Bottom indices reversed so the bottom face winds opposite to the top and faces
             // outward.
             list.AddRange(Enumerable.Range(0, sideCount).ReverseAsEnumerable());
-            var list2 = list.AsReadOnly();
-            var list3 = new List<int>();
-            list3.AddRange(Enumerable.Range(sideCount, sideCount));
-            var item = list3.AsReadOnly();
-            var list4 = new List<IReadOnlyList<int>>();
+            var bottomIndices = list.AsReadOnly();
+            var topList = new List<int>();
+            topList.AddRange(Enumerable.Range(sideCount, sideCount));
+            var topIndices = topList.AsReadOnly();
+            var sideList = new List<IReadOnlyList<int>>();
             // Side quad i uses bottom i, bottom i+1, top i+1, top i; modulo wraps the last side to
             // vertex 0.
-            list4.AddRange(Enumerable.Range(0, sideCount).Select(i => (IReadOnlyList<int>) new[]
+            sideList.AddRange(Enumerable.Range(0, sideCount).Select(i => (IReadOnlyList<int>) new[]
             {
                 i,
                 (i + 1) % sideCount,
                 (i + 1) % sideCount + sideCount,
                 i + sideCount
             }));
-            var item2 = list4.AsReadOnly();
+            var sideIndicesList = sideList.AsReadOnly();
 
-            return (list2, item, item2);
+            return (bottomIndices, topIndices, sideIndicesList);
         }
     }
 }

@@ -107,13 +107,13 @@ namespace Sytazo.Paint.Features.Elements.Geometry3D
         public override IList<Line3DProjection> ToLines()
         {
             var list = new List<Line3DProjection>();
-            var num = 0;
+            var sideNumber = 0;
             // Per side: one edge to the apex and one base edge, giving 2 * sideCount lines.
             for (var i = 0; i < _sideCount; i++)
             {
-                num++;
-                list.Add(CreateLine3DProjection(i, _sideCount, num));
-                list.Add(CreateLine3DProjection(i, (i + 1) % _sideCount, num));
+                sideNumber++;
+                list.Add(CreateLine3DProjection(i, _sideCount, sideNumber));
+                list.Add(CreateLine3DProjection(i, (i + 1) % _sideCount, sideNumber));
             }
             return list;
         }
@@ -129,9 +129,9 @@ namespace Sytazo.Paint.Features.Elements.Geometry3D
                 {
                     var point3D = MathHelper.Center(positions);
                     var point2D = TransformToScreen(point3D);
-                    var vector3D = positions[1] - positions[0];
-                    var vector3D2 = positions[2] - positions[0];
-                    var v = Vector3D.CrossProduct(vector3D, vector3D2);
+                    var edge1 = positions[1] - positions[0];
+                    var edge2 = positions[2] - positions[0];
+                    var v = Vector3D.CrossProduct(edge1, edge2);
                     // Normal end points are projected relative to Center, giving the normal's
                     // direction on screen.
                     var normalEnds2D = TransformToScreen(Center + v) - TransformToScreen(Center);
@@ -146,19 +146,19 @@ namespace Sytazo.Paint.Features.Elements.Geometry3D
         private static (IReadOnlyList<Point3D>, Point3D) CalculatePositions(int sideCount, double radius, double height,
             Point3D center)
         {
-            var array = new Point3D[sideCount];
+            var bottomPositions = new Point3D[sideCount];
             // Angle step between base corners, e.g. 3 sides gives 2π/3.
-            var num = 6.2831853071795862 / sideCount;
-            var vector3D = (Vector3D) center;
+            var angleStep = 2 * Math.PI / sideCount;
+            var centerOffset = (Vector3D) center;
             for (var i = 0; i < sideCount; i++)
             {
-                var a = num * i;
-                var num2 = Math.Sin(a);
-                var num3 = Math.Cos(a);
-                array[i] = new Point3D(radius * num3, height * -0.5, -radius * num2) + vector3D;
+                var a = angleStep * i;
+                var sin = Math.Sin(a);
+                var cos = Math.Cos(a);
+                bottomPositions[i] = new Point3D(radius * cos, height * -0.5, -radius * sin) + centerOffset;
             }
             // The apex sits above the base center at +height/2, shifted by center like the base.
-            return (array, new Point3D(0.0, height * 0.5, 0.0) + vector3D);
+            return (bottomPositions, new Point3D(0.0, height * 0.5, 0.0) + centerOffset);
         }
 
         private static (IReadOnlyList<int>, IReadOnlyList<IReadOnlyList<int>>) CalculateIndices(int sideCount)
@@ -166,17 +166,17 @@ namespace Sytazo.Paint.Features.Elements.Geometry3D
             var list = new List<int>();
             // Base indices reversed so the base winds opposite to the side faces.
             list.AddRange(Enumerable.Range(0, sideCount).ReverseAsEnumerable());
-            var list2 = list.AsReadOnly();
-            var list3 = new List<IReadOnlyList<int>>();
+            var bottomIndices = list.AsReadOnly();
+            var sideList = new List<IReadOnlyList<int>>();
             // Side triangle i joins base i, base i+1 (wrapping to 0) and the apex.
-            list3.AddRange(Enumerable.Range(0, sideCount).Select(i => (IReadOnlyList<int>) new[]
+            sideList.AddRange(Enumerable.Range(0, sideCount).Select(i => (IReadOnlyList<int>) new[]
             {
                 i,
                 (i + 1) % sideCount,
                 sideCount
             }));
-            var item = list3.AsReadOnly();
-            return (list2, item);
+            var sideIndicesList = sideList.AsReadOnly();
+            return (bottomIndices, sideIndicesList);
         }
     }
 }
