@@ -339,8 +339,7 @@ namespace Sytazo.Paint.Features
                 }
             }
 
-            var result = new AlignResult(horizontal, vertical);
-            return result;
+            return new AlignResult(horizontal, vertical);
         }
 
         /// <summary>

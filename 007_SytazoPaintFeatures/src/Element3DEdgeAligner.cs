@@ -67,8 +67,7 @@ namespace Sytazo.Paint.Features
                 var mDatum = mEdgeToSEdge.Select(x => x.Item2.MovingEdge);
                 // Static data goes with the X result and moving data with the Y result, while the
                 // offset comes from one match for both axes.
-                var result = new AlignResult(new SingleAlignResult(offset.X, sDatum), new SingleAlignResult(offset.Y, mDatum));
-                return result;
+                return new AlignResult(new SingleAlignResult(offset.X, sDatum), new SingleAlignResult(offset.Y, mDatum));
             }
 
             // Empty results mean no snap on either axis.

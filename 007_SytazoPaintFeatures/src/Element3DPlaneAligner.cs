@@ -61,8 +61,7 @@ namespace Sytazo.Paint.Features
                 // Static data feeds the X result and moving data the Y result.
                 var sDatum = mPlaneToSPlane.Select(x => x.Item2.StaticPlane);
                 var mDatum = mPlaneToSPlane.Select(x => x.Item2.MovingPlane);
-                var result = new AlignResult(new SingleAlignResult(offset.X, sDatum), new SingleAlignResult(offset.Y, mDatum));
-                return result;
+                return new AlignResult(new SingleAlignResult(offset.X, sDatum), new SingleAlignResult(offset.Y, mDatum));
             }
 
             return new AlignResult(new SingleAlignResult(), new SingleAlignResult());
@@ -70,7 +69,7 @@ namespace Sytazo.Paint.Features
         private (double, PlaneAlignDatum)? GetAlign(Point location, PlaneDirection mkey, Plane mPlane)
         {
             var result = new Dictionary<double, PlaneAlignDatum>();
-            foreach (var skey in _static.Keys.Where(x => PlaneDirection.IsIsParallel(x, mkey)))
+            foreach (var skey in _static.Keys.Where(x => PlaneDirection.IsParallel(x, mkey)))
             {
                 var temp = new Dictionary<double, PlaneAlignDatum>();
                 foreach (var sPlane in _static[skey])
@@ -171,7 +170,7 @@ namespace Sytazo.Paint.Features
                     // group.
                     foreach (var direction in dictionary.Keys)
                     {
-                        if (PlaneDirection.IsIsParallel(direction, planeDirection))
+                        if (PlaneDirection.IsParallel(direction, planeDirection))
                         {
                             dictionary[direction].Add(newPlane);
                             find = true;
@@ -214,7 +213,7 @@ namespace Sytazo.Paint.Features
         /// Normals within 1e-5 degrees of 0 or 180, in 3D or in 2D, count as parallel, so opposite
         /// faces also match.
         /// </summary>
-        public static bool IsIsParallel(PlaneDirection x, PlaneDirection y)
+        public static bool IsParallel(PlaneDirection x, PlaneDirection y)
         {
             var angle3D = Vector3D.AngleBetween(x.Normal3D, y.Normal3D);
             var angle = Vector.AngleBetween(x.Normal, y.Normal);

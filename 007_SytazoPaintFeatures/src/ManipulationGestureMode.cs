@@ -165,10 +165,10 @@ namespace Sytazo.Paint.Features
       var transform = context.PermittedTransforms;
 
       // transform or scale
-      var flag1 = transform.HasFlag(PermittedTransforms.Size) || transform.HasFlag(PermittedTransforms.SizeHeight);
+      var canScale = transform.HasFlag(PermittedTransforms.Size) || transform.HasFlag(PermittedTransforms.SizeHeight);
 
       // rotate
-      var flag2 = transform.HasFlag(PermittedTransforms.Rotating) || transform.HasFlag(PermittedTransforms.RotatingIsotropically);
+      var canRotate = transform.HasFlag(PermittedTransforms.Rotating) || transform.HasFlag(PermittedTransforms.RotatingIsotropically);
 
       if (!context.HasRotatingStarted)
       {
@@ -178,13 +178,13 @@ namespace Sytazo.Paint.Features
       }
       if (!context.HasRotatingStarted)
       {
-        flag2 = false;
+        canRotate = false;
       }
 
       ManipulationDelta delta = new ManipulationDelta(e.DeltaManipulation.Translation,
-                                flag2 ? e.DeltaManipulation.Rotation : 0.0,
-                                flag1 ? e.DeltaManipulation.Scale : new Vector(1, 1),
-                                flag1 ? e.DeltaManipulation.Expansion : new Vector(0, 0));
+                                canRotate ? e.DeltaManipulation.Rotation : 0.0,
+                                canScale ? e.DeltaManipulation.Scale : new Vector(1, 1),
+                                canScale ? e.DeltaManipulation.Expansion : new Vector(0, 0));
 
       var element = context.Element;
 

@@ -83,8 +83,7 @@ public abstract class Geometry3DPlayer<TGeometry3D> : IGeometry3DPlayer, IDispos
     {
         get
         {
-            var geometry = (GeometryVisual3D)Geometry3D;
-            return geometry;
+            return Geometry3D;
         }
         set
         {

@@ -226,8 +226,7 @@ public class PrismPlayer : Geometry3DPlayer<PrismVisual3D>
 
         vector.Normalize();
 
-        var vectorActiveTransform = ApplyGeometryTransform(vector);
-        return vectorActiveTransform;
+        return ApplyGeometryTransform(vector);
     }
 
     /// <summary>
