@@ -718,7 +718,7 @@ public class GroupElement : GroupElementBase, ISavable<GroupSaveInfo>, IPermitte
             ExitEditMode(element);
         }
 
-        // 82821 【画】【历史】撤销到第1步，白板中所有历史都丢失
+        // 避免：撤销到第1步时，白板中所有历史都丢失
         CurrentSlide.DetachSelectionBoxLayerWhenEmpty();
     }
 
@@ -737,7 +737,7 @@ public class GroupElement : GroupElementBase, ISavable<GroupSaveInfo>, IPermitte
         {
             selectionBox.Visibility = Visibility.Visible;
 
-            // 149843 【画】【页面管理】点击新建页面时，左上角裁切图标缺失
+            // 避免：点击新建页面时，左上角裁切图标缺失
             selectionBox.UpdateLayout();
         }
         else
@@ -837,7 +837,7 @@ public class GroupElement : GroupElementBase, ISavable<GroupSaveInfo>, IPermitte
             // element, so it takes the place the children had in z-order.
             if (!_isGroupFromSaveInfo)
             {
-                // 129628 【0811-3.2旗舰版】【画布】回退操作造成组合的元素层级混乱
+                // 避免：回退操作造成组合的元素层级混乱
                 var topElement = LevelManager.GetTopElement(CurrentSlide, _originalElements);
                 var upLevelElement = CurrentSlide.LevelStorage.GetUpLevelElement(topElement);
                 if (upLevelElement != null)
@@ -846,7 +846,7 @@ public class GroupElement : GroupElementBase, ISavable<GroupSaveInfo>, IPermitte
                         InitializedLevelProperties.AddBefore(upLevelElement));
                 }
 
-                // 增加删除、增加、删除、增加 会导致历史丢失 57710 【画】【页面管理】页面内有素材，重做，页面被删除
+                // 增加删除、增加、删除、增加 会导致历史丢失
                 ((UIElement)CurrentSlide)?.RaiseEvent(new ElementGroupChangedRoutedEventArgs(GroupEvents.GroupingEvent, this, _elements));
             }
 
@@ -878,7 +878,6 @@ public class GroupElement : GroupElementBase, ISavable<GroupSaveInfo>, IPermitte
             });
 
             AddElements(_elements);
-            // 100263 画布上场景里面加载图片，向上移再向下移超过第一层时管控透明度白板图层向下移动白板元素销毁
             // 解决方案：增加 [删除-增加] 的 事件类型， 处理 SetLayout
             CurrentSlide?.RaiseEvent(new ElementGroupChangedRoutedEventArgs(GroupEvents.GroupedEvent, this,
                 _elements));
@@ -974,7 +973,7 @@ public class GroupElement : GroupElementBase, ISavable<GroupSaveInfo>, IPermitte
 
         _elements.ForEach(element =>
         {
-            // 解决 139687【画白板】 教师点击撤回键 调整组合位置无效
+            // 避免：教师点击撤回键后调整组合位置无效
             if (!_isGroupFromSaveInfo)
             {
                 element.Location = new Point(element.Location.X - Location.X, element.Location.Y - Location.Y);
@@ -1005,10 +1004,8 @@ public class GroupElement : GroupElementBase, ISavable<GroupSaveInfo>, IPermitte
 
         slide.Add(element);
 
-        // 82956 【画】【焦点】白板中选中元素后，操作撤销需撤销两次才能正常
         // 由于撤销后 element 会加入页面，然后触发 PrepareSelection 的机制，会使得元素自动被选中。
         // 另外 下面的 MoveDown 要置于 slide.Add(element) 后，否则无效。
-        // 132721  【0821-3.6.20-绘影解除时组合】组合中部分元素选中回退操作，操作后画面无变化
         // 因为解锁过程中解锁结果都在undoredo里面记录了，只要调undo/redo就没有问题了。
         if (isNewLevelRequired)
         {
@@ -1082,7 +1079,6 @@ public class GroupElement : GroupElementBase, ISavable<GroupSaveInfo>, IPermitte
                 if (isNewLevelRequired)
                 {
                     // ----UngroupInternal to others----
-                    // 93124 【3.3.2-20210512】【画布】图片素材的元素，按照黑板擦类型擦除有个白框残留，然后删除图片素材，再撤回，此时擦除失效
                     // 解决方案：先将图片素材向下移动，然后进行解组合，再向上移动图层彻底解决三层的交互bug
                     ExtractElementsToCorrectLayers(CurrentSlide, sortedGroupElements);
                 }
@@ -1275,7 +1271,6 @@ public class GroupElement : GroupElementBase, ISavable<GroupSaveInfo>, IPermitte
             element.Rotation += parentGroupElement.Rotation;
 
             //RecordTransform 因为组合框缩小到0时,其元素的bounds归0, 此时记录操作无法实现位置的正确还原.
-            // 151630 【0907-3.5.1-绘影】【层】二层的公式组合元素进行分离，公式丢失
             // 解决方案 当未知原因为 0 时，不更改元素的大小
             if (!Nearly.Equals(result.Width, 0) && !Nearly.Equals(result.Height, 0))
             {
@@ -1341,7 +1336,6 @@ public class GroupElement : GroupElementBase, ISavable<GroupSaveInfo>, IPermitte
             return;
         }
 
-        // 149774 【3.3.2基础版-20210607】【普通画笔】多次左键点击其他位置后，再在组合内点右键，会使得组合内新绘制的画笔消失
         // 如果使得组合内不能选择元素，则无法使用框选功能(CanInnerSelect 设置为 false时，会隐藏选择框)，或者编辑功能。
         if (!CanInnerSelect)
         {
@@ -1467,7 +1461,6 @@ public class GroupElement : GroupElementBase, ISavable<GroupSaveInfo>, IPermitte
 
         SetValue(TransformHelper.TransformMinimumSizeProperty, GetTransformMinimumSize());
 
-        // 82959 【画】【焦点】白板上创建两个图片元素，选中两个元素后，图层不一致，解组合/组合功能混乱
         // 发生变换时， 组合框此时边框显示异常
         _elements.ForEach(e =>
         {
@@ -1476,9 +1469,7 @@ public class GroupElement : GroupElementBase, ISavable<GroupSaveInfo>, IPermitte
 
         SelectionBoxGenerator?.HideSelectionBox(this);
 
-        // 142361 [0708-3.2.0-绘影]组合元素，shift点击组合外的其他元素，再进行图箱转换，组合内元素会循环闪烁一下然后才正常显示
         // 圆盘出现时 组合框会隐藏。 隐藏的同时 会重新设置组合内选择框的选择状态
-        // 92553  [0521-绘影-白板]组合元素，按住组合元素进行拖拽，组合内的所有组合元素出现抖动
         // 在组合的 TransformStarted 阶段 调用  _elements.ForEach(e=>e.SetIsGroupInnerSelected(false)); 会触发组合内部的图形的拖拽的改变
         if (args.TransformingElements.Contains(this))
         {
@@ -1530,7 +1521,6 @@ public class GroupElement : GroupElementBase, ISavable<GroupSaveInfo>, IPermitte
             _elements.ForEach(e =>
             {
                 //因为组合在TransformStarted的时候已经隐藏了选择框，所以这边得重新取消隐藏  例如组合内已选中元素拖动之后选择框不在了，点空白函数再点组合内已选中元素会有闪动的情况
-                //139621 通过绘影工具，拖拽画布中的组合元素，拖拽过程中组合元素的选框不消失
                 SetInnerSelectionVisiblity(e, true);
             });
             ReselectInnerElements();
@@ -1671,7 +1661,7 @@ public class GroupElement : GroupElementBase, ISavable<GroupSaveInfo>, IPermitte
                     {
                         // CompositeComposite : Atomic
 
-                        // 115349 【3.0迭代组版-20201212】【文字】在绘影修饰上下标，组合成动态组后，对动态组内的内容进行调整，弹窗报错且操作记录中的动态组名称变成了英文
+                        // 避免：在绘影修饰上下标，组合成动态组后，对动态组内的内容进行调整，弹窗报错且操作记录中的动态组名称变成了英文
                         // case : [TextA] [TextB]. [this]=>[TextA] x [TextC]. [this]=>[TextA [TextC]]
                         // there is a bug that if top group element is delete partial elements and has single element,
                         // the element will be lost because nesting.
@@ -1870,7 +1860,7 @@ public class GroupElement : GroupElementBase, ISavable<GroupSaveInfo>, IPermitte
     {
         if (selectionBox.RenderTransform is TransformGroup selfTransformGroup)
         {
-            // 90269 【画】【旋转】导入的word图形文本在镭射笔模式下旋转，不同步
+            // 避免：导入的word图形文本在镭射笔模式下旋转，不同步
             selfTransformGroup.Children.Add(transform);
         }
         else
@@ -2157,7 +2147,7 @@ public class GroupElement : GroupElementBase, ISavable<GroupSaveInfo>, IPermitte
         }
     }
 
-    // 84868 解锁元素后整个下一页都被隐藏
+    // 避免：解锁元素后整个下一页都被隐藏
     private void AddToContainerWithCaculation(List<Element> elements)
     {
         var temp = elements.GetOutlineExternalBounds();
