@@ -10,6 +10,7 @@ using Sytazo.IxvaVex.WebRtcAssistant.Message;
 using Sytazo.IxvaVex.WebRtcAssistant.Models;
 using Microsoft.Win32;
 using Sytazo.IxvaVex.Api;
+using Sytazo.IxvaVex.Api.Communication;
 using Sytazo.IxvaVex.WebRtcAssistant.Browser;
 using Sytazo.IxvaVex.WebRtcAssistant.UI;
 using System;
@@ -70,10 +71,10 @@ internal static class MirrorManager
                     _mirrorWindow.Closed += MirrorWindow_Closed;
 
                     //共享模式BSID
-                    string soundBoardBsid = Registry.GetValue(@"HKEY_LOCAL_MACHINE\SYSTEM\ControlSet001\Services\SharedAccess\Parameters", "ScopeAddress", null)
+                    string hotSpotIp = Registry.GetValue(@"HKEY_LOCAL_MACHINE\SYSTEM\ControlSet001\Services\SharedAccess\Parameters", "ScopeAddress", null)
                         ?.ToString() ?? string.Empty;
 
-                    _mirrorWindow.SetHotSpotInfo(soundBoardBsid, GetPort());
+                    _mirrorWindow.SetHotSpotInfo(hotSpotIp, GetPort());
                     if (iceServers != null)
                     {
                         _mirrorWindow.SetIceServer(iceServers);
@@ -138,10 +139,10 @@ internal static class MirrorManager
     /// </summary>
     private static int GetPort()
     {
-        int portStartNum = 3;
-        while (portStartNum > 0)
+        int attemptsLeft = 3;
+        while (attemptsLeft > 0)
         {
-            portStartNum--;
+            attemptsLeft--;
             try
             {
                 TcpListener l = new TcpListener(IPAddress.Any, 0);
@@ -167,7 +168,7 @@ internal static class MirrorManager
             .ForEach((IClient client) =>
             {
                 // Forwards each locally gathered ICE candidate to every connected mini-app client.
-                client.CommunicationClient.Send<GatherCandidatesMessageContent>(7, 714, e, false);
+                client.CommunicationClient.Send<GatherCandidatesMessageContent>(MessageCategory.WebRtc, WebRtcMessageIds.SendCanditates, e, false);
             });
     }
     #endregion
@@ -207,7 +208,7 @@ internal static class MirrorManager
         Container.Current.Get<IClientManager>().GetClients().Where(x => x.Type == ClientType.Mini)
             .ForEach((IClient client) =>
             {
-                client.CommunicationClient.Send<object?>(7, 716, null, false);
+                client.CommunicationClient.Send<object?>(MessageCategory.WebRtc, WebRtcMessageIds.NotifyEndMirror, null, false);
             });
         StopMirrorBySelf?.Invoke(null, EventArgs.Empty);
     }

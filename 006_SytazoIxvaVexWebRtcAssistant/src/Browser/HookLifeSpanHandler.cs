@@ -12,7 +12,7 @@ namespace Sytazo.IxvaVex.WebRtcAssistant.Browser;
 /// </summary>
 internal class HookLifeSpanHandler : LifeSpanHandler
 {
-    private nint oldkCefBrowserWndProc = 0;
+    private nint oldCefBrowserWndProc = 0;
     private WindowProc hookCefBrowserWndProc = null!;
 
     private nint oldWidgetWndProc = 0;
@@ -29,7 +29,7 @@ internal class HookLifeSpanHandler : LifeSpanHandler
             return new IntPtr(-1 /* HTTRANSPARENT */);
         }
 
-        return User32.CallWindowProc(oldkCefBrowserWndProc, hwnd, msg, wParam, lParam);
+        return User32.CallWindowProc(oldCefBrowserWndProc, hwnd, msg, wParam, lParam);
     }
 
     private nint HookWidgetWndProc(nint hwnd, uint msg, nint wParam, nint lParam)

@@ -70,7 +70,7 @@ namespace Sytazo.IxvaVex.WebRtcAssistant.Message
                     return;
                 }
                 _currentRtcClient = target;
-                SIA.Collection.ReportEvent("Rtc_Receive_Start_Mirror", _currentRtcClient?.Uid);
+                SIA.Collection.ReportEvent(EventIds.RtcReceiveStartMirror, _currentRtcClient?.Uid);
             }
 
             // Reply codes: 0 success, -1 missing offer, -2 StartMirror did not succeed, -3 busy.
