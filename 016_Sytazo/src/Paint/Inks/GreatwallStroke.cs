@@ -31,8 +31,7 @@ namespace Sytazo.Paint.Inks
 
         private void DrawWall(DrawingContext context, Point point, double height)
         {
-            var direction = point - PrePoint;
-            var normal = direction.Length == 0 ? new Vector(0, 1) : new Vector(-direction.Y, direction.X) / direction.Length;
+            var normal = GetNormal(point);
             var geometry = new StreamGeometry();
             using (var g = geometry.Open())
             {

@@ -30,8 +30,7 @@ namespace Sytazo.Paint.Inks
 
         private void DrawSleeper(DrawingContext context, Point point)
         {
-            var direction = point - PrePoint;
-            var normal = direction.Length == 0 ? new Vector(0, 1) : new Vector(-direction.Y, direction.X) / direction.Length;
+            var normal = GetNormal(point);
             var half = normal * RoadHeight / 2;
             context.DrawLine(Pen, PrePoint + half, point + half);
             context.DrawLine(Pen, PrePoint - half, point - half);

@@ -51,7 +51,7 @@ namespace Sytazo.Paint.Inks
         private void DrawWave(DrawingContext context, Point point, double height)
         {
             var direction = point - PrePoint;
-            var normal = direction.Length == 0 ? new Vector(0, 1) : new Vector(-direction.Y, direction.X) / direction.Length;
+            var normal = GetNormal(point);
             var control = PrePoint + direction / 2 + normal * height;
             var geometry = new StreamGeometry();
             using (var g = geometry.Open())

@@ -61,6 +61,15 @@ namespace Sytazo.Paint.Inks
 			};
 		}
 
+		/// <summary>
+		/// 从 PrePoint 到 point 方向的单位法向量；两点重合时取 (0, 1)
+		/// </summary>
+		protected Vector GetNormal(Point point)
+		{
+			var direction = point - PrePoint;
+			return direction.Length == 0 ? new Vector(0, 1) : new Vector(-direction.Y, direction.X) / direction.Length;
+		}
+
 		#region Common
 		/// <summary>
 		/// 沿笔迹每隔一个步长画一次图案，第一个点只作为起点
