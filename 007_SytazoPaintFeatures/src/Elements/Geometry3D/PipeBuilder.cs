@@ -180,14 +180,15 @@ namespace Sytazo.Paint.Features.Elements.Geometry3D
             }
             //内壁三角面
             var innerIndics = new List<int>();
+            // The inner wall is seen from the hollow, so it winds opposite to the outer wall.
             for (int i = 0; i < offset - 1; i++)
             {
                 innerIndics.Add(i);
+                innerIndics.Add(2 * offset + i + 1);
                 innerIndics.Add(2 * offset + i);
-                innerIndics.Add(2 * offset + i + 1);
                 innerIndics.Add(i);
-                innerIndics.Add(2 * offset + i + 1);
                 innerIndics.Add(i + 1);
+                innerIndics.Add(2 * offset + i + 1);
             }
             var outterIndics = new List<int>();
             //外壁三角面
