@@ -21,6 +21,11 @@ namespace Sytazo.Norvavan.PhotoShows
         /// </summary>
         private long _最近一次执行时的时间戳;
         private T? _最近一次试图执行但尚未真的执行时所用的参数;
+        /// <summary>
+        /// The timer ticks on a pool thread, so the pending value and the timestamp are read and
+        /// written under this lock.
+        /// </summary>
+        private readonly object _锁 = new();
 
         /// <summary>
         /// 构造一个新的 <see cref="限制任务执行频率的类{T}"/> 类的实例。
@@ -47,28 +52,31 @@ namespace Sytazo.Norvavan.PhotoShows
         /// <param name="是否是关键消息">指示当前这一条的发送是否必须执行。</param>
         public void 执行(T 参数, bool 是否是关键消息 = false)
         {
-            var 当前的时间戳 = Stopwatch.GetTimestamp();
-            var 距离上次发送的实际时间间隔 = Stopwatch.GetElapsedTime(_最近一次执行时的时间戳, 当前的时间戳);
-
-            // The new argument is merged into any pending one before the gap check, so a run
-            // always carries everything held back.
-            var 合并后的参数 = _最近一次试图执行但尚未真的执行时所用的参数 is { } 上次合并后的参数
-                ? 合并(上次合并后的参数, 参数)
-                : 参数;
-            _最近一次试图执行但尚未真的执行时所用的参数 = 合并后的参数;
-
-            // A key message skips the gap and also sends whatever was pending.
-            if (是否是关键消息 || 距离上次发送的实际时间间隔 > _最小执行时间间隔)
+            lock (_锁)
             {
-                _最近一次执行时的时间戳 = 当前的时间戳;
-                私有真正执行(合并后的参数);
-            }
-            else
-            {
-                // Start on a running timer does not restart it, so the flush comes one gap after
-                // the first deferred call. With no timer, the pending value waits for a later call
-                // past the gap.
-                _计时器?.Start();
+                var 当前的时间戳 = Stopwatch.GetTimestamp();
+                var 距离上次发送的实际时间间隔 = Stopwatch.GetElapsedTime(_最近一次执行时的时间戳, 当前的时间戳);
+
+                // The new argument is merged into any pending one before the gap check, so a run
+                // always carries everything held back.
+                var 合并后的参数 = _最近一次试图执行但尚未真的执行时所用的参数 is { } 上次合并后的参数
+                    ? 合并(上次合并后的参数, 参数)
+                    : 参数;
+                _最近一次试图执行但尚未真的执行时所用的参数 = 合并后的参数;
+
+                // A key message skips the gap and also sends whatever was pending.
+                if (是否是关键消息 || 距离上次发送的实际时间间隔 > _最小执行时间间隔)
+                {
+                    _最近一次执行时的时间戳 = 当前的时间戳;
+                    私有真正执行(合并后的参数);
+                }
+                else
+                {
+                    // Start on a running timer does not restart it, so the flush comes one gap
+                    // after the first deferred call. With no timer, the pending value waits for a
+                    // later call past the gap.
+                    _计时器?.Start();
+                }
             }
         }
 
@@ -89,13 +97,16 @@ namespace Sytazo.Norvavan.PhotoShows
         /// </summary>
         private void 计时器_响铃(object? sender, ElapsedEventArgs e)
         {
-            // Nothing pending means a direct run already sent it; the tick does nothing.
-            if (_最近一次试图执行但尚未真的执行时所用的参数 is { } 新合并的参数)
+            lock (_锁)
             {
-                var 当前的时间戳 = Stopwatch.GetTimestamp();
-                _最近一次执行时的时间戳 = 当前的时间戳;
-                _最近一次试图执行但尚未真的执行时所用的参数 = default;
-                私有真正执行(新合并的参数);
+                // Nothing pending means a direct run already sent it; the tick does nothing.
+                if (_最近一次试图执行但尚未真的执行时所用的参数 is { } 新合并的参数)
+                {
+                    var 当前的时间戳 = Stopwatch.GetTimestamp();
+                    _最近一次执行时的时间戳 = 当前的时间戳;
+                    _最近一次试图执行但尚未真的执行时所用的参数 = default;
+                    私有真正执行(新合并的参数);
+                }
             }
         }
 
