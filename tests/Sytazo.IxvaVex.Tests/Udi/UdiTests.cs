@@ -101,6 +101,19 @@ public class UdiTests
         Assert.False(service.IsConnect);
     }
 
+    [Fact]
+    public async Task ServiceRegistersAgainOnItsOpenConnection()
+    {
+        await using var hub = await StartHub();
+        var service = new UdiService("app-key", new QuietLogger());
+        await service.Register(new UdiRegisterApiInfo(new List<UdiRegisterApiItem> { new() { Topic = "/v1/test/first", GetEnabled = true } }));
+
+        // The read loop already owns the connection; the second response must still reach Register.
+        await service.Register(new UdiRegisterApiInfo(new List<UdiRegisterApiItem> { new() { Topic = "/v1/test/second", GetEnabled = true } }))
+            .WaitAsync(Wait);
+        Assert.True(service.IsConnect);
+    }
+
     private static async Task<UdiHubServer> StartHub(string? token = null)
     {
         string name = "udi-test-" + Guid.NewGuid().ToString("N");

@@ -16,6 +16,11 @@ public class UdiService
     private Stream? _stream;
     private StreamReader? _reader;
     private bool _isReadingMessage;
+    /// <summary>
+    /// Set while a re-registration waits; the read loop, which owns the reader by then, hands it
+    /// the next response.
+    /// </summary>
+    private TaskCompletionSource<UdiServiceMessage?>? _reregisterResponse;
 
     public UdiService(string token, ILogger logger)
     {
@@ -51,17 +56,21 @@ public class UdiService
         try
         {
             var request = new UdiRegisterRequest(_token);
+            var reregisterResponse = isReregistration
+                ? new TaskCompletionSource<UdiServiceMessage?>(TaskCreationOptions.RunContinuationsAsynchronously)
+                : null;
+            _reregisterResponse = reregisterResponse;
             request.Data = udiRegisterApiInfo.ToJObject().ToString(Newtonsoft.Json.Formatting.None);
 
             await SendMessage(request);
 
             // The reader is created here, so ReadMessage returns null if called before the first
             // registration.
-            _reader = new StreamReader(_stream, leaveOpen: true);
+            _reader ??= new StreamReader(_stream, leaveOpen: true);
 
-            // Any other message type arriving first, or a parse failure, makes this null and
-            // registration fails.
-            var response = await ReadMessage() as UdiServiceResponse;
+            // On a first registration, any other message type arriving first, or a parse failure,
+            // makes this null and registration fails.
+            var response = await (reregisterResponse?.Task ?? ReadMessage()) as UdiServiceResponse;
 
             if (response is not null)
             {
@@ -170,6 +179,10 @@ public class UdiService
                      {
                          ServiceUnsubscribed?.Invoke(this, unsubscribe);
                      }
+                     else if (message is UdiServiceResponse)
+                     {
+                         Interlocked.Exchange(ref _reregisterResponse, null)?.TrySetResult(message);
+                     }
                  }
                  catch (Exception e)
                  {
@@ -180,6 +193,7 @@ public class UdiService
              // Runs once the connection is seen as closed: flag cleared, Disconnected raised, then
              // the stream released so Register can reconnect.
              IsConnect = false;
+             Interlocked.Exchange(ref _reregisterResponse, null)?.TrySetResult(null);
 
              Disconnected?.Invoke(this, EventArgs.Empty);
 
