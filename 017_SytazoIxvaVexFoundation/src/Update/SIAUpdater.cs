@@ -32,6 +32,12 @@ namespace Sytazo.IxvaVex.Foundation.Update
         static readonly SemaphoreSlim SemaphoreSlim = new SemaphoreSlim(1);
 
         /// <summary>
+        /// A silent install that has not written the new registry version by then has failed, and
+        /// the website check runs instead. Half the hour between update checks.
+        /// </summary>
+        static readonly TimeSpan InstallTimeout = TimeSpan.FromMinutes(30);
+
+        /// <summary>
         /// 固定的间隔时间启动检测升级
         /// </summary>
         public static async Task CheckAutoUpdate()
@@ -72,8 +78,8 @@ namespace Sytazo.IxvaVex.Foundation.Update
                     });
                     Log.Info($"[AutoUpdater] Finish RequestInstall. StateCode={installResult.Code};Message={installResult.Message}");
 
-                    // Waits with no timeout until the registry version equals the new version, so
-                    // this call does not return until the installer writes it.
+                    // Waits until the registry version equals the new version, or until
+                    // InstallTimeout when the installer never writes it.
                     await CheckForUpdateComplete(productName, newVersion);
 
                     // Only a registry version matching the target marks the install as done in the
@@ -154,6 +160,7 @@ namespace Sytazo.IxvaVex.Foundation.Update
         /// 使用 RegistryVersion 方案进行当前版本检查
         /// 本质上会一直检测注册表 HKEY_LOCAL_MACHINE\SOFTWARE\Velsatec\IxvaVex 的 version 字段
         /// 这么做的原因是 <see cref="NorvavanUpdate3"/> 的实现。
+        /// 最多检测 <see cref="InstallTimeout"/>。
         /// </summary>
         static async Task CheckForUpdateComplete(string productName, string newVersion)
         {
@@ -163,7 +170,8 @@ namespace Sytazo.IxvaVex.Foundation.Update
             await Task.Run(async () =>
             {
                 // Polls every 500 ms; the product key is read from the 32-bit registry view.
-                while (GetRegistryVersion(productName) != newVersion)
+                var deadline = DateTime.UtcNow + InstallTimeout;
+                while (GetRegistryVersion(productName) != newVersion && DateTime.UtcNow < deadline)
                 {
                     await Task.Delay(500);
                 }
